@@ -89,7 +89,7 @@ public class BubbleManager : MonoBehaviour
 			for (int j = 6; j < this.BUBBLES.GetUpperBound(1) + 1; j++)
 			{
 				BubbleScript item = this.BUBBLES[i, j];
-				if (item != null && item.GetBubbleType() == BubbleColor.NONE)
+				if (item != null && item.GetBubbleType() == BubbleType.None)
 				{
 					bubbleScripts.Add(item);
 				}

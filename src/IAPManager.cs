@@ -123,7 +123,7 @@ public class IAPManager : MonoBehaviour
 		GoogleIABManager.consumePurchaseFailedEvent -= consumePurchaseFailed;
 	}
 	
-	void requestSuccess(string id, string json, bool sendAnalytics = true)
+	void requestSuccess(string id, string json)
 	{
 		if (id == "iap")
 		{

@@ -3189,7 +3189,7 @@ public class Main : MonoBehaviour {
                     activeBubble.transform.localPosition += Vector3.up * 20;
                 }
             }
-            activeBubble.GoActive(nextBubbleType);
+            activeBubble.GoActive(nextBubbleType, true);
             BubbleType next = (BubbleType)UnityEngine.Random.Range(1, 6);
             if (warning && UnityEngine.Random.Range(0, 100) > 65) {
                 int[] int7 = new int[7];

@@ -69,7 +69,7 @@ public class Popup_Lives : FFPopup
 		if(LivesManager.Instance.Lives < GameManifest.Instance.GeneralData.maxLives)
 		{
 			// Shows the refill timer as mm:ss. For example, 125 seconds reads 02:05.
-			L_Timer.text = Mathf.FloorToInt(LivesManager.Instance.Timer/60.0f).ToString("D2") + ":" + Mathf.FloorToInt(LivesManager.Instance.Timer % 60.0f).ToString ("D2");
+			L_Timer.text = Mathf.FloorToInt((float)LivesManager.Instance.Timer/60.0f).ToString("D2") + ":" + Mathf.FloorToInt((float)LivesManager.Instance.Timer % 60.0f).ToString ("D2");
 		}
 
 		for(int i = 0; i < LST_Hearts.Count; i++)

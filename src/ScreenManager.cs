@@ -48,7 +48,7 @@ public class ScreenManager : MonoBehaviour
 		}
 	}
 	
-	public void Push(ScreenType type, bool instant, List<SubScreen> subScreenToAdd = null)
+	public void Push(ScreenType type, bool instant = false, List<SubScreen> subScreenToAdd = null)
 	{
 		Main.BlockInput = true;
 		

@@ -1,0 +1,199 @@
+// The host's part for the "Main" level: builds what the Unity scene would hold, the camera carrying
+// Camera, CameraSettings and Main, and blank placeholders for the objects and prefabs that Main's
+// code takes from the scene, each with only the components the code uses. No art, no layout.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class MainScene
+{
+	/// <summary>The texture every placeholder's material shows; its name picks the atlas frame
+	/// list under Resources/Text/Atlases.</summary>
+	static Material atlas;
+	/// <summary>An inactive root, so that prefab placeholders get no messages until instantiated.</summary>
+	static GameObject prefabs;
+	/// <summary>Scene objects are made inactive and woken together once every reference is set,
+	/// as a scene load does.</summary>
+	static List<GameObject> scene;
+
+	public static Main Build()
+	{
+		atlas = new Material { name = "atlas", mainTexture = new Texture2D(256, 256) { name = "atlas" } };
+		prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		scene = new List<GameObject>();
+
+		GameObject cameraObject = Empty("Main Camera", null, new Vector3(0, 20, 0));
+		cameraObject.transform.rotation = Quaternion.Euler(90, 0, 0);
+		cameraObject.AddComponent<Camera>();
+		cameraObject.AddComponent<CameraSettings>();
+		Main main = cameraObject.AddComponent<Main>();
+
+		main.managerParent = new GameObject("Managers");
+		main.bubbleParent = new GameObject("Bubbles");
+		main.GO_CameraAlignment = new GameObject("CameraAlignment");
+		main.primedParent = Empty("PrimedParent", null, new Vector3(0, -20, -38));
+		main.nextParent = Empty("NextParent", null, new Vector3(-10, -20, -40));
+		main.group_Game = Empty("Group_Game", null, Vector3.zero);
+		scene.Remove(main.group_Game);
+		main.GO_ProgressionGraphic = Empty("ProgressionGraphic", main.group_Game, Vector3.zero);
+		main.GO_Background = Sprite("MainBackground", null);
+		main.GO_Background.AddComponent<AudioSource>();
+		main.menuMaterial = new Material(atlas) { name = "menu" };
+		main.gameMaterial = new Material(atlas) { name = "game" };
+		main.fadePanel = Sprite("Fade Panel", null);
+		main.fadePanel.AddComponent<BoxCollider>();
+		main.freezeBg = Sprite("FreezeBg", main.group_Game);
+		main.shine = Sprite("Shine", main.group_Game);
+		main.shine.transform.position = new Vector3(0, -20, -45);
+		main.fireArrow = Sprite("FireArrow", main.primedParent);
+		main.glass = Sprite("Glass", main.group_Game);
+		main.glass.AddComponent<AudioSource>();
+		main.glass.AddComponent<Animation>();
+		main.barrier = Sprite("Barrier", main.group_Game);
+		main.barrier.AddComponent<Animation>();
+		main.MT_GameBottom = Sprite("GameBottom", main.group_Game).GetComponent<MaterialTexture>();
+		main.MT_FrameLeft = Sprite("FrameLeft", main.group_Game).GetComponent<MaterialTexture>();
+		main.MT_FrameRight = Sprite("FrameRight", main.group_Game).GetComponent<MaterialTexture>();
+		main.leftWall = Wall("LeftWall", -24.2f);
+		main.rightWall = Wall("RightWall", 24.2f);
+		Wall("Top", 0).transform.position = new Vector3(0, -20, 70);
+
+		main.bubblePrefab = BubblePrefab();
+		main.droppingBubblePrefab = Sprite("DroppingBubble", prefabs);
+		main.droppingBubblePrefab.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionY;
+		main.droppingBubblePrefab.AddComponent<DroppingBubbleScript>();
+		main.explosionPrefab = PopPrefab("Explosion", prefabs);
+		main.bombExplosion = Sprite("BombExplosion", main.group_Game);
+		main.bombExplosion.AddComponent<BombExplosionScript>();
+		main.group_GetReady = GetReady();
+		main.dotReflection = DotReflection();
+		main.confettiEmitter = new GameObject("ConfettiEmitter").AddComponent<ConfettiEmitter>();
+		main.labels = new LabelScript[] { Label() };
+		main.audioSources = new AudioSource[] { new GameObject("Sounds").AddComponent<AudioSource>() };
+		main.GameItemMeshFile = new TextAsset(string.Empty);
+		main.PopupMeshFile = new TextAsset(string.Empty);
+		main.GameItemAtlasMaterial = new Material(atlas);
+		main.PopupAtlasMaterial = new Material(atlas);
+		foreach (PowerupType type in new PowerupType[] { PowerupType.Bomb, PowerupType.Freeze, PowerupType.Shield, PowerupType.Rainbow })
+		{
+			main.powerupTabs.Add(PowerupTab(type, main.group_Game));
+		}
+
+		foreach (GameObject go in scene)
+		{
+			go.SetActive(true);
+		}
+		return main;
+	}
+
+	static GameObject Empty(string name, GameObject parent, Vector3 position)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		scene.Add(go);
+		if (parent != null) { go.transform.parent = parent.transform; }
+		go.transform.position = position;
+		return go;
+	}
+
+	/// <summary>A quad showing a frame of the atlas.</summary>
+	static GameObject Sprite(string name, GameObject parent)
+	{
+		GameObject go = Empty(name, parent, Vector3.zero);
+		go.AddComponent<MeshFilter>();
+		go.AddComponent<MeshRenderer>().sharedMaterial = atlas;
+		go.AddComponent<MaterialTexture>().assetName = string.Empty;
+		return go;
+	}
+
+	static GameObject Wall(string name, float x)
+	{
+		GameObject wall = Empty(name, null, new Vector3(x, -20, 0));
+		wall.AddComponent<BoxCollider>().size = name == "Top" ? new Vector3(60, 40, 2) : new Vector3(2, 40, 200);
+		return wall;
+	}
+
+	static GameObject Text(string name, GameObject parent)
+	{
+		GameObject go = Empty(name, parent, Vector3.zero);
+		go.AddComponent<TextMesh>();
+		go.AddComponent<MeshRenderer>();
+		go.AddComponent<Animation>();
+		return go;
+	}
+
+	static GameObject PopPrefab(string name, GameObject parent)
+	{
+		GameObject pop = Sprite(name, parent);
+		pop.AddComponent<BubblePop>().scoreText = Text("Score", pop);
+		return pop;
+	}
+
+	static GameObject BubblePrefab()
+	{
+		GameObject bubble = Sprite("Bubble", prefabs);
+		bubble.AddComponent<SphereCollider>();
+		Rigidbody body = bubble.AddComponent<Rigidbody>();
+		body.isKinematic = true;
+		body.constraints = RigidbodyConstraints.FreezePositionY;
+		bubble.AddComponent<Animation>();
+		BubbleScript script = bubble.AddComponent<BubbleScript>();
+		script.powerup = PowerupType.NONE;
+		script.flare = Sprite("Flare", bubble);
+		script.popExplosion = PopPrefab("Pop", bubble);
+		return bubble;
+	}
+
+	static GameObject GetReady()
+	{
+		GameObject group = Empty("GetReady", null, Vector3.zero);
+		group.AddComponent<AudioSource>();
+		GetReadyScript script = group.AddComponent<GetReadyScript>();
+		script.readyPlane = Sprite("GetReadyPlane", group);
+		script.readyPlane.AddComponent<AudioSource>();
+		script.readyBurst = Sprite("ReadyBurst", group);
+		script.readyBurst.AddComponent<Animation>();
+		return group;
+	}
+
+	static RaycastReflection DotReflection()
+	{
+		GameObject dots = Empty("DotReflection", null, new Vector3(0, -20, -38));
+		RaycastReflection reflection = dots.AddComponent<RaycastReflection>();
+		reflection.GO_DotParent = dots;
+		reflection.dotPrefab = Sprite("Dot", prefabs);
+		reflection.reflectionPrefab = Sprite("ReflectionDot", prefabs);
+		reflection.dotPrefab.GetComponent<MaterialTexture>().assetName = "beam_dot_red";
+		reflection.reflectionPrefab.GetComponent<MaterialTexture>().assetName = "beam_dot_red";
+		return reflection;
+	}
+
+	static LabelScript Label()
+	{
+		GameObject label = Empty("Label", null, Vector3.zero);
+		label.AddComponent<Animation>();
+		Sprite("LabelArt", label);
+		Text("LabelText", label);
+		return label.AddComponent<LabelScript>();
+	}
+
+	static PowerupTabScript PowerupTab(PowerupType type, GameObject parent)
+	{
+		GameObject tab = Sprite("BTN_Powerup_Game_" + type, parent);
+		tab.AddComponent<BoxCollider>();
+		tab.tag = "GameButton";
+		PowerupTabScript script = tab.AddComponent<PowerupTabScript>();
+		script.type = type;
+		script.MT_Main = tab.GetComponent<MaterialTexture>();
+		script.GO_Locked = Empty("Locked", tab, Vector3.zero);
+		script.GO_Unlocked = Empty("Unlocked", tab, Vector3.zero);
+		script.GO_Active = Empty("Active", tab, Vector3.zero);
+		script.GO_Empty = Empty("Empty", tab, Vector3.zero);
+		script.GO_Full = Empty("Full", tab, Vector3.zero);
+		script.GO_Info = Empty("Info", tab, Vector3.zero);
+		script.GO_Info.AddComponent<Animation>();
+		script.L_Amounts.Add(Text("Amount", tab).GetComponent<TextMesh>());
+		script.L_Levels.Add(Text("Level", tab).GetComponent<TextMesh>());
+		return script;
+	}
+}

@@ -1,0 +1,198 @@
+// Part of the stand-in for Unity's engine API (not Unity's code): WWW and WWWForm over a real HttpClient.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// A real HTTP request started by the constructor (GET, or POST when postData is given). Each
+    /// request is registered with Host.TrackRequest so Host.Frame can wait for it briefly.
+    /// </summary>
+    public sealed class WWW : IDisposable
+    {
+        static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false, AllowAutoRedirect = true }) { Timeout = Timeout.InfiniteTimeSpan };
+
+        /// <summary>
+        /// When set (e.g. "http://127.0.0.1:5123"), every request's scheme://host[:port] is replaced by
+        /// it and the original host is sent in the X-Original-Host header (not a Unity member).
+        /// </summary>
+        public static string hostOverride;
+        /// <summary>Seconds before a request is abandoned with the HttpClient's own error message (not a Unity member).</summary>
+        public static float requestTimeout = 30f;
+        public const string OriginalHostHeader = "X-Original-Host";
+
+        readonly string m_Url;
+        volatile bool m_Done;
+        byte[] m_Bytes = new byte[0];
+        string m_Error;
+        Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
+        Texture2D m_Texture;
+        readonly CancellationTokenSource cancel = new CancellationTokenSource();
+
+        public WWW(string url) : this(url, null, (Hashtable)null) { }
+        public WWW(string url, byte[] postData) : this(url, postData, (Hashtable)null) { }
+        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, ToTable(headers)) { }
+        public WWW(string url, byte[] postData, Hashtable headers)
+        {
+            m_Url = url;
+            string target = Redirect(url, out string originalHost);
+            Task t = Task.Run(() => Send(target, originalHost, postData, headers));
+            Host.TrackRequest(t);
+        }
+
+        static Hashtable ToTable(Dictionary<string, string> headers)
+        {
+            var t = new Hashtable();
+            if (headers != null) foreach (var kv in headers) t[kv.Key] = kv.Value;
+            return t;
+        }
+
+        /// <summary>The URL as it will be sent: with hostOverride set, its scheme://host[:port] replaced by it.</summary>
+        public static string Redirect(string url) => Redirect(url, out _);
+
+        /// <summary>As Redirect(url); originalHost is the replaced host[:port], or null when the URL was kept.</summary>
+        public static string Redirect(string url, out string originalHost)
+        {
+            originalHost = null;
+            string target = hostOverride;
+            if (string.IsNullOrEmpty(target) || url == null) return url;
+            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps)) return url;
+            originalHost = uri.Authority;
+            return target.TrimEnd('/') + uri.PathAndQuery;
+        }
+
+        async Task Send(string target, string originalHost, byte[] postData, Hashtable headers)
+        {
+            try
+            {
+                if (Uri.TryCreate(target, UriKind.Absolute, out Uri fileUri) && fileUri.IsFile)
+                {
+                    m_Bytes = System.IO.File.ReadAllBytes(fileUri.LocalPath);
+                    return;
+                }
+                var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, target);
+                if (originalHost != null) request.Headers.TryAddWithoutValidation(OriginalHostHeader, originalHost);
+                string contentType = null;
+                if (headers != null)
+                    foreach (DictionaryEntry h in headers)
+                    {
+                        string key = h.Key?.ToString(), value = h.Value?.ToString();
+                        if (key == null) continue;
+                        if (key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) { contentType = value; continue; }
+                        request.Headers.TryAddWithoutValidation(key, value);
+                    }
+                if (postData != null)
+                {
+                    var content = new ByteArrayContent(postData);
+                    content.Headers.TryAddWithoutValidation("Content-Type", contentType ?? "application/x-www-form-urlencoded");
+                    request.Content = content;
+                }
+                using (var timeout = CancellationTokenSource.CreateLinkedTokenSource(cancel.Token))
+                {
+                    if (requestTimeout > 0) timeout.CancelAfter(TimeSpan.FromSeconds(requestTimeout));
+                    using (HttpResponseMessage response = await client.SendAsync(request, timeout.Token).ConfigureAwait(false))
+                    {
+                        byte[] body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                        var hs = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                        foreach (var h in response.Headers) hs[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+                        foreach (var h in response.Content.Headers) hs[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+                        hs["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
+                        m_ResponseHeaders = hs;
+                        m_Bytes = body ?? new byte[0];
+                        if (!response.IsSuccessStatusCode) m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                m_Error = e.Message;
+            }
+            finally
+            {
+                m_Done = true;
+            }
+        }
+
+        public string url => m_Url;
+        public bool isDone => m_Done;
+        public float progress => m_Done ? 1f : 0f;
+        public float uploadProgress => m_Done ? 1f : 0f;
+        /// <summary>Null on success; "code reason" for a non-2xx status; the exception message on failure.</summary>
+        public string error => m_Done ? m_Error : null;
+        public byte[] bytes => m_Done ? m_Bytes : new byte[0];
+        public int size => m_Done ? m_Bytes.Length : 0;
+        public Dictionary<string, string> responseHeaders => m_Done ? m_ResponseHeaders : new Dictionary<string, string>();
+
+        public string text
+        {
+            get
+            {
+                if (!m_Done) return "";
+                string s = Encoding.UTF8.GetString(m_Bytes);
+                return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
+            }
+        }
+
+        /// <summary>A blank placeholder texture (sized from a PNG body when there is one).</summary>
+        public Texture2D texture
+        {
+            get
+            {
+                if (m_Texture == null)
+                {
+                    m_Texture = new Texture2D { name = "" };
+                    if (m_Done) m_Texture.LoadImage(m_Bytes);
+                }
+                return m_Texture;
+            }
+        }
+        public Texture2D textureNonReadable => texture;
+        public AudioClip audioClip => new AudioClip();
+
+        public void LoadImageIntoTexture(Texture2D tex) { if (tex != null && m_Done) tex.LoadImage(m_Bytes); }
+
+        public void Dispose()
+        {
+            if (!m_Done) cancel.Cancel();
+        }
+
+        public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
+        public static string EscapeURL(string s, Encoding e) => s == null ? null : WebUtility.UrlEncode(s);
+        public static string UnEscapeURL(string s) => UnEscapeURL(s, Encoding.UTF8);
+        public static string UnEscapeURL(string s, Encoding e) => s == null ? null : WebUtility.UrlDecode(s);
+    }
+
+    /// <summary>Fields sent as application/x-www-form-urlencoded (Uri.EscapeDataString, joined by &amp;).</summary>
+    public sealed class WWWForm
+    {
+        readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+
+        public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
+        public void AddField(string fieldName, string value, Encoding e) => AddField(fieldName, value);
+        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
+
+        public Hashtable headers => new Hashtable { { "Content-Type", "application/x-www-form-urlencoded" } };
+
+        public byte[] data
+        {
+            get
+            {
+                var sb = new StringBuilder();
+                foreach (var f in fields)
+                {
+                    if (sb.Length > 0) sb.Append('&');
+                    sb.Append(Uri.EscapeDataString(f.Key)).Append('=').Append(Uri.EscapeDataString(f.Value));
+                }
+                return Encoding.UTF8.GetBytes(sb.ToString());
+            }
+        }
+    }
+}
