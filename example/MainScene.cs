@@ -54,9 +54,9 @@ public static class MainScene
 		main.MT_GameBottom = Sprite("GameBottom", main.group_Game).GetComponent<MaterialTexture>();
 		main.MT_FrameLeft = Sprite("FrameLeft", main.group_Game).GetComponent<MaterialTexture>();
 		main.MT_FrameRight = Sprite("FrameRight", main.group_Game).GetComponent<MaterialTexture>();
-		main.leftWall = Wall("LeftWall", -24.2f);
-		main.rightWall = Wall("RightWall", 24.2f);
-		Wall("Top", 0).transform.position = new Vector3(0, -20, 70);
+		main.leftWall = Wall("LeftWall", -26f);
+		main.rightWall = Wall("RightWall", 26f);
+		Wall("Top", 0).transform.position = new Vector3(0, -20, 44);
 
 		main.bubblePrefab = BubblePrefab();
 		main.droppingBubblePrefab = Sprite("DroppingBubble", prefabs);
@@ -83,7 +83,27 @@ public static class MainScene
 		{
 			go.SetActive(true);
 		}
+		SubScreens();
 		return main;
+	}
+
+	/// <summary>ScreenManager loads its sub-screens from UI/Screens/Sub Screens, which are not
+	/// here; blank objects take their place in its dictionary, each with the Size and the first
+	/// child that the code measures.</summary>
+	static void SubScreens()
+	{
+		foreach (SubScreen type in System.Enum.GetValues(typeof(SubScreen)))
+		{
+			GameObject subScreen = new GameObject(type.ToString());
+			subScreen.SetActive(false);
+			subScreen.transform.parent = ScreenManager.Instance.transform;
+			GameObject header = Empty("Header", subScreen, new Vector3(0, 0, 30));
+			header.transform.localScale = new Vector3(60, 1, 8);
+			header.SetActive(true);
+			subScreen.AddComponent<Size>().LST_GameObject.Add(header);
+			subScreen.AddComponent<Animation>();
+			ScreenManager.Instance.DictOfSubScreens[type] = subScreen;
+		}
 	}
 
 	static GameObject Empty(string name, GameObject parent, Vector3 position)
@@ -108,7 +128,7 @@ public static class MainScene
 
 	static GameObject Wall(string name, float x)
 	{
-		GameObject wall = Empty(name, null, new Vector3(x, -20, 0));
+		GameObject wall = Empty(name, null, new Vector3(x, -20, 10));
 		wall.AddComponent<BoxCollider>().size = name == "Top" ? new Vector3(60, 40, 2) : new Vector3(2, 40, 200);
 		return wall;
 	}
@@ -151,6 +171,7 @@ public static class MainScene
 		GetReadyScript script = group.AddComponent<GetReadyScript>();
 		script.readyPlane = Sprite("GetReadyPlane", group);
 		script.readyPlane.AddComponent<AudioSource>();
+		script.readyPlane.AddComponent<Animation>();
 		script.readyBurst = Sprite("ReadyBurst", group);
 		script.readyBurst.AddComponent<Animation>();
 		return group;
@@ -160,7 +181,7 @@ public static class MainScene
 	{
 		GameObject dots = Empty("DotReflection", null, new Vector3(0, -20, -38));
 		RaycastReflection reflection = dots.AddComponent<RaycastReflection>();
-		reflection.GO_DotParent = dots;
+		reflection.GO_DotParent = Empty("Dots", dots, new Vector3(0, -20, -38));
 		reflection.dotPrefab = Sprite("Dot", prefabs);
 		reflection.reflectionPrefab = Sprite("ReflectionDot", prefabs);
 		reflection.dotPrefab.GetComponent<MaterialTexture>().assetName = "beam_dot_red";

@@ -4,6 +4,7 @@
 //   dotnet run --project example [data folder] [seconds]
 using System;
 using System.IO;
+using System.Net;
 using UnityEngine;
 
 public static class Program
@@ -14,11 +15,21 @@ public static class Program
 		float seconds = args.Length > 1 ? float.Parse(args[1], System.Globalization.CultureInfo.InvariantCulture) : 10f;
 		Directory.CreateDirectory(dataPath);
 
+		PointOutsideHostsAt("http://127.0.0.1:9");
 		Start(dataPath);
 		Host.Run(seconds);
 		Report();
+		Host.Pause(true);
 		Host.Reset();
 		return 0;
+	}
+
+	/// <summary>The settings that send every outside host the game names (its server, the Facebook
+	/// graph, the feeds, the connectivity check on www.google.com) to this machine.</summary>
+	public static void PointOutsideHostsAt(string server)
+	{
+		WWW.hostOverride = server;
+		WebRequest.DefaultWebProxy = new WebProxy(server);
 	}
 
 	/// <summary>Points the game at its data folder and loads the boot scene.</summary>
@@ -36,19 +47,38 @@ public static class Program
 	{
 		Main main = global::Main.Instance;
 		Console.WriteLine("level loaded: " + Application.loadedLevelName);
-		foreach (string line in UnityEngine.Debug.logs)
-		{
-			if (line.Contains("CONFIG")) { Console.WriteLine("config: " + line); }
-		}
+		Console.WriteLine("config: " + (UnityEngine.Debug.logs.Contains("Config fallback") ? "saved or bundled file (server not reached)" : "server"));
 		if (main != null)
 		{
-			Console.WriteLine("state: " + main.state + (main.TutorialCompleted ? string.Empty : " (tutorial)"));
-			Console.WriteLine("coins: " + CurrencyManager.Instance.Coins + "  lives: " + LivesManager.Instance.Lives + "  level: " + main.currentLevel + "  xp: " + main.xpPercent + "%");
+			Console.WriteLine("state: " + main.state + (main.TutorialCompleted ? string.Empty : " (tutorial not completed)"));
+			Console.WriteLine("coins: " + CurrencyManager.Instance.Coins + ", lives: " + LivesManager.Instance.Lives + ", level: " + main.currentLevel + ", xp: " + main.xpPercent + "%");
+			Console.WriteLine("games played: " + main.totalGamesPlayed + ", launches: " + PlayerPrefs.GetInt("REVIEW_LAUNCHES"));
+			Console.WriteLine("board: " + Board());
 		}
 		Console.WriteLine("errors logged: " + UnityEngine.Debug.errors.Count);
 		foreach (string error in UnityEngine.Debug.errors)
 		{
-			Console.WriteLine("  " + error);
+			string[] lines = error.Split('\n');
+			string where = Array.Find(lines, l => l.Contains("/src/"));
+			Console.WriteLine("  " + lines[0] + (where != null ? " (" + where.Trim() + ")" : string.Empty));
 		}
+	}
+
+	/// <summary>The visible rows, one digit a bubble (its BubbleType), or why there is no board.</summary>
+	static string Board()
+	{
+		int count = 0;
+		string rows = string.Empty;
+		for (int y = 6; y < 23; y++)
+		{
+			rows += "\n  ";
+			for (int x = 0; x < 9; x++)
+			{
+				int type = (int)BubbleManager.Instance.GetBubble(x, y).GetBubbleType();
+				rows += type;
+				count += type != 0 ? 1 : 0;
+			}
+		}
+		return count > 0 ? rows : "not dealt (the deal comes after the Screen_Game push, whose prefab is not here)";
 	}
 }

@@ -2,7 +2,7 @@
 // its own data folder, and no outside host is reachable unless a test starts the server stand-in.
 using System;
 using System.IO;
-using System.Net;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,15 +17,8 @@ public abstract class GameTest : IDisposable
 		Host.Reset();
 		Directory.CreateDirectory(dataPath);
 		Application.persistentDataPath = dataPath;
-		PointOutsideHostsAt("http://127.0.0.1:9");
-	}
-
-	/// <summary>The settings that send the game's outside hosts (its server, the Facebook graph,
-	/// the connectivity check) to this machine; port 9 has nothing listening, so the game is offline.</summary>
-	protected static void PointOutsideHostsAt(string server)
-	{
-		WWW.hostOverride = server;
-		WebRequest.DefaultWebProxy = new WebProxy(server);
+		// Nothing listens on port 9, so the game is offline until a test starts the server stand-in.
+		Program.PointOutsideHostsAt("http://127.0.0.1:9");
 	}
 
 	/// <summary>Loads the boot scene the way the example does and runs until Main has started.</summary>
@@ -35,6 +28,64 @@ public abstract class GameTest : IDisposable
 		Assert.True(Host.RunUntil(() => Main.Instance != null && Main.Instance.state != AppState.Banner, 5f));
 		Host.Frame(1f / 30f);
 		return Main.Instance;
+	}
+
+	/// <summary>Boots past the tutorial: the main menu of a returning player.</summary>
+	protected Main BootToMenu()
+	{
+		Application.persistentDataPath = dataPath;
+		PlayerPrefs.SetInt("TUTORIAL_COMPLETED", 1);
+		return Boot();
+	}
+
+	/// <summary>Starts a game as a retry from the game-over state (leaving the main menu needs the
+	/// menu screen, which is not here) and deals a board. The game's own StartGameCR stops at
+	/// ScreenManager.Push(Screen_Game), whose prefab is not here; this does what it does after that
+	/// step: the dock bubbles from bubblePrefab, the grid cells primed with <paramref name="colour"/>, the board refreshed and the game launched.</summary>
+	protected Main Deal(Func<int, int, BubbleType> colour)
+	{
+		Main main = BootToMenu();
+		main.state = AppState.Rackup;
+		main.NewGame();
+		main.amountOfClearScreens = 1;
+		main.bubblescore = 100;
+		Set(main, "primeBubble", Bubble(main, main.primedParent));
+		BubbleScript next = Bubble(main, main.nextParent);
+		Set(main, "nextBubble", next);
+		Set(main, "nextBubbleType", BubbleType.Red);
+		main.SpawnBubble();
+		for (int x = 0; x < 9; x++)
+		{
+			for (int y = 0; y < 23; y++)
+			{
+				BubbleScript bubble = BubbleManager.Instance.GetBubble(x, y);
+				bubble.Prime(x, y, colour(x, y));
+				bubble.GoStart();
+			}
+		}
+		main.RefreshAllBubbles();
+		main.LaunchGame();
+		Assert.True(Host.RunUntil(() => main.gameStarted, 5f));
+		return main;
+	}
+
+	static BubbleScript Bubble(Main main, GameObject parent)
+	{
+		BubbleScript bubble = PrefabFactory.Instantiate(main.bubblePrefab).GetComponent<BubbleScript>();
+		bubble.transform.parent = parent.transform;
+		bubble.transform.localPosition = Vector3.zero;
+		return bubble;
+	}
+
+	/// <summary>Sets a private field that only the blocked part of StartGameCR would set.</summary>
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+	}
+
+	protected static BubbleType At(int x, int y)
+	{
+		return BubbleManager.Instance.GetBubble(x, y).GetBubbleType();
 	}
 
 	/// <summary>Quits the app and starts it again with the same data folder.</summary>
