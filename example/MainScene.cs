@@ -11,13 +11,15 @@ public static class MainScene
 	static Material atlas;
 	/// <summary>An inactive root, so that prefab placeholders get no messages until instantiated.</summary>
 	static GameObject prefabs;
-	/// <summary>Scene objects are made inactive and woken together once every reference is set,
-	/// as a scene load does.</summary>
+	/// <summary>The scene's root objects are made inactive and woken together once every reference
+	/// is set, as a scene load does.</summary>
 	static List<GameObject> scene;
 
 	public static Main Build()
 	{
 		atlas = new Material { name = "atlas", mainTexture = new Texture2D(256, 256) { name = "atlas" } };
+		// The project's physics settings: the docked balls do not collide with the fired one.
+		Physics.IgnoreLayerCollision(LayerMask.NameToLayer("DockBubble"), LayerMask.NameToLayer("Bubble"));
 		prefabs = new GameObject("Prefabs");
 		prefabs.SetActive(false);
 		scene = new List<GameObject>();
@@ -99,7 +101,6 @@ public static class MainScene
 			subScreen.transform.parent = ScreenManager.Instance.transform;
 			GameObject header = Empty("Header", subScreen, new Vector3(0, 0, 30));
 			header.transform.localScale = new Vector3(60, 1, 8);
-			header.SetActive(true);
 			subScreen.AddComponent<Size>().LST_GameObject.Add(header);
 			subScreen.AddComponent<Animation>();
 			ScreenManager.Instance.DictOfSubScreens[type] = subScreen;
@@ -109,9 +110,15 @@ public static class MainScene
 	static GameObject Empty(string name, GameObject parent, Vector3 position)
 	{
 		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		scene.Add(go);
-		if (parent != null) { go.transform.parent = parent.transform; }
+		if (parent != null)
+		{
+			go.transform.parent = parent.transform;
+		}
+		else
+		{
+			go.SetActive(false);
+			scene.Add(go);
+		}
 		go.transform.position = position;
 		return go;
 	}
@@ -192,7 +199,7 @@ public static class MainScene
 	static LabelScript Label()
 	{
 		GameObject label = Empty("Label", null, Vector3.zero);
-		label.AddComponent<Animation>();
+		label.AddComponent<Animation>().clip = new AnimationClip { name = "LabelIn" };
 		Sprite("LabelArt", label);
 		Text("LabelText", label);
 		return label.AddComponent<LabelScript>();

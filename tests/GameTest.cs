@@ -47,8 +47,10 @@ public abstract class GameTest : IDisposable
 		Main main = BootToMenu();
 		main.state = AppState.Rackup;
 		main.NewGame();
+		main.isReadyGo = true;
 		main.amountOfClearScreens = 1;
 		main.bubblescore = 100;
+		main.SetActive(main.barrier, false);
 		Set(main, "primeBubble", Bubble(main, main.primedParent));
 		BubbleScript next = Bubble(main, main.nextParent);
 		Set(main, "nextBubble", next);

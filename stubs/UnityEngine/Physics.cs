@@ -268,21 +268,22 @@ namespace UnityEngine
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 
         static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
-        static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
+        /// <summary>Layer pairs that do not collide: the project's layer collision matrix, kept
+        /// across Host.Reset like the layer names.</summary>
+        static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 
         internal static void ResetState()
         {
             contacts.Clear();
-            ignored.Clear();
             gravity = new Vector3(0, -9.81f, 0);
         }
 
         static (Collider, Collider) Key(Collider a, Collider b) => a.instanceId < b.instanceId ? (a, b) : (b, a);
 
-        public static void IgnoreCollision(Collider collider1, Collider collider2) => IgnoreCollision(collider1, collider2, true);
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
-            if (ignore) ignored.Add(Key(collider1, collider2)); else ignored.Remove(Key(collider1, collider2));
+            var key = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
+            if (ignore) ignoredLayers.Add(key); else ignoredLayers.Remove(key);
         }
 
         static List<Collider> UsableColliders()
@@ -368,7 +369,8 @@ namespace UnityEngine
                     if (!(a.c.isTrigger || b.c.isTrigger || a.dynamic || b.dynamic)) continue;
                     if (b.body != null && b.body.detectCollisions == false) continue;
                     var key = Key(a.c, b.c);
-                    if (current.Contains(key) || ignored.Contains(key) || !b.c.Usable) continue;
+                    int la = a.c.gameObject.layer, lb = b.c.gameObject.layer;
+                    if (current.Contains(key) || ignoredLayers.Contains((Math.Min(la, lb), Math.Max(la, lb))) || !b.c.Usable) continue;
                     if (!a.aabb.Intersects(b.aabb) || !Overlap(a, b)) continue;
                     current.Add(key);
                     if (contacts.Add(key)) Raise(a.c, b.c);

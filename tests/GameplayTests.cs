@@ -1,0 +1,422 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Jobs J2, J3, J4, J5, J7, J8, J10, J11 and J19: the game's own classes joined as the
+/// game joins them, on the engine stand-in.</summary>
+public class GameplayTests : GameTest
+{
+	/// <summary>No red near the landing cells: the hidden rows and rows 6 to 10 cycle through the
+	/// other four colours.</summary>
+	static BubbleType NoRed(int x, int y)
+	{
+		BubbleType[] colours = { BubbleType.Blue, BubbleType.Green, BubbleType.Yellow, BubbleType.Purple };
+		return y < 11 ? colours[(x + 2 * y) % 4] : BubbleType.None;
+	}
+
+	/// <summary>Row 11 holds a red pair at columns 3 and 4 under the launcher.</summary>
+	static BubbleType RedPair(int x, int y)
+	{
+		return y == 11 ? (x == 3 || x == 4 ? BubbleType.Red : BubbleType.Blue) : NoRed(x, y);
+	}
+
+	static GameObject Button(string name)
+	{
+		GameObject button = new GameObject(name);
+		button.AddComponent<Animation>();
+		return button;
+	}
+
+	[Fact]
+	public void PlayFromTheMenuSpendsALifeThenStopsAtTheMissingMenuScreen()
+	{
+		Main main = BootToMenu();
+		Button("BTN_Play");
+		int adRequests = AdNetwork.requests;
+
+		main.DoButton("BTN_Play");
+		Host.Run(1.5f);
+
+		Assert.Equal(4, LivesManager.Instance.Lives);
+		Assert.Equal(adRequests + 1, AdNetwork.requests);
+		Assert.True(main.group_Game.activeSelf);
+		Assert.Contains(Debug.errors, e => e.Contains("at Main.DoFacebookMenu()"));
+	}
+
+	[Fact]
+	public void RetryWithLivesStartsAGameUpToTheScreenPushAndWithoutLivesAsksForLives()
+	{
+		Main main = BootToMenu();
+		Button("BTN_Retry");
+		main.state = AppState.Rackup;
+
+		main.DoButton("BTN_Retry");
+		Host.Run(1.5f);
+
+		Assert.Equal(4, LivesManager.Instance.Lives);
+		Assert.Equal(AppState.Game, main.state);
+		Assert.Equal(1, main.totalGamesPlayed);
+		Assert.Contains(Debug.errors, e => e.Contains("at Main.StartGameCR"));
+
+		LivesManager.Instance.Add(-4);
+		main.state = AppState.Rackup;
+		Assert.Throws<ArgumentException>(() => main.DoButton("BTN_Retry"));
+		Assert.Contains("NamedEvent gameplay.roadblock.out_of_lives.hit", SwrveComponent.Instance.SDK.recorded);
+		Assert.Equal(AppState.Rackup, main.state);
+	}
+
+	[Fact]
+	public void AFiredBallFliesSnapsToTheNearestEmptyCellAndPopsThreeOfItsColour()
+	{
+		Main main = Deal(RedPair);
+		Assert.Equal(BubbleType.Red, main.ActiveBubble.type);
+
+		main.FireBubble(new Vector3(0, -20, 60));
+		Assert.True(Host.RunUntil(() => At(3, 11) == BubbleType.None && At(4, 11) == BubbleType.None && At(4, 12) == BubbleType.None, 3f));
+
+		Assert.Equal(BubbleType.Blue, At(5, 11));
+		Assert.Equal(300, ScoreManager.Instance.LevelScore);
+		Assert.Equal(1, main.combo);
+		Assert.Equal(1, main.ballsShot);
+	}
+
+	[Fact]
+	public void AimingWithTheMouseAndReleasingFiresTheBall()
+	{
+		Main main = Deal(RedPair);
+		Camera camera = main.camera;
+
+		Input.mousePosition = camera.WorldToScreenPoint(new Vector3(0, -20, 20));
+		Input.SetMouseButton(0, true);
+		Host.Run(0.2f);
+		Input.SetMouseButton(0, false);
+		Host.Frame(1f / 30f);
+
+		Assert.True(main.ballFiring);
+		Assert.True(Host.RunUntil(() => At(4, 11) == BubbleType.None, 3f));
+	}
+
+	[Fact]
+	public void ABallBouncingOffAWallScoresTenAndComesBack()
+	{
+		Main main = Deal(NoRed);
+
+		main.FireBubble(new Vector3(-40, -20, -10));
+		Assert.True(Host.RunUntil(() => ScoreManager.Instance.LevelScore >= 10, 3f));
+
+		Assert.Equal(10, ScoreManager.Instance.LevelScore);
+		Assert.NotNull(GameObject.Find("Explosion(Clone)"));
+		Assert.True(Host.RunUntil(() => !main.ballFiring && main.ballsShot == 1, 3f));
+	}
+
+	[Fact]
+	public void AMatchPopsTheGroupAndDropsWhatHangsOnlyFromIt()
+	{
+		Main main = Deal((x, y) => y == 12 && x == 5 ? BubbleType.Green : y == 11 && x == 5 ? BubbleType.None : RedPair(x, y));
+
+		main.BubbleHit(4, 12, BubbleType.Red, PowerupType.NONE);
+
+		Assert.True(BubbleManager.Instance.GetBubble(3, 11).WillBeDestroyed());
+		Assert.True(BubbleManager.Instance.GetBubble(4, 11).WillBeDestroyed());
+		Assert.Equal(BubbleType.None, At(5, 12));
+		Assert.Contains(main.DroppingBubbles, d => d.dropping);
+		Assert.Equal(BubbleType.Blue, At(2, 11));
+	}
+
+	[Fact]
+	public void ABallTouchingOneOfItsColourStaysAndEndsTheCombo()
+	{
+		Main main = Deal((x, y) => y == 11 && x == 3 ? BubbleType.Blue : RedPair(x, y));
+		main.combo = 2;
+
+		main.BubbleHit(4, 12, BubbleType.Red, PowerupType.NONE);
+
+		Assert.Equal(BubbleType.Red, At(4, 12));
+		Assert.Equal(BubbleType.Red, At(4, 11));
+		Assert.Equal(0, main.combo);
+		Assert.Equal(0, ScoreManager.Instance.LevelScore);
+	}
+
+	[Fact]
+	public void NeighboursFollowTheRowShiftThatEachNewLineFlips()
+	{
+		Main main = Deal(NoRed);
+		BubbleScript shifted = BubbleManager.Instance.GetBubble(4, 10);
+		BubbleScript unshifted = BubbleManager.Instance.GetBubble(4, 9);
+
+		Assert.Same(BubbleManager.Instance.GetBubble(3, 9), shifted.GetNeighbour(NeighbourDirection.UpRight));
+		Assert.Same(BubbleManager.Instance.GetBubble(5, 8), unshifted.GetNeighbour(NeighbourDirection.UpRight));
+		Assert.Same(BubbleManager.Instance.GetBubble(3, 10), shifted.GetNeighbour(NeighbourDirection.Left));
+		Assert.Null(BubbleManager.Instance.GetBubble(0, 6).GetNeighbour(NeighbourDirection.Left));
+
+		main.newLines++;
+		Assert.Same(BubbleManager.Instance.GetBubble(5, 9), shifted.GetNeighbour(NeighbourDirection.UpRight));
+	}
+
+	[Fact]
+	public void OnTheTopVisibleRowOnlySideAndLowerNeighboursMatch()
+	{
+		Main main = Deal((x, y) => y == 5 || (y == 6 && x == 4) ? BubbleType.Red : NoRed(x, y));
+
+		main.BubbleHit(4, 7, BubbleType.Red, PowerupType.NONE);
+
+		Assert.Equal(BubbleType.Red, At(4, 6));
+		Assert.Equal(BubbleType.Red, At(4, 7));
+	}
+
+	[Fact]
+	public void ClearingTheWholeTopRowIsAMegaPopAndBringsANewLine()
+	{
+		Main main = Deal((x, y) => y == 6 ? BubbleType.Red : NoRed(x, y));
+		BubbleScript formerTop = BubbleManager.Instance.GetBubble(0, 0);
+
+		main.BubbleHit(4, 7, BubbleType.Red, PowerupType.NONE);
+
+		// Ten popped, the mega pop bonus, and the 35 bubbles left hanging below the cleared row dropped.
+		Assert.Equal(1000 + 10000 + 3500, ScoreManager.Instance.LevelScore);
+		Assert.Equal(1, main.newLines);
+		Assert.Same(formerTop, BubbleManager.Instance.GetBubble(0, 1));
+		Assert.NotEqual(BubbleType.None, At(0, 0));
+		Assert.Equal("label_megapop", main.labels[0].GetComponentInChildren<MaterialTexture>().assetName);
+	}
+
+	[Fact]
+	public void BombAndRainbowClearAroundThemWithoutAMatch()
+	{
+		Main main = Deal(NoRed);
+		main.BubbleHit(4, 11, BubbleType.Bomb, PowerupType.Bomb);
+		Assert.True(BubbleManager.Instance.GetBubble(4, 11).WillBeDestroyed());
+		Assert.True(BubbleManager.Instance.GetBubble(4, 9).WillBeDestroyed());
+		Assert.False(BubbleManager.Instance.GetBubble(0, 9).WillBeDestroyed());
+
+		main.BubbleHit(0, 11, BubbleType.Rainbow, PowerupType.Rainbow);
+		Assert.True(BubbleManager.Instance.GetBubble(0, 11).WillBeDestroyed());
+		Assert.True(BubbleManager.Instance.GetBubble(0, 10).WillBeDestroyed());
+		Assert.True(BubbleManager.Instance.GetBubble(1, 10).WillBeDestroyed());
+	}
+
+	[Fact]
+	public void ASecondShotWithinTheSpeedTimeEarnsABonusAndASlowOneResetsIt()
+	{
+		Main main = Deal(NoRed);
+		main.FireBubble(new Vector3(0, -20, 60));
+		Assert.True(Host.RunUntil(() => main.ballsShot == 1 && main.ballReady, 3f));
+		main.FireBubble(new Vector3(0, -20, 60));
+		Assert.True(Host.RunUntil(() => main.ballsShot == 2 && main.ballReady, 3f));
+		Assert.Equal(50, main.speedBonus);
+		Assert.Equal(50, ScoreManager.Instance.LevelScore);
+
+		main.ballFireTime = main.TimeNow() - 5;
+		main.FireBubble(new Vector3(0, -20, 60));
+		Assert.True(Host.RunUntil(() => main.ballsShot == 3, 3f));
+		Assert.Equal(0, main.speedBonus);
+	}
+
+	[Fact]
+	public void SwapExchangesTheActiveAndNextColoursButNotABombOrRainbow()
+	{
+		Main main = Deal(NoRed);
+		BubbleType next = main.NextBubble.type;
+
+		main.SwapActive();
+		Assert.Equal(next, main.ActiveBubble.type);
+		Assert.Equal(BubbleType.Red, main.NextBubble.type);
+
+		main.ActiveBubble.SetType(BubbleType.Bomb);
+		main.SwapActive();
+		Assert.Equal(BubbleType.Bomb, main.ActiveBubble.type);
+		Assert.Equal(BubbleType.Red, main.NextBubble.type);
+	}
+
+	[Fact]
+	public void WhenTheDropTimerRunsOutEveryRowMovesDownAndANewOneComesIn()
+	{
+		Main main = Deal(NoRed);
+		BubbleScript lowest = BubbleManager.Instance.GetBubble(2, 10);
+		Assert.Equal(12f, main.dropDelay);
+
+		Host.Run(11f);
+		Assert.Equal(0, main.newLines);
+		Host.Run(1.5f);
+
+		Assert.Equal(1, main.newLines);
+		Assert.Same(lowest, BubbleManager.Instance.GetBubble(2, 11));
+		Assert.NotEqual(BubbleType.None, At(2, 0));
+	}
+
+	[Fact]
+	public void ClearedBubblesShortenTheDropDelayDownToItsFloor()
+	{
+		Main main = Deal(NoRed);
+		main.totalGemsClearedInLevel = 50;
+		Host.Frame(0.1f);
+		Assert.Equal(7f, main.dropDelay);
+
+		main.totalGemsClearedInLevel = 500;
+		Host.Frame(0.1f);
+		Assert.Equal(1f, main.dropDelay);
+	}
+
+	/// <summary>Hangs blue bubbles in column 0 from row 11 down to <paramref name="row"/>.</summary>
+	static void Stack(int row)
+	{
+		for (int y = 11; y <= row; y++)
+		{
+			BubbleManager.Instance.GetBubble(0, y).Go(0, y, BubbleType.Blue, PowerupType.NONE);
+		}
+	}
+
+	[Fact]
+	public void ABubbleOnTheWarningRowShowsTheGlass()
+	{
+		Main main = Deal(NoRed);
+		Stack(15);
+
+		main.RefreshAllBubbles();
+
+		Assert.True(main.warning);
+		Assert.True(main.glass.renderer.enabled);
+		Assert.Equal("WarningThrob", main.glass.animation.lastPlayed);
+	}
+
+	[Fact]
+	public void TheBackgroundColourMovesOnAsTheScorePassesEachThreshold()
+	{
+		Main main = Deal(NoRed);
+		Color[] colours = GameManifest.Instance.ProgressionData.LST_BackgroundColours.ToArray();
+
+		main.IncrementScore(9999);
+		Assert.Equal(0, main.ColourIndex);
+		main.IncrementScore(1);
+		Assert.Equal(1, main.ColourIndex);
+		Assert.Equal(colours[1], main.gameMaterial.GetColor("_TargetColor"));
+		Assert.Equal(20000, main.CurrentProgressionLimit);
+		main.IncrementScore(10000);
+		Assert.Equal(2, main.ColourIndex);
+	}
+
+	[Fact]
+	public void ReachingTheDeathRowOffersTheSecondChanceOnceAndPayingClearsARow()
+	{
+		Main main = Deal(NoRed);
+		Stack(17);
+		CurrencyManager.Instance.Add(1000);
+
+		Assert.Throws<ArgumentException>(() => main.RefreshAllBubbles());
+		Assert.Equal(AppState.Pause, main.state);
+
+		main.DoButton("BTN_SecondChance");
+		Assert.Equal(500, CurrencyManager.Instance.Coins);
+		Assert.Equal(AppState.Game, main.state);
+		Assert.True(Host.RunUntil(() => BubbleManager.Instance.GetBubble(0, 14).WillBeDestroyed(), 2f));
+		Assert.False(main.gameover);
+	}
+
+	[Fact]
+	public void WithoutCoinsTheSecondChanceAsksForTheCoinShop()
+	{
+		Main main = Deal(NoRed);
+		Stack(17);
+		Assert.Throws<ArgumentException>(() => main.RefreshAllBubbles());
+
+		Assert.Throws<ArgumentException>(() => main.DoButton("BTN_SecondChance"));
+		Assert.Equal(500, CurrencyManager.Instance.Coins);
+		Assert.Contains("NamedEvent gameplay.roadblock.2ndchance.out_of_coins.hit", SwrveComponent.Instance.SDK.recorded);
+	}
+
+	[Fact]
+	public void DecliningTheSecondChanceEndsTheGameWithCoinsEarnedFromTheScore()
+	{
+		Main main = Deal(NoRed);
+		Stack(17);
+		new GameObject("AN_Timer").AddComponent<Animation>().clip = new AnimationClip();
+		Assert.Throws<ArgumentException>(() => main.RefreshAllBubbles());
+		main.IncrementScore(45678);
+
+		main.DoButton("BTN_QuitSecondChance");
+
+		Assert.True(main.gameover);
+		Assert.Equal(45, main.coinsEarned);
+		Assert.True(Host.RunUntil(() => main.state == AppState.Rackup, 3f));
+		Assert.Equal(1, PlayerPrefs.GetInt("PLAYS"));
+	}
+
+	[Fact]
+	public void ReachingTheDeathRowAgainEndsTheGameWithTheCoinsCapped()
+	{
+		Main main = Deal(NoRed);
+		Stack(17);
+		Assert.Throws<ArgumentException>(() => main.RefreshAllBubbles());
+		main.state = AppState.Game;
+		main.IncrementScore(500000);
+
+		main.RefreshAllBubbles();
+
+		Assert.True(main.gameover);
+		Assert.Equal(100, main.coinsEarned);
+	}
+
+	[Fact]
+	public void XPLevelsThePlayerUpAtAHundredPercentUpToNinetyNineAndIsSaved()
+	{
+		Main main = Deal(NoRed);
+		main.IncrementScore(5500);
+		Assert.Equal(1, main.xpEarned);
+
+		main.IncrementXP(150);
+		Assert.Equal(2, main.currentLevel);
+		Assert.Equal(51, main.xpPercent);
+		Assert.Equal(2, PlayerPrefs.GetInt("XP_LEVEL"));
+
+		main.currentLevel = 99;
+		main.IncrementXP(100);
+		Assert.Equal(99, main.currentLevel);
+	}
+
+	[Fact]
+	public void PauseStopsTheTimersResumeGoesOnAfterReadyGoAndQuitReturnsToTheMenu()
+	{
+		Main main = Deal(NoRed);
+		main.Pause(false);
+		float dropTime = main.dropTime;
+		Host.Run(20f);
+		Assert.Equal(dropTime, main.dropTime);
+
+		Assert.Throws<NullReferenceException>(() => main.DoButton("BTN_Pause_Resume"));
+		main.SwitchState(AppState.Game);
+		Assert.Equal(AppState.Game, main.state);
+		Assert.True(main.isReadyGo);
+		Assert.True(Host.RunUntil(() => !main.isReadyGo, 4f));
+		Host.Run(1f);
+		Assert.True(main.dropTime < dropTime);
+
+		main.Pause(false);
+		Assert.Throws<ArgumentException>(() => main.DoButton("BTN_Quit_Yes"));
+		Assert.Equal(AppState.MainMenu, main.state);
+		Assert.Equal(BubbleType.None, At(1, 7));
+		Assert.False(main.group_Game.activeSelf);
+	}
+
+	[Fact]
+	public void GoingToTheBackgroundAsksToPauseARunningGame()
+	{
+		Main main = Deal(NoRed);
+
+		Host.Pause(true);
+
+		Assert.Contains(Debug.errors, e => e.Contains("at Main.Pause(Boolean showPopup)"));
+		Assert.Equal(1, PlayerPrefs.GetInt("XP_LEVEL"));
+	}
+
+	[Fact]
+	public void AFirstStartPlaysTheTutorialWithTheLevelPatternUpToTheScreenPush()
+	{
+		Main main = Boot();
+
+		Assert.False(main.TutorialCompleted);
+		Assert.Equal(AppState.Game, main.state);
+		Assert.Contains("NamedEvent tutorial.start", SwrveComponent.Instance.SDK.recorded);
+		Assert.Equal("111222333 112233444 223344551 334455112 445511223 000550000", GameManifest.Instance.GetBubblePattern());
+		Assert.Contains(Debug.errors, e => e.Contains("at Main.StartGameCR"));
+	}
+}
