@@ -1,11 +1,10 @@
-using UnityEngine;
 using System;
 
 /// <summary>
 /// Keeps one interstitial loaded from the ad network and shows it before a game. A watched ad
 /// raises adSuccessfulEvent.
 /// </summary>
-public class ADManager : MonoBehaviour {
+public class ADManager {
 	public static event Action adSuccessfulEvent;
 	
 	private bool adRetrieved = false;
@@ -19,31 +18,12 @@ public class ADManager : MonoBehaviour {
 		get { return isShowing; }
 	}
 	
-	private ADManager() {}
-	private static ADManager instance = null;
-	
-	public static ADManager Instance {
-		get {
-			if (instance == null) {
-				GameObject go = new GameObject("ADManager");
-				instance = go.AddComponent<ADManager>();
-			}
-			return instance;
-		}
-	}
-	
-	private void Awake() {
-		if (instance != null && instance != this) {
-			Destroy(gameObject);
-			return;
-		}
-		if (instance == null) {
-			instance = GetComponent<ADManager>();
-		}
-		DontDestroyOnLoad(this);
+	private ADManager() {
 		AdNetwork.RequestInterstitial(adLoaded);
 	}
 	
+	public static readonly ADManager Instance = new ADManager();
+
 	/// <summary>
 	/// Without a loaded ad nothing is shown and a new one is asked for, so the game goes on.
 	/// </summary>

@@ -1,35 +1,11 @@
-using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
 /// Sends the player's standing at the start of a session to the analytics service.
 /// </summary>
-public class AnalyticsManager : MonoBehaviour {
-	private AnalyticsManager() {}
-	private static AnalyticsManager instance = null;
-	
-	public static AnalyticsManager Instance {
-		get {
-			if (instance == null) {
-				GameObject go = new GameObject("AnalyticsManager");
-				instance = go.AddComponent<AnalyticsManager>();
-				go.transform.parent = Main.Instance.managerParent.transform;
-			}
-			return instance;
-		}
-	}
-	
-	private void Awake() {
-		if (instance != null && instance != this) {
-			Destroy(gameObject);
-			return;
-		}
-		if (instance == null) {
-			instance = GetComponent<AnalyticsManager>();
-		}
-		DontDestroyOnLoad(this);
-	}
-	
+public class AnalyticsManager {
+	public static readonly AnalyticsManager Instance = new AnalyticsManager();
+
 	public void SessionProperties() {
 		Dictionary<string, string> properties = new Dictionary<string, string>();
 		properties.Add("level", Main.Instance.currentLevel.ToString());

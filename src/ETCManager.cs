@@ -1,4 +1,3 @@
-using UnityEngine;
 using System;
 
 /// <summary>
@@ -13,31 +12,9 @@ public enum NotificationMask {
 /// Wraps the native side of the phone: the loading spinner, web pages, the mail and SMS composers,
 /// local reminder notifications and the push registration whose token goes to the game server.
 /// </summary>
-public class ETCManager : MonoBehaviour {
-	private ETCManager() {}
-	private static ETCManager instance = null;
-	
-	public static ETCManager Instance {
-		get {
-			if (instance == null) {
-				GameObject go = new GameObject("ETCManager");
-				instance = go.AddComponent<ETCManager>();
-			}
-			return instance;
-		}
-	}
-	
-	private void Awake() {
-		if (instance != null && instance != this) {
-			Destroy(gameObject);
-			return;
-		}
-		if (instance == null) {
-			instance = GetComponent<ETCManager>();
-		}
-		DontDestroyOnLoad(this);
-	}
-	
+public class ETCManager {
+	public static readonly ETCManager Instance = new ETCManager();
+
 	public void ShowLoader(bool show) {
 		NativeDevice.ShowLoader(show);
 	}
