@@ -1,0 +1,158 @@
+// J25 ads, J27 level editor and J28 analytics on the stand-ins. The offers (J24: OfferManager.CheckOffer)
+// and the rate prompt (J26: Popup_Rate) have no caller that shows them, so they are not started here.
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+public class RemainingTests : GameTest
+{
+	[Fact]
+	public void TheInterstitialBeforeAGameIsAskedForAndTheGameStartsWithoutAnAd()
+	{
+		Main main = BootToMenu();
+		Assert.False(ADManager.Instance.ADRetrieved);
+		int requests = AdNetwork.requests;
+		// Leaving the main menu needs the menu screen, which is not here: start as a retry from
+		// the game-over state, as FinalScreenCompleted does.
+		main.state = AppState.Rackup;
+
+		main.MenuToGame(false);
+		Host.Frame(1f / 30f);
+
+		Assert.Equal(requests + 1, AdNetwork.requests);
+		Assert.False(ADManager.Instance.IsShowing);
+		Assert.False(ADManager.Instance.ADRetrieved);
+		Assert.Equal(AppState.Game, main.state);
+		Assert.Equal(1, main.totalGamesPlayed);
+	}
+
+	[Fact]
+	public void TheMenuHeaderAdFeedIsFetchedAndItsFailureKeepsTheDefaultBanner()
+	{
+		List<string> asked = new List<string>();
+		using HttpListener listener = Listen(asked, out string server);
+		BootToMenu();
+		Program.PointOutsideHostsAt(server);
+		MenuHeaderAdScript ad = HeaderAd();
+		Debug.Clear();
+
+		// Main.RefreshAds asks for the feed 2 s after Main.Start.
+		Assert.True(Host.RunUntil(() => { lock (asked) { return asked.Exists(a => a.EndsWith("/advert_android.json")); } }, 4f, 0.1f));
+		Host.Run(0.5f, 0.1f);
+
+		Assert.Equal("More games", ad.strapline.GetComponent<TextMesh>().text);
+		Assert.Equal("http://games.example/more", ad.GetLink());
+		Assert.Same(ad.defaultAd, ad.advert.renderer.material.mainTexture);
+		Assert.True(ad.lockBanner);
+		Assert.Equal(AppState.MainMenu, Main.Instance.state);
+		Assert.DoesNotContain(Debug.errors, e => e.Contains("MenuHeaderAdScript"));
+	}
+
+	[Fact]
+	public void TheLevelEditorCyclesAClickedCellAndTypedTextSetsTheGrid()
+	{
+		new GameObject("LevelEditor").AddComponent<LevelEditor>();
+		Host.Frame(0.1f);
+		Assert.Equal("{\"level\":\"000000000 000000000 000000000 000000000 000000000 000000000\"}", GUI.controls[0].text);
+
+		Click(Cell(1, 1).rect.center);
+		Assert.Equal("Blue", Cell(1, 1).text);
+		Assert.Equal(Color.cyan, Cell(1, 1).color);
+		Click(Cell(1, 1).rect.center);
+		Assert.Equal("Green", Cell(1, 1).text);
+		Assert.Equal("{\"level\":\"000000000 020000000 000000000 000000000 000000000 000000000\"}", GUI.controls[0].text);
+
+		Click(GUI.controls[0].rect.center);
+		Input.inputString = "\b\b\b5\"}";
+		Host.Frame(0.1f);
+		Assert.Equal("Purple", Cell(8, 5).text);
+		Assert.Equal("Green", Cell(1, 1).text);
+
+		// A digit past Purple is taken by the field but refused: the grid keeps its cells and
+		// the next frame shows the grid's text again.
+		Input.inputString = "\b\b\b7\"}";
+		Host.Frame(0.1f);
+		Assert.EndsWith("000000007\"}", GUI.controls[0].text);
+		Assert.Equal("Purple", Cell(8, 5).text);
+		Host.Frame(0.1f);
+		Assert.Equal("{\"level\":\"000000000 020000000 000000000 000000000 000000000 000000005\"}", GUI.controls[0].text);
+	}
+
+	[Fact]
+	public void AFirstRunRecordsTheTutorialGameWithSwrveAppsFlyerAndAnalytics()
+	{
+		AppsFlyer.recorded.Clear();
+		AnalyticsService.recorded.Clear();
+
+		Main main = Boot();
+
+		Assert.False(main.TutorialCompleted);
+		List<string> swrve = SwrveComponent.Instance.SDK.recorded;
+		Assert.Equal("Init 0 google", swrve[0]);
+		Assert.Contains("CurrencyGiven coins 500", swrve);
+		Assert.Equal("NamedEvent tutorial.start", swrve[swrve.Count - 1]);
+		Assert.Equal(new[] { "setCustomerUserID " + SwrveComponent.Instance.SDK.UserId, "trackEvent 1games " }, AppsFlyer.recorded);
+		Assert.Equal(new[] { "session level=1 games_played=0 coins=500 lives=5", "event 3ttfsu" }, AnalyticsService.recorded);
+	}
+
+	/// <summary>The scene's "MenuHeaderTabGroup" with the parts MenuHeaderAdScript uses.</summary>
+	static MenuHeaderAdScript HeaderAd()
+	{
+		MenuHeaderAdScript ad = new GameObject("MenuHeaderTabGroup").AddComponent<MenuHeaderAdScript>();
+		ad.strapline = new GameObject("Strapline");
+		ad.strapline.AddComponent<TextMesh>();
+		ad.advert = new GameObject("Advert");
+		ad.advert.AddComponent<MeshRenderer>();
+		ad.defaultAd = new Texture2D(4, 4) { name = "default_ad" };
+		ad.defaultText = "More games";
+		ad.defaultURL = "http://games.example/more";
+		return ad;
+	}
+
+	/// <summary>A local server that answers every request with 404 and notes the original host and path.</summary>
+	static HttpListener Listen(List<string> asked, out string server)
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		HttpListener listener = new HttpListener();
+		server = "http://127.0.0.1:" + port;
+		listener.Prefixes.Add(server + "/");
+		listener.Start();
+		AsyncCallback answer = null;
+		answer = result =>
+		{
+			HttpListenerContext context;
+			try { context = listener.EndGetContext(result); } catch (Exception) { return; }
+			listener.BeginGetContext(answer, null);
+			string what = context.Request.Headers[WWW.OriginalHostHeader] + context.Request.Url.AbsolutePath;
+			context.Response.StatusCode = 404;
+			context.Response.Close();
+			lock (asked) { asked.Add(what); }
+		};
+		listener.BeginGetContext(answer, null);
+		return listener;
+	}
+
+	/// <summary>The button of cell (x, y) as drawn last frame: after the text field, column by column.</summary>
+	static GUIControl Cell(int x, int y)
+	{
+		return GUI.controls[1 + x * 6 + y];
+	}
+
+	/// <summary>A mouse press and release at a point in GUI coordinates (y from the top), and a
+	/// frame that draws the result.</summary>
+	static void Click(Vector2 at)
+	{
+		Input.mousePosition = new Vector3(at.x, Screen.height - at.y, 0);
+		Input.SetMouseButton(0, true);
+		Host.Frame(0.1f);
+		Input.SetMouseButton(0, false);
+		Host.Frame(0.1f);
+		Host.Frame(0.1f);
+	}
+}
