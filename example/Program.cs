@@ -1,6 +1,7 @@
 // The start: does Unity's part on the engine stand-in. It loads the boot scene (the GameManifest
 // object), builds the "Main" level when the game asks for it, runs the player loop for some seconds
-// of game time and prints what the game did.
+// of game time and prints what the game did. The game's outside hosts are pointed at the game-server
+// stand-in, started on 127.0.0.1.
 //   dotnet run --project example [data folder] [seconds]
 using System;
 using System.IO;
@@ -15,12 +16,15 @@ public static class Program
 		float seconds = args.Length > 1 ? float.Parse(args[1], System.Globalization.CultureInfo.InvariantCulture) : 10f;
 		Directory.CreateDirectory(dataPath);
 
-		PointOutsideHostsAt("http://127.0.0.1:9");
-		Start(dataPath);
-		Host.Run(seconds);
-		Report();
-		Host.Pause(true);
-		Host.Reset();
+		using (GameServer server = GameServer.Start())
+		{
+			PointOutsideHostsAt(server.Url);
+			Start(dataPath);
+			Host.Run(seconds);
+			Report();
+			Host.Pause(true);
+			Host.Reset();
+		}
 		return 0;
 	}
 
@@ -47,7 +51,7 @@ public static class Program
 	{
 		Main main = global::Main.Instance;
 		Console.WriteLine("level loaded: " + Application.loadedLevelName);
-		Console.WriteLine("config: " + (UnityEngine.Debug.logs.Contains("Config fallback") ? "saved or bundled file (server not reached)" : "server"));
+		Console.WriteLine("config: " + (UnityEngine.Debug.logs.Contains("Config fallback") ? "saved or bundled file (server not reached)" : "game server stand-in"));
 		if (main != null)
 		{
 			Console.WriteLine("state: " + main.state + (main.TutorialCompleted ? string.Empty : " (tutorial not completed)"));
@@ -59,7 +63,7 @@ public static class Program
 		foreach (string error in UnityEngine.Debug.errors)
 		{
 			string[] lines = error.Split('\n');
-			string where = Array.Find(lines, l => l.Contains("/src/"));
+			string where = Array.Find(lines, l => l.Contains("/src/") && !l.Contains("PrefabFactory"));
 			Console.WriteLine("  " + lines[0] + (where != null ? " (" + where.Trim() + ")" : string.Empty));
 		}
 	}

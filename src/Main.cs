@@ -473,14 +473,14 @@ public class Main : MonoBehaviour {
     private void Attach()
     {
         NetworkComm.requestSuccessful += networkRequestSuccess;
-        NetworkComm.requestFailed += networkRequestSuccess;
+        NetworkComm.requestFailed += networkRequestFailed;
         XcodeMessageReceiver.urlMessageReceivedEvent += DeepLink;
     }
 
     private void Detach()
     {
         NetworkComm.requestSuccessful -= networkRequestSuccess;
-        NetworkComm.requestFailed -= networkRequestSuccess;
+        NetworkComm.requestFailed -= networkRequestFailed;
         XcodeMessageReceiver.urlMessageReceivedEvent -= DeepLink;
     }
 

@@ -19,6 +19,25 @@ public abstract class GameTest : IDisposable
 		Application.persistentDataPath = dataPath;
 		// Nothing listens on port 9, so the game is offline until a test starts the server stand-in.
 		Program.PointOutsideHostsAt("http://127.0.0.1:9");
+		ResetStandIns();
+	}
+
+	/// <summary>The SDK and device stand-ins are static, like the native side they stand for, and
+	/// outlive Host.Reset: each test starts them afresh.</summary>
+	static void ResetStandIns()
+	{
+		FB.Logout();
+		FB.calls.Clear();
+		FB.dialogFriends.Clear();
+		GoogleIAB.owned.Clear();
+		GoogleIAB.calls.Clear();
+		GoogleIAB.ApprovePurchasesForTest(0);
+		NativeDevice.pushToken = null;
+		NativeDevice.scheduled.Clear();
+		NativeDevice.openedPages.Clear();
+		NativeDevice.composed.Clear();
+		AnalyticsService.recorded.Clear();
+		AppsFlyer.recorded.Clear();
 	}
 
 	/// <summary>Loads the boot scene the way the example does and runs until Main has started.</summary>

@@ -12,13 +12,6 @@ public class ProgressTests : GameTest
 {
 	const int Refresh = 30 * 60; // lives_refresh (minutes) in seconds
 
-	public ProgressTests()
-	{
-		NativeDevice.scheduled.Clear();
-		NativeDevice.openedPages.Clear();
-		GoogleIAB.calls.Clear();
-	}
-
 	static PowerupManager Powerups { get { return PowerupManager.Instance; } }
 	static int Coins { get { return CurrencyManager.Instance.Coins; } }
 	static int Lives { get { return LivesManager.Instance.Lives; } }
