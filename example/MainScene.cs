@@ -28,6 +28,7 @@ public static class MainScene
 		cameraObject.transform.rotation = Quaternion.Euler(90, 0, 0);
 		cameraObject.AddComponent<Camera>();
 		cameraObject.AddComponent<CameraSettings>();
+		cameraObject.AddComponent<AndroidHelper>();
 		Main main = cameraObject.AddComponent<Main>();
 
 		main.managerParent = new GameObject("Managers");

@@ -20,7 +20,7 @@ public static class Program
 		{
 			PointOutsideHostsAt(server.Url);
 			Start(dataPath);
-			Host.Run(seconds);
+			Host.RunUntil(() => Application.quitRequested, seconds);
 			Report();
 			Host.Pause(true);
 			Host.Reset();

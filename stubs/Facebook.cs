@@ -11,19 +11,17 @@ public delegate void HideUnityDelegate(bool isUnityShown);
 
 namespace Facebook
 {
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET }
 }
 
 public class FBResult
 {
-	public FBResult(string text, string error = null)
+	public FBResult(string text)
 	{
 		Text = text;
-		Error = error;
 	}
 
 	public string Text { get; private set; }
-	public string Error { get; private set; }
 }
 
 public static class FB

@@ -27,12 +27,12 @@ public sealed class GameServer : IDisposable
 		public string Id, Name, Email, Gender, Token, PushToken;
 		/// <summary>When the account registered with the game; null while it has not.</summary>
 		public DateTime? Joined;
-		public readonly HashSet<string> Friends = new HashSet<string>(), LikedPages = new HashSet<string>();
+		public readonly HashSet<string> Friends = new HashSet<string>();
 	}
 
 	public sealed class ScoreEntry { public string Uuid, User, Tournament; public int Score; public bool Bragged; }
-	public sealed class LifeEntry { public string Uuid, From, To, RequestId; public DateTime SentAt; public bool Received; }
-	public sealed class RequestEntry { public string Uuid, FacebookRequestId, From, To; public DateTime SentAt; public bool Answered; }
+	public sealed class LifeEntry { public string Uuid, From, To; public DateTime SentAt; public bool Received; }
+	public sealed class RequestEntry { public string Uuid, From, To; public DateTime SentAt; public bool Answered; }
 	public sealed class PurchaseEntry { public string Product, PurchaseToken; public bool Accepted; }
 	public sealed class Tournament { public string Id; public DateTime Ends; }
 
@@ -92,7 +92,6 @@ public sealed class GameServer : IDisposable
 
 	public void AddFriendship(string a, string b) { lock (gate) { accounts[a].Friends.Add(b); accounts[b].Friends.Add(a); } }
 
-	public void LikePage(string userId, string pageId) { lock (gate) { accounts[userId].LikedPages.Add(pageId); } }
 
 	/// <summary>Starts a tournament; the one before it ends and keeps its scores.</summary>
 	public void SetTournament(string id, DateTime ends) { lock (gate) { tournaments.Add(new Tournament { Id = id, Ends = ends.ToUniversalTime() }); } }
@@ -101,10 +100,10 @@ public sealed class GameServer : IDisposable
 	public string AddScore(string userId, int score) { lock (gate) { return NewScore(Joined(userId), score).Uuid; } }
 
 	/// <summary>A friend sends the player a life, as their game would.</summary>
-	public string SendLife(string fromId, string toId) { lock (gate) { return NewLife(Joined(fromId), toId, "fb-" + nextId).Uuid; } }
+	public string SendLife(string fromId, string toId) { lock (gate) { return NewLife(Joined(fromId), toId).Uuid; } }
 
 	/// <summary>A friend asks the player for a life, as their game would.</summary>
-	public string RequestLife(string fromId, string toId) { lock (gate) { return NewRequest(Joined(fromId), toId, "fb-" + nextId).Uuid; } }
+	public string RequestLife(string fromId, string toId) { lock (gate) { return NewRequest(Joined(fromId), toId).Uuid; } }
 
 	/// <summary>Requests whose path contains the text get no answer until the server stops.</summary>
 	public void Hang(string pathPart) { lock (gate) { hung.Add(pathPart); } }
@@ -129,6 +128,12 @@ public sealed class GameServer : IDisposable
 		{
 			Status = status;
 			Body = new JsonObject { [key] = message };
+		}
+
+		/// <summary>A bare answer with no body, as for a page this server does not have.</summary>
+		public Fail(int status) : base("Not Found")
+		{
+			Status = status;
 		}
 	}
 
@@ -251,6 +256,7 @@ public sealed class GameServer : IDisposable
 		catch (Fail fail)
 		{
 			status = fail.Status;
+			if (fail.Body == null) { return new byte[0]; }
 			json = fail.Body;
 		}
 		catch (Exception e)
@@ -289,11 +295,10 @@ public sealed class GameServer : IDisposable
 			{
 				return new JsonObject { ["id"] = me.Id, ["name"] = me.Name, ["email"] = me.Email, ["gender"] = me.Gender };
 			}
-			JsonArray data = new JsonArray();
-			if (me.LikedPages.Contains(path[2])) { data.Add(new JsonObject { ["id"] = path[2] }); }
-			return new JsonObject { ["data"] = data };
+			// No page can be liked here, so the likes list is always empty.
+			return new JsonObject { ["data"] = new JsonArray() };
 		}
-		throw new Fail(404, "error", "Unknown path");
+		throw new Fail(404);
 	}
 
 	/// <summary>A 50x50 grey PNG (stored uncompressed, so over the 500 bytes the game asks of a picture).</summary>
@@ -484,16 +489,16 @@ public sealed class GameServer : IDisposable
 		return !requests.Exists(x => x.From == me.Id && x.To == friend && DateTime.UtcNow - x.SentAt < LifeLockOut);
 	}
 
-	LifeEntry NewLife(Account from, string to, string requestId)
+	LifeEntry NewLife(Account from, string to)
 	{
-		LifeEntry life = new LifeEntry { Uuid = NewId("life"), From = from.Id, To = to, RequestId = requestId, SentAt = DateTime.UtcNow };
+		LifeEntry life = new LifeEntry { Uuid = NewId("life"), From = from.Id, To = to, SentAt = DateTime.UtcNow };
 		lives.Add(life);
 		return life;
 	}
 
-	RequestEntry NewRequest(Account from, string to, string facebookRequestId)
+	RequestEntry NewRequest(Account from, string to)
 	{
-		RequestEntry request = new RequestEntry { Uuid = NewId("request"), FacebookRequestId = facebookRequestId, From = from.Id, To = to, SentAt = DateTime.UtcNow };
+		RequestEntry request = new RequestEntry { Uuid = NewId("request"), From = from.Id, To = to, SentAt = DateTime.UtcNow };
 		requests.Add(request);
 		return request;
 	}
@@ -504,7 +509,7 @@ public sealed class GameServer : IDisposable
 		bool overrideLimit = body["overrideLimit"] is JsonValue o && o.GetValueKind() == JsonValueKind.True;
 		if (!friends.Exists(f => f.Id == to)) { throw new Fail(403, "user_error", "Not a friend who plays"); }
 		if (!overrideLimit && !CanSend(me, to)) { throw new Fail(403, "user_error", "A life was already sent to this friend"); }
-		NewLife(me, to, body["requestID"] is JsonValue r ? r.ToString() : string.Empty);
+		NewLife(me, to);
 		return new JsonArray(new JsonObject { ["receivingUser"] = to, ["lockOut"] = (int)LifeLockOut.TotalSeconds });
 	}
 
@@ -545,7 +550,7 @@ public sealed class GameServer : IDisposable
 						continue;
 					}
 					request.Answered = true;
-					NewLife(me, request.From, request.Uuid);
+					NewLife(me, request.From);
 					sent.Add(request.From);
 				}
 			}
@@ -557,14 +562,13 @@ public sealed class GameServer : IDisposable
 
 	JsonNode Ask(Account me, List<Account> friends, JsonNode body)
 	{
-		string facebookRequestId = Text(body, "facebookRequestID");
 		JsonArray asked = new JsonArray();
 		foreach (JsonNode user in body["receivingUsers"] as JsonArray ?? new JsonArray())
 		{
 			string to = user?.ToString();
 			if (friends.Exists(f => f.Id == to) && CanAsk(me, to))
 			{
-				asked.Add(new JsonObject { ["requestUUID"] = NewRequest(me, to, facebookRequestId).Uuid, ["user"] = to });
+				asked.Add(new JsonObject { ["requestUUID"] = NewRequest(me, to).Uuid, ["user"] = to });
 			}
 		}
 		if (asked.Count == 0) { throw new Fail(403, "user_error", "None of these friends can be asked now"); }

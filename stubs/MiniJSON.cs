@@ -1,6 +1,6 @@
 // Stand-in for the MiniJSON library (not its code): Json.Serialize/Deserialize hand on to
 // System.Text.Json and give MiniJSON's value shapes: Dictionary<string, object>, List<object>,
-// long, double, string, bool and null.
+// long, double, string, bool and null. Also the namespace of the Facebook SDK's copy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -135,11 +135,7 @@ namespace MiniJSON
 
 namespace Facebook.MiniJSON
 {
-	/// <summary>The copy of MiniJSON that the Facebook SDK carries; the same parser.</summary>
-	public static class Json
-	{
-		public static object Deserialize(string json) { return global::MiniJSON.Json.Deserialize(json); }
-
-		public static string Serialize(object obj) { return global::MiniJSON.Json.Serialize(obj); }
-	}
+	/// <summary>The namespace of the Facebook SDK's copy of MiniJSON, which the game imports;
+	/// nothing in it is called.</summary>
+	internal static class Namespace { }
 }

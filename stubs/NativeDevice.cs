@@ -9,11 +9,9 @@ public static class NativeDevice
 	public struct Notification
 	{
 		public string text;
-		public string sound;
 		public DateTime fireTime;
 	}
 
-	public static bool loaderShowing;
 	public static bool canSendMail = true;
 	public static bool canSendSms = true;
 	public static readonly List<string> openedPages = new List<string>();
@@ -22,7 +20,8 @@ public static class NativeDevice
 	/// <summary>The token the push service gives once notifications are allowed; null while not.</summary>
 	public static string pushToken;
 
-	public static void ShowLoader(bool show) { loaderShowing = show; }
+	/// <summary>The spinner is drawn by the phone; nothing here shows.</summary>
+	public static void ShowLoader(bool show) { }
 
 	public static void OpenWebPage(string url) { openedPages.Add(url); }
 
@@ -32,7 +31,7 @@ public static class NativeDevice
 
 	public static void ScheduleNotification(string text, string sound, DateTime fireTime)
 	{
-		scheduled.Add(new Notification { text = text, sound = sound, fireTime = fireTime });
+		scheduled.Add(new Notification { text = text, fireTime = fireTime });
 	}
 
 	public static void CancelNotifications() { scheduled.Clear(); }

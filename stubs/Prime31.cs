@@ -5,7 +5,7 @@
 using System;
 using System.Collections.Generic;
 
-public enum GooglePurchaseState { Purchased, Canceled, Refunded }
+public enum GooglePurchaseState { Purchased }
 
 public class GooglePurchase
 {
@@ -38,7 +38,6 @@ public static class GoogleIABManager
 	internal static void Raise(Action raise) { StandInRunner.Later(raise); }
 	internal static void BillingSupported() { Raise(() => { if (billingSupportedEvent != null) billingSupportedEvent(); }); }
 	internal static void InventorySucceeded(List<GooglePurchase> owned, List<GoogleSkuInfo> skus) { Raise(() => { if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(owned, skus); }); }
-	internal static void InventoryFailed(string error) { Raise(() => { if (queryInventoryFailedEvent != null) queryInventoryFailedEvent(error); }); }
 	internal static void PurchaseSucceeded(GooglePurchase purchase) { Raise(() => { if (purchaseSucceededEvent != null) purchaseSucceededEvent(purchase); }); }
 	internal static void PurchaseFailed(string error) { Raise(() => { if (purchaseFailedEvent != null) purchaseFailedEvent(error); }); }
 	internal static void ConsumeSucceeded(GooglePurchase purchase) { Raise(() => { if (consumePurchaseSucceededEvent != null) consumePurchaseSucceededEvent(purchase); }); }
@@ -131,10 +130,7 @@ public static class GoogleIAB
 
 namespace Prime31
 {
-	public class P31Error
-	{
-		public string message { get; set; }
-	}
+	public class P31Error { }
 }
 
 namespace P31RestKit

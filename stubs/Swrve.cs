@@ -51,7 +51,6 @@ public class SwrveSDK
 	public ISwrveMessageListener GlobalMessageListener { get; set; }
 	public ISwrveCustomButtonListener GlobalCustomButtonListener { get; set; }
 	public ISwrvePushNotificationListener PushNotificationListener { get; set; }
-	public bool Initialised { get; private set; }
 
 	/// <summary>A random id kept in PlayerPrefs, as the SDK keeps one per install.</summary>
 	public string UserId
@@ -72,7 +71,6 @@ public class SwrveSDK
 	/// callback fires.</summary>
 	public void Init(int appId, string apiKey, SwrveConfig config)
 	{
-		Initialised = true;
 		recorded.Add("Init " + appId + " " + config.AppStore);
 		if (ResourcesUpdatedCallback != null) { ResourcesUpdatedCallback(); }
 	}
@@ -162,10 +160,5 @@ namespace Swrve.Messaging
 	public class SwrveMessageFormat
 	{
 		public SwrveMessage Message { get; private set; }
-
-		public SwrveMessageFormat(SwrveMessage message)
-		{
-			Message = message;
-		}
 	}
 }

@@ -9,7 +9,6 @@ namespace HTTP
 {
 	public class Response
 	{
-		public int status;
 		public string Text;
 	}
 
@@ -29,7 +28,6 @@ namespace HTTP
 
 		public bool isDone { get; private set; }
 		public Response response { get; private set; }
-		public Exception exception { get; private set; }
 
 		public void AddHeader(string name, string value)
 		{
@@ -54,13 +52,12 @@ namespace HTTP
 			{
 				using (HttpResponseMessage answer = await client.SendAsync(message))
 				{
-					response = new Response { status = (int)answer.StatusCode, Text = await answer.Content.ReadAsStringAsync() };
+					response = new Response { Text = await answer.Content.ReadAsStringAsync() };
 				}
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
-				exception = e;
-				response = new Response { status = 0, Text = string.Empty };
+				response = new Response { Text = string.Empty };
 			}
 			isDone = true;
 		}

@@ -23,9 +23,10 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>The SDK and device stand-ins are static, like the native side they stand for, and
-	/// outlive Host.Reset: each test starts them afresh.</summary>
+	/// outlive Host.Reset, as does the game's static input block: each test starts them afresh.</summary>
 	static void ResetStandIns()
 	{
+		Main.BlockInput = false;
 		FB.Logout();
 		FB.calls.Clear();
 		FB.dialogFriends.Clear();
@@ -70,6 +71,8 @@ public abstract class GameTest : IDisposable
 		main.amountOfClearScreens = 1;
 		main.bubblescore = 100;
 		main.SetActive(main.barrier, false);
+		// The screen's bring-in (FFScreen) is what unblocks input after the push.
+		Main.BlockInput = false;
 		Set(main, "primeBubble", Bubble(main, main.primedParent));
 		BubbleScript next = Bubble(main, main.nextParent);
 		Set(main, "nextBubble", next);

@@ -409,6 +409,22 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
+	public void TheBackKeyAsksToPauseAGameAndQuitsFromTheMenu()
+	{
+		Main main = Deal(NoRed);
+		Input.SetKey(KeyCode.Escape, true);
+		Input.SetKey(KeyCode.Escape, false);
+		Host.Frame(1f / 30f);
+		Assert.Contains(Debug.errors, e => e.Contains("at Main.Pause(Boolean showPopup)") && e.Contains("at AndroidHelper.Update()"));
+
+		main.state = AppState.MainMenu;
+		Input.SetKey(KeyCode.Escape, true);
+		Input.SetKey(KeyCode.Escape, false);
+		Host.Frame(1f / 30f);
+		Assert.True(Application.quitRequested);
+	}
+
+	[Fact]
 	public void AFirstStartPlaysTheTutorialWithTheLevelPatternUpToTheScreenPush()
 	{
 		Main main = Boot();

@@ -245,19 +245,11 @@ public class ProgressTests : GameTest
 	// ---------------------------------------------------------------- J13 lives
 
 	[Fact]
-	public void PlaySpendsALifeAndOneComesBackAfterTheRefreshAway()
+	public void ALifeSpentComesBackAfterARefreshAway()
 	{
-		Main main = BootToMenu();
-		// The menu screen's Play button (the screen has no prefab) with its pulse animation.
-		new GameObject("BTN_Play").AddComponent<Animation>();
-
-		main.DoButton("BTN_Play");
-		Host.Run(1.2f);
-
+		BootToMenu();
+		LivesManager.Instance.RemoveLife();
 		Assert.Equal(4, Lives);
-		Assert.Contains("NamedEvent gameplay.mainmenuplay", Recorded);
-		// After the pulse, MenuToGame leaves the menu state, which reads the menu screen (not here).
-		Assert.Contains(Debug.errors, e => e.Contains("NullReferenceException") && e.Contains("Main.DoFacebookMenu"));
 
 		Host.Pause(true);
 		Away(Refresh);

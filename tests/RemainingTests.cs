@@ -2,8 +2,6 @@
 // and the rate prompt (J26: Popup_Rate) have no caller that shows them, so they are not started here.
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -32,15 +30,15 @@ public class RemainingTests : GameTest
 	[Fact]
 	public void TheMenuHeaderAdFeedIsFetchedAndItsFailureKeepsTheDefaultBanner()
 	{
-		List<string> asked = new List<string>();
-		using HttpListener listener = Listen(asked, out string server);
+		using GameServer server = GameServer.Start();
 		BootToMenu();
-		Program.PointOutsideHostsAt(server);
+		Program.PointOutsideHostsAt(server.Url);
 		MenuHeaderAdScript ad = HeaderAd();
 		Debug.Clear();
 
 		// Main.RefreshAds asks for the feed 2 s after Main.Start.
-		Assert.True(Host.RunUntil(() => { lock (asked) { return asked.Exists(a => a.EndsWith("/advert_android.json")); } }, 4f, 0.1f));
+		// The server stand-in has no such feed and answers 404.
+		Assert.True(Host.RunUntil(() => Array.Exists(server.Log, line => line.Contains("/advert_android.json")), 4f, 0.1f));
 		Host.Run(0.5f, 0.1f);
 
 		Assert.Equal("More games", ad.strapline.GetComponent<TextMesh>().text);
@@ -110,32 +108,6 @@ public class RemainingTests : GameTest
 		ad.defaultText = "More games";
 		ad.defaultURL = "http://games.example/more";
 		return ad;
-	}
-
-	/// <summary>A local server that answers every request with 404 and notes the original host and path.</summary>
-	static HttpListener Listen(List<string> asked, out string server)
-	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		HttpListener listener = new HttpListener();
-		server = "http://127.0.0.1:" + port;
-		listener.Prefixes.Add(server + "/");
-		listener.Start();
-		AsyncCallback answer = null;
-		answer = result =>
-		{
-			HttpListenerContext context;
-			try { context = listener.EndGetContext(result); } catch (Exception) { return; }
-			listener.BeginGetContext(answer, null);
-			string what = context.Request.Headers[WWW.OriginalHostHeader] + context.Request.Url.AbsolutePath;
-			context.Response.StatusCode = 404;
-			context.Response.Close();
-			lock (asked) { asked.Add(what); }
-		};
-		listener.BeginGetContext(answer, null);
-		return listener;
 	}
 
 	/// <summary>The button of cell (x, y) as drawn last frame: after the text field, column by column.</summary>

@@ -19,7 +19,7 @@ namespace UnityEngine
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<KeyValuePair<Object, double>> pendingDestroys = new List<KeyValuePair<Object, double>>();
+        static readonly List<Object> pendingDestroys = new List<Object>();
         static readonly List<Task> requests = new List<Task>();
         static string pendingLevel;
 
@@ -28,9 +28,6 @@ namespace UnityEngine
 
         /// <summary>True while Frame runs.</summary>
         public static bool inFrame { get; private set; }
-
-        /// <summary>Every live GameObject, in creation order.</summary>
-        public static IReadOnlyList<GameObject> gameObjects => objects;
 
         internal static List<GameObject> AllObjects() => objects;
         internal static void Register(GameObject go) => objects.Add(go);
@@ -215,16 +212,14 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a message with its arguments, or with none when the receiver takes none. Errors are logged.</summary>
-        internal static bool CallMessage(MonoBehaviour b, string name, params object[] args)
+        internal static void CallMessage(MonoBehaviour b, string name, params object[] args)
         {
             MethodInfo m = FindMessage(b.GetType(), name, args.Length);
             if (m == null && args.Length > 0) { m = FindMessage(b.GetType(), name, 0); args = null; }
-            if (m == null) return false;
-            Invoke(b, m, args != null && args.Length == 0 ? null : args);
-            return true;
+            if (m != null) Invoke(b, m, args != null && args.Length == 0 ? null : args);
         }
 
-        static object Invoke(MonoBehaviour target, MethodInfo m, object[] args)
+        static void Invoke(MonoBehaviour target, MethodInfo m, object[] args)
         {
             object result = null;
             try { result = m.Invoke(target, args); }
@@ -232,11 +227,10 @@ namespace UnityEngine
             catch (Exception e) { Debug.LogException(e); }
             if (result is IEnumerator routine && typeof(IEnumerator).IsAssignableFrom(m.ReturnType) && !target.destroyed)
                 StartCoroutine(target, routine, null);
-            return result;
         }
 
-        /// <summary>Calls the method on every MonoBehaviour of an active object, enabled or not; true if any received it.</summary>
-        internal static bool SendMessage(GameObject go, string name, object value, bool hasValue, SendMessageOptions options)
+        /// <summary>Calls the method on every MonoBehaviour of an active object, enabled or not.</summary>
+        internal static void SendMessage(GameObject go, string name, object value, bool hasValue, SendMessageOptions options)
         {
             bool received = false;
             if (!Object.IsNull(go) && go.activeInHierarchy)
@@ -260,7 +254,6 @@ namespace UnityEngine
             }
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + name + " has no receiver!");
-            return received;
         }
 
         static bool Accepts(Type t, object value) =>
@@ -269,18 +262,6 @@ namespace UnityEngine
         static object DefaultOf(Type t) => t.IsValueType ? Activator.CreateInstance(t) : null;
 
         // ---------------------------------------------------------------- components and activation
-
-        internal static Type FindType(string name)
-        {
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type[] types;
-                try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
-                foreach (Type t in types)
-                    if (t != null && (t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t)) return t;
-            }
-            return null;
-        }
 
         internal static Component AddComponent(GameObject go, Type type, bool activate)
         {
@@ -291,8 +272,7 @@ namespace UnityEngine
                 return null;
             }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && go.GetComponent(req) == null) AddComponent(go, req, activate);
+                if (rc.m_Type0 != null && go.GetComponent(rc.m_Type0) == null) AddComponent(go, rc.m_Type0, activate);
             Component c = CreateComponent(go, type);
             if (c is MonoBehaviour b && activate && go.activeNotified && go.activeInHierarchy) ActivateOne(b);
             return c;
@@ -341,6 +321,17 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Stops the behaviour's coroutines and, if it was live, tells it OnDisable.</summary>
+        static void Deactivate(MonoBehaviour b)
+        {
+            StopCoroutines(b, co => true);
+            if (b.live)
+            {
+                b.live = false;
+                CallMessage(b, "OnDisable");
+            }
+        }
+
         /// <summary>Pre-order list of the object and its descendants (active ones only unless includeInactive).</summary>
         internal static List<GameObject> Subtree(GameObject root, bool includeInactive)
         {
@@ -373,22 +364,14 @@ namespace UnityEngine
                         if (!go.activeInHierarchy || !go.activeNotified) break;
                         ActivateOne(b);
                     }
-                    else
-                    {
-                        StopCoroutines(b, co => true);
-                        if (b.live)
-                        {
-                            b.live = false;
-                            CallMessage(b, "OnDisable");
-                        }
-                    }
+                    else Deactivate(b);
                 }
             }
         }
 
         // ---------------------------------------------------------------- destroy
 
-        internal static void QueueDestroy(Object obj, float delay)
+        internal static void QueueDestroy(Object obj)
         {
             if (Object.IsNull(obj)) return;
             if (obj is Transform)
@@ -396,17 +379,16 @@ namespace UnityEngine
                 Debug.LogError("Can't destroy Transform component of '" + obj.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
                 return;
             }
-            pendingDestroys.Add(new KeyValuePair<Object, double>(obj, Time.timeD + Math.Max(0f, delay)));
+            pendingDestroys.Add(obj);
         }
 
+        /// <summary>Destroys what is queued, and then what those destructions queued (up to 16 rounds).</summary>
         static void ProcessDestroys()
         {
             for (int pass = 0; pass < 16 && pendingDestroys.Count > 0; pass++)
             {
-                var due = new List<Object>();
-                double now = Time.timeD + 1e-6;
-                pendingDestroys.RemoveAll(p => { if (p.Value <= now) { due.Add(p.Key); return true; } return false; });
-                if (due.Count == 0) break;
+                Object[] due = pendingDestroys.ToArray();
+                pendingDestroys.Clear();
                 foreach (Object o in due) DestroyNow(o);
             }
         }
@@ -416,14 +398,13 @@ namespace UnityEngine
         {
             if (Object.IsNull(obj) || obj.destroying) return;
             if (obj is GameObject go) DestroyGameObject(go);
-            else if (obj is Transform t) QueueDestroy(t, 0f);
+            else if (obj is Transform t) QueueDestroy(t);
             else if (obj is Component c)
             {
                 c.destroying = true;
                 if (c is MonoBehaviour b)
                 {
-                    StopCoroutines(b, co => true);
-                    if (b.live) { b.live = false; CallMessage(b, "OnDisable"); }
+                    Deactivate(b);
                     if (b.awoken) CallMessage(b, "OnDestroy");
                     behaviours.Remove(b);
                 }
@@ -442,11 +423,7 @@ namespace UnityEngine
                 foreach (Component c in g.components.ToArray())
                 {
                     c.destroying = true;
-                    if (c is MonoBehaviour b)
-                    {
-                        StopCoroutines(b, co => true);
-                        if (b.live) { b.live = false; CallMessage(b, "OnDisable"); }
-                    }
+                    if (c is MonoBehaviour b) Deactivate(b);
                 }
             foreach (GameObject g in all)
                 foreach (Component c in g.components.ToArray())
@@ -480,8 +457,6 @@ namespace UnityEngine
             foreach (GameObject go in objects.ToArray())
                 if (!go.destroyed && go.transform.m_Parent == null && !go.keepOnLoad) DestroyNow(go);
             Application.loadedLevelName = name;
-            Application.loadedLevel++;
-            Time.LevelLoaded();
             if (Application.levelLoader == null)
             {
                 Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings.");
@@ -503,7 +478,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            var co = new Coroutine { owner = owner, methodName = methodName };
             co.stack.Push(routine);
             coroutines.Add(co);
             Step(co);
@@ -612,55 +587,35 @@ namespace UnityEngine
                 if (!co.done && ReferenceEquals(co.owner, owner) && match(co)) co.done = true;
         }
 
-        internal static bool HasCoroutine(MonoBehaviour owner, Func<Coroutine, bool> match)
-        {
-            foreach (Coroutine co in coroutines)
-                if (!co.done && ReferenceEquals(co.owner, owner) && match(co)) return true;
-            return false;
-        }
-
-        internal static IEnumerator InvokeLater(MonoBehaviour owner, string methodName, float delay, float repeatRate)
-        {
-            yield return new WaitForSeconds(delay);
-            while (true)
-            {
-                if (!CallMessage(owner, methodName)) Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + methodName + " couldn't be called.");
-                if (repeatRate < 0f) yield break;
-                yield return new WaitForSeconds(repeatRate);
-            }
-        }
-
         // ---------------------------------------------------------------- instantiate
 
-        internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
+        internal static Object Instantiate(Object original)
         {
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            if (original is GameObject go) return CloneHierarchy(go, position, rotation, null);
+            if (original is GameObject go) return CloneHierarchy(go, null);
             if (original is Component c)
             {
                 var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-                CloneHierarchy(c.gameObject, position, rotation, map);
+                CloneHierarchy(c.gameObject, map);
                 return map[c];
             }
             return original.CloneAsset();
         }
 
-        static GameObject CloneHierarchy(GameObject source, Vector3? position, Quaternion? rotation, Dictionary<Object, Object> map)
+        static GameObject CloneHierarchy(GameObject source, Dictionary<Object, Object> map)
         {
             map = map ?? new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             var pairs = new List<KeyValuePair<Component, Component>>();
             GameObject root = CloneObject(source, null, map, pairs);
             root.name = source.name + "(Clone)";
             foreach (var p in pairs) CopyFields(p.Key, p.Value, map);
-            if (position.HasValue) root.transform.localPosition = position.Value;
-            if (rotation.HasValue) root.transform.localRotation = rotation.Value;
             RefreshActivation(root);
             return root;
         }
 
         static GameObject CloneObject(GameObject s, Transform parent, Dictionary<Object, Object> map, List<KeyValuePair<Component, Component>> pairs)
         {
-            var g = new GameObject(s.name, false) { tag = s.tag, layer = s.layer, isStatic = s.isStatic };
+            var g = new GameObject(s.name, false) { tag = s.tag, layer = s.layer };
             g.m_ActiveSelf = s.m_ActiveSelf;
             map[s] = g;
             map[s.transform] = g.transform;

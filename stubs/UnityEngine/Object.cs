@@ -2,27 +2,21 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 
 namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
 
     /// <summary>Base of everything the engine owns. A destroyed Object compares equal to null, as in Unity.</summary>
@@ -37,14 +31,12 @@ namespace UnityEngine
         internal virtual string GetName() => m_Name;
         internal virtual void SetName(string value) { m_Name = value; }
 
-        public int GetInstanceID() => instanceId;
         public override int GetHashCode() => instanceId;
         public override bool Equals(object other)
         {
             if (other != null && !(other is Object)) return false;
             return this == (Object)other;
         }
-        public override string ToString() => (IsNull(this) ? "null" : name) + " (" + GetType().FullName + ")";
 
         internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
 
@@ -58,10 +50,7 @@ namespace UnityEngine
         public static implicit operator bool(Object exists) => !IsNull(exists);
 
         /// <summary>Deferred to the end of the current frame (or of the next Host.Frame when called outside one).</summary>
-        public static void Destroy(Object obj) => Host.QueueDestroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => Host.QueueDestroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Host.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Host.DestroyNow(obj);
+        public static void Destroy(Object obj) => Host.QueueDestroy(obj);
 
         /// <summary>Marks the root GameObject of obj as kept across Application.LoadLevel.</summary>
         public static void DontDestroyOnLoad(Object target)
@@ -71,8 +60,7 @@ namespace UnityEngine
             go.transform.root.gameObject.keepOnLoad = true;
         }
 
-        public static Object Instantiate(Object original) => Host.Instantiate(original, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Host.Instantiate(original, position, rotation);
+        public static Object Instantiate(Object original) => Host.Instantiate(original);
 
         /// <summary>Memberwise copy for assets, named "name(Clone)"; overridden where arrays or tables must not be shared.</summary>
         internal virtual Object CloneAsset()
@@ -83,25 +71,6 @@ namespace UnityEngine
             o.m_Name = m_Name + "(Clone)";
             return o;
         }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            Object[] all = FindObjectsOfType(type);
-            return all.Length > 0 ? all[0] : null;
-        }
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            var result = new List<Object>();
-            foreach (GameObject go in Host.AllObjects())
-            {
-                if (!go.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(go)) result.Add(go);
-                foreach (Component c in go.components) if (type.IsInstanceOfType(c)) result.Add(c);
-            }
-            return result.ToArray();
-        }
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-        public static T[] FindObjectsOfType<T>() where T : Object => Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o);
     }
 
     public class Component : Object
@@ -117,34 +86,22 @@ namespace UnityEngine
         public Collider collider => GetComponent<Collider>();
         public Rigidbody rigidbody => GetComponent<Rigidbody>();
         public ParticleEmitter particleEmitter => GetComponent<ParticleEmitter>();
-        public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
         public GUIText guiText => GetComponent<GUIText>();
-        public Light light => GetComponent<Light>();
 
         internal override string GetName() => m_GameObject != null ? m_GameObject.name : base.GetName();
         internal override void SetName(string value) { if (m_GameObject != null) m_GameObject.name = value; else base.SetName(value); }
 
         public string tag { get { return m_GameObject?.tag; } set { m_GameObject.tag = value; } }
-        public bool CompareTag(string tag) => m_GameObject != null && m_GameObject.tag == tag;
 
         public T GetComponent<T>() => m_GameObject == null ? default(T) : m_GameObject.GetComponent<T>();
         public Component GetComponent(Type type) => m_GameObject?.GetComponent(type);
-        public Component GetComponent(string type) => m_GameObject?.GetComponent(type);
-        public T[] GetComponents<T>() => m_GameObject?.GetComponents<T>() ?? new T[0];
-        public Component[] GetComponents(Type type) => m_GameObject?.GetComponents(type) ?? new Component[0];
         public T GetComponentInChildren<T>() => m_GameObject == null ? default(T) : m_GameObject.GetComponentInChildren<T>();
-        public Component GetComponentInChildren(Type type) => m_GameObject?.GetComponentInChildren(type);
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject?.GetComponentsInChildren<T>(includeInactive) ?? new T[0];
-        public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) => m_GameObject?.GetComponentsInChildren(type, includeInactive) ?? new Component[0];
-        public T GetComponentInParent<T>() => m_GameObject == null ? default(T) : m_GameObject.GetComponentInParent<T>();
+        public T[] GetComponentsInChildren<T>() => m_GameObject?.GetComponentsInChildren<T>() ?? new T[0];
+        public Component[] GetComponentsInChildren(Type type) => m_GameObject?.GetComponentsInChildren(type) ?? new Component[0];
 
-        public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => m_GameObject.SendMessage(methodName, value, options);
         public void SendMessage(string methodName, SendMessageOptions options) => m_GameObject.SendMessage(methodName, options);
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_GameObject.BroadcastMessage(methodName, parameter, options);
     }
 
     public class Behaviour : Component
@@ -172,23 +129,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine, null);
         public Coroutine StartCoroutine(string methodName) => Host.StartCoroutine(this, methodName, null, false);
         public Coroutine StartCoroutine(string methodName, object value) => Host.StartCoroutine(this, methodName, value, true);
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
         public void StopCoroutine(string methodName) => Host.StopCoroutines(this, c => c.methodName == methodName);
-        public void StopCoroutine(IEnumerator routine) => Host.StopCoroutines(this, c => c.routine == routine);
-        public void StopCoroutine(Coroutine routine) => Host.StopCoroutines(this, c => c == routine);
-        public void StopAllCoroutines() => Host.StopCoroutines(this, c => true);
-
-        public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Coroutine c = StartCoroutine(Host.InvokeLater(this, methodName, time, repeatRate));
-            if (c != null) c.invokeName = methodName;
-        }
-        public void CancelInvoke() => Host.StopCoroutines(this, c => c.invokeName != null);
-        public void CancelInvoke(string methodName) => Host.StopCoroutines(this, c => c.invokeName == methodName);
-        public bool IsInvoking(string methodName) => Host.HasCoroutine(this, c => c.invokeName == methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public sealed class GameObject : Object
@@ -201,12 +142,7 @@ namespace UnityEngine
         [NonSerialized] internal bool keepOnLoad;
         string m_Tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool notified)
         {
@@ -224,15 +160,10 @@ namespace UnityEngine
         public AudioSource audio => GetComponent<AudioSource>();
         public Camera camera => GetComponent<Camera>();
         public Collider collider => GetComponent<Collider>();
-        public Rigidbody rigidbody => GetComponent<Rigidbody>();
         public ParticleEmitter particleEmitter => GetComponent<ParticleEmitter>();
-        public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
-        public GUIText guiText => GetComponent<GUIText>();
-        public Light light => GetComponent<Light>();
 
         public string tag { get { return m_Tag; } set { m_Tag = value ?? "Untagged"; } }
         public int layer { get; set; }
-        public bool CompareTag(string tag) => m_Tag == tag;
 
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy
@@ -244,8 +175,6 @@ namespace UnityEngine
                 return !destroyed;
             }
         }
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-        public bool isStatic { get; set; }
 
         public void SetActive(bool value)
         {
@@ -256,12 +185,6 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)Host.AddComponent(this, typeof(T), true);
         public Component AddComponent(Type componentType) => Host.AddComponent(this, componentType, true);
-        public Component AddComponent(string className)
-        {
-            Type t = Host.FindType(className);
-            if (t == null) { Debug.LogError("AddComponent: class '" + className + "' not found"); return null; }
-            return AddComponent(t);
-        }
 
         public T GetComponent<T>()
         {
@@ -280,66 +203,15 @@ namespace UnityEngine
                     if (t.Name == type || t.FullName == type) return c;
             return null;
         }
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (Component c in components) if (c is T t) list.Add(t);
-            return list.ToArray();
-        }
-        public Component[] GetComponents(Type type) => components.FindAll(type.IsInstanceOfType).ToArray();
+        /// <summary>The components of this object, then of its children depth first; inactive objects are skipped.</summary>
+        IEnumerable<Component> ComponentsInChildren() => Host.Subtree(this, false).SelectMany(go => go.components);
+        public T GetComponentInChildren<T>() => ComponentsInChildren().OfType<T>().FirstOrDefault();
+        public T[] GetComponentsInChildren<T>() => ComponentsInChildren().OfType<T>().ToArray();
+        public Component[] GetComponentsInChildren(Type type) => ComponentsInChildren().Where(type.IsInstanceOfType).ToArray();
 
-        /// <summary>Self first, then children depth first; inactive objects are skipped.</summary>
-        public T GetComponentInChildren<T>()
-        {
-            foreach (GameObject go in Host.Subtree(this, false))
-                foreach (Component c in go.components) if (c is T t) return t;
-            return default(T);
-        }
-        public Component GetComponentInChildren(Type type)
-        {
-            foreach (GameObject go in Host.Subtree(this, false))
-                foreach (Component c in go.components) if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            foreach (GameObject go in Host.Subtree(this, includeInactive))
-                foreach (Component c in go.components) if (c is T t) list.Add(t);
-            return list.ToArray();
-        }
-        public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            var list = new List<Component>();
-            foreach (GameObject go in Host.Subtree(this, includeInactive))
-                foreach (Component c in go.components) if (type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
-        }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (!t.m_GameObject.activeInHierarchy) continue;
-                T c = t.m_GameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
-
-        public void SendMessage(string methodName) => Host.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => Host.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => Host.SendMessage(this, methodName, value, true, options);
         public void SendMessage(string methodName, SendMessageOptions options) => Host.SendMessage(this, methodName, null, false, options);
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            foreach (GameObject go in Host.Subtree(this, false))
-                any |= Host.SendMessage(go, methodName, parameter, parameter != null, SendMessageOptions.DontRequireReceiver);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
-
         public void SampleAnimation(AnimationClip clip, float time) { }
 
         /// <summary>Finds an active object by name, or by a path "A/B/C" (leading "/" = A must be a root).</summary>
@@ -376,21 +248,6 @@ namespace UnityEngine
             foreach (GameObject go in Host.AllObjects()) if (go.m_Tag == tag && go.activeInHierarchy) list.Add(go);
             return list.ToArray();
         }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>();
-            go.AddComponent<MeshRenderer>();
-            if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>(); else go.AddComponent<BoxCollider>();
-            return go;
-        }
     }
 
     public class YieldInstruction { }
@@ -404,13 +261,11 @@ namespace UnityEngine
 
     /// <summary>Resumes at the end of the frame, after LateUpdate and OnGUI.</summary>
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
-        internal string methodName, invokeName;
+        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         internal int waitKind;
@@ -420,11 +275,9 @@ namespace UnityEngine
         internal Coroutine() { }
     }
 
+    /// <summary>Already done: a coroutine that yields it resumes in the next frame (Host reads isDone).</summary>
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get; internal set; } = true;
-        public float progress { get; internal set; } = 1f;
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
+        public bool isDone => true;
     }
 }

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
@@ -30,27 +28,17 @@ namespace UnityEngine
 
         internal virtual Bounds WorldBounds() => new Bounds(transform.position, Vector3.zero);
         internal virtual float SmallestExtent() => 0f;
-        internal virtual bool RaycastShape(Ray ray, float maxDistance, out float distance, out Vector3 normal) { distance = 0; normal = Vector3.zero; return false; }
+        internal virtual bool RaycastShape(Ray ray, float maxDistance, out float distance) { distance = 0; return false; }
 
         internal bool Usable => enabled && !destroyed && m_GameObject != null && m_GameObject.activeInHierarchy;
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = new RaycastHit();
-            if (!RaycastShape(ray, maxDistance, out float d, out Vector3 n)) return false;
-            hitInfo = new RaycastHit { collider = this, distance = d, point = ray.GetPoint(d), normal = n };
-            return true;
-        }
-        public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
     }
 
     /// <summary>World radius = radius times the largest absolute lossy scale component.</summary>
     public class SphereCollider : Collider
     {
-        public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
 
-        internal Vector3 WorldCenter => transform.TransformPoint(center);
+        internal Vector3 WorldCenter => transform.position;
         internal float WorldRadius
         {
             get { Vector3 s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); }
@@ -59,9 +47,9 @@ namespace UnityEngine
         internal override Bounds WorldBounds() { float r = WorldRadius; return new Bounds(WorldCenter, new Vector3(r, r, r) * 2f); }
         internal override float SmallestExtent() => WorldRadius;
 
-        internal override bool RaycastShape(Ray ray, float maxDistance, out float distance, out Vector3 normal)
+        internal override bool RaycastShape(Ray ray, float maxDistance, out float distance)
         {
-            distance = 0; normal = Vector3.zero;
+            distance = 0;
             Vector3 c = WorldCenter, oc = ray.origin - c;
             float r = WorldRadius;
             float b = Vector3.Dot(oc, ray.direction), cc = Vector3.Dot(oc, oc) - r * r;
@@ -71,7 +59,6 @@ namespace UnityEngine
             float t = -b - (float)Math.Sqrt(disc);
             if (t < 0f || t > maxDistance) return false;
             distance = t;
-            normal = (ray.GetPoint(t) - c).normalized;
             return true;
         }
     }
@@ -79,14 +66,12 @@ namespace UnityEngine
     /// <summary>An oriented box through the transform's rotation and lossy scale.</summary>
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
-        public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
 
         internal void World(out Vector3 c, out Vector3[] axes, out Vector3 half)
         {
             Transform t = transform;
-            c = t.TransformPoint(center);
+            c = t.position;
             Quaternion q = t.rotation;
             axes = new[] { q * Vector3.right, q * Vector3.up, q * Vector3.forward };
             Vector3 s = Vector3.Scale(size, t.lossyScale) * 0.5f;
@@ -108,14 +93,13 @@ namespace UnityEngine
             return Math.Min(h.x, Math.Min(h.y, h.z));
         }
 
-        internal override bool RaycastShape(Ray ray, float maxDistance, out float distance, out Vector3 normal)
+        internal override bool RaycastShape(Ray ray, float maxDistance, out float distance)
         {
-            distance = 0; normal = Vector3.zero;
+            distance = 0;
             World(out Vector3 c, out Vector3[] a, out Vector3 h);
             Vector3 o = ray.origin - c;
             float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
             int axis = -1;
-            float sign = 1f;
             for (int i = 0; i < 3; i++)
             {
                 float lo = Vector3.Dot(o, a[i]), ld = Vector3.Dot(ray.direction, a[i]);
@@ -126,91 +110,50 @@ namespace UnityEngine
                 }
                 float t1 = (-h[i] - lo) / ld, t2 = (h[i] - lo) / ld;
                 if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; }
-                if (t1 > tmin) { tmin = t1; axis = i; sign = ld > 0 ? -1f : 1f; }
+                if (t1 > tmin) { tmin = t1; axis = i; }
                 if (t2 < tmax) tmax = t2;
                 if (tmin > tmax) return false;
             }
             if (axis < 0 || tmin < 0f || tmin > maxDistance) return false;
             distance = tmin;
-            normal = a[axis] * sign;
             return true;
         }
     }
 
-    /// <summary>Moves its transform by velocity in the physics step; no gravity or drag is simulated, no collision response.</summary>
     [Flags]
-    public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotation = 112, FreezePosition = 14, FreezeAll = 126 }
+    public enum RigidbodyConstraints { FreezePositionY = 4 }
 
+    /// <summary>Moves its transform by velocity in the physics step; no gravity or drag is simulated, no collision response.</summary>
     public class Rigidbody : Component
     {
-        [NonSerialized] Vector3 m_Velocity, m_AngularVelocity;
         [NonSerialized] internal Vector3 pendingVelocityChange;
 
-        public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-        public Vector3 angularVelocity { get { return m_AngularVelocity; } set { m_AngularVelocity = value; } }
+        [field: NonSerialized] public Vector3 velocity { get; set; }
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; }
-        public bool detectCollisions { get; set; } = true;
-        public bool freezeRotation { get; set; }
-        public float mass { get; set; } = 1f;
-        public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
-        /// <summary>Frozen position axes keep their value; their velocity component is dropped.</summary>
+        /// <summary>A frozen position axis keeps its value; its velocity component is dropped.</summary>
         public RigidbodyConstraints constraints { get; set; }
 
         internal Vector3 Constrain(Vector3 v)
         {
-            if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
             if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
-            if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
             return v;
         }
 
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-
-        /// <summary>Added to the velocity at the next physics step (Force: force / mass * fixedDeltaTime).</summary>
-        public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
-        public void AddForce(float x, float y, float z) => AddForce(new Vector3(x, y, z), ForceMode.Force);
-        public void AddForce(Vector3 force, ForceMode mode)
-        {
-            float m = mass <= 0f ? 1f : mass;
-            switch (mode)
-            {
-                case ForceMode.Force: pendingVelocityChange += force / m * Time.fixedDeltaTime; break;
-                case ForceMode.Acceleration: pendingVelocityChange += force * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: pendingVelocityChange += force / m; break;
-                default: pendingVelocityChange += force; break;
-            }
-        }
-        public void AddRelativeForce(Vector3 force) => AddForce(transform.TransformDirection(force), ForceMode.Force);
-        public void AddRelativeForce(Vector3 force, ForceMode mode) => AddForce(transform.TransformDirection(force), mode);
-        public void AddTorque(Vector3 torque) { }
-        public void AddTorque(Vector3 torque, ForceMode mode) { }
-        public void MovePosition(Vector3 position) => transform.position = position;
-        public void MoveRotation(Quaternion rot) => transform.rotation = rot;
-        public void Sleep() { m_Velocity = Vector3.zero; }
-        public void WakeUp() { }
-        public bool IsSleeping() => m_Velocity == Vector3.zero;
+        /// <summary>Added to the velocity at the next physics step, as force * fixedDeltaTime (the mass is 1).</summary>
+        public void AddForce(Vector3 force) => pendingVelocityChange += force * Time.fixedDeltaTime;
     }
 
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public Vector3 relativeVelocity { get; internal set; }
         public GameObject gameObject => collider?.gameObject;
-        public Transform transform => collider?.transform;
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; set; }
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public Transform transform => collider?.transform;
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
     }
 
     /// <summary>Layer numbers: the built-in names, then any other name gets the next number from 8 on.</summary>
@@ -224,10 +167,7 @@ namespace UnityEngine
 
         int m_Mask;
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+        public int value => m_Mask;
 
         public static int NameToLayer(string layerName)
         {
@@ -243,29 +183,12 @@ namespace UnityEngine
                 return n;
             }
         }
-
-        public static string LayerToName(int layer)
-        {
-            lock (layers)
-                foreach (var kv in layers) if (kv.Value == layer) return kv.Key;
-            return "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
-            return mask;
-        }
     }
 
     public static class Physics
     {
         public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = -1;
-
-        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 
         static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
         /// <summary>Layer pairs that do not collide: the project's layer collision matrix, kept
@@ -275,7 +198,6 @@ namespace UnityEngine
         internal static void ResetState()
         {
             contacts.Clear();
-            gravity = new Vector3(0, -9.81f, 0);
         }
 
         static (Collider, Collider) Key(Collider a, Collider b) => a.instanceId < b.instanceId ? (a, b) : (b, a);
@@ -361,13 +283,12 @@ namespace UnityEngine
             var current = new HashSet<(Collider, Collider)>();
             foreach (Shape a in shapes)
             {
-                if (a.body == null || a.body.destroyed || !a.body.detectCollisions) continue;
+                if (a.body == null || a.body.destroyed) continue;
                 foreach (Shape b in shapes)
                 {
                     if (!a.c.Usable) break;
                     if (ReferenceEquals(a, b) || ReferenceEquals(a.body, b.body) || ReferenceEquals(a.c.m_GameObject, b.c.m_GameObject)) continue;
                     if (!(a.c.isTrigger || b.c.isTrigger || a.dynamic || b.dynamic)) continue;
-                    if (b.body != null && b.body.detectCollisions == false) continue;
                     var key = Key(a.c, b.c);
                     int la = a.c.gameObject.layer, lb = b.c.gameObject.layer;
                     if (current.Contains(key) || ignoredLayers.Contains((Math.Min(la, lb), Math.Max(la, lb))) || !b.c.Usable) continue;
@@ -390,9 +311,8 @@ namespace UnityEngine
             Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
             bool dynamicA = ra != null && !ra.isKinematic, dynamicB = rb != null && !rb.isKinematic;
             if (!dynamicA && !dynamicB) return;
-            Vector3 va = ra != null ? ra.velocity : Vector3.zero, vb = rb != null ? rb.velocity : Vector3.zero;
-            Host.SendMessage(a.gameObject, "OnCollisionEnter", new Collision { collider = b, relativeVelocity = vb - va }, true, SendMessageOptions.DontRequireReceiver);
-            Host.SendMessage(b.gameObject, "OnCollisionEnter", new Collision { collider = a, relativeVelocity = va - vb }, true, SendMessageOptions.DontRequireReceiver);
+            Host.SendMessage(a.gameObject, "OnCollisionEnter", new Collision { collider = b }, true, SendMessageOptions.DontRequireReceiver);
+            Host.SendMessage(b.gameObject, "OnCollisionEnter", new Collision { collider = a }, true, SendMessageOptions.DontRequireReceiver);
         }
 
         static bool Overlap(Shape a, Shape b)
@@ -439,9 +359,9 @@ namespace UnityEngine
                 foreach (Component c in go.components)
                 {
                     if (!(c is Collider col) || !col.enabled) continue;
-                    if (!col.RaycastShape(ray, maxDistance, out float d, out Vector3 n)) continue;
+                    if (!col.RaycastShape(ray, maxDistance, out float d)) continue;
                     if (found && d >= best.distance) continue;
-                    best = new RaycastHit { collider = col, distance = d, point = ray.GetPoint(d), normal = n };
+                    best = new RaycastHit { collider = col, distance = d, point = ray.GetPoint(d) };
                     found = true;
                 }
             }
@@ -449,40 +369,6 @@ namespace UnityEngine
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Cast(ray, maxDistance, layerMask, out hitInfo);
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Cast(ray, maxDistance, layerMask, out _);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Cast(new Ray(origin, direction), maxDistance, layerMask, out hitInfo);
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Cast(new Ray(origin, direction), maxDistance, layerMask, out _);
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            var hits = new List<RaycastHit>();
-            foreach (Collider col in UsableColliders())
-            {
-                if (((1 << col.gameObject.layer) & layerMask) == 0) continue;
-                if (col.RaycastShape(ray, maxDistance, out float d, out Vector3 n))
-                    hits.Add(new RaycastHit { collider = col, distance = d, point = ray.GetPoint(d), normal = n });
-            }
-            hits.Sort((x, y) => x.distance.CompareTo(y.distance));
-            return hits.ToArray();
-        }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => RaycastAll(new Ray(origin, direction), maxDistance, layerMask);
-
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers) => Cast(new Ray(start, end - start), (end - start).magnitude, layerMask, out hitInfo);
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers) => Linecast(start, end, out _, layerMask);
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
-        {
-            var result = new List<Collider>();
-            foreach (Collider col in UsableColliders())
-            {
-                if (((1 << col.gameObject.layer) & layerMask) == 0) continue;
-                var shape = new Shape(col);
-                bool hit = shape.sphere ? (shape.center - position).sqrMagnitude < (shape.radius + radius) * (shape.radius + radius)
-                    : shape.axes != null ? SphereBox(position, radius, shape.center, shape.axes, shape.half)
-                    : col.bounds.SqrDistance(position) < radius * radius;
-                if (hit) result.Add(col);
-            }
-            return result.ToArray();
-        }
     }
 }

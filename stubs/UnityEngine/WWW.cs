@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -15,7 +14,7 @@ namespace UnityEngine
     /// A real HTTP request started by the constructor (GET, or POST when postData is given). Each
     /// request is registered with Host.TrackRequest so Host.Frame can wait for it briefly.
     /// </summary>
-    public sealed class WWW : IDisposable
+    public sealed class WWW
     {
         static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false, AllowAutoRedirect = true }) { Timeout = Timeout.InfiniteTimeSpan };
 
@@ -28,31 +27,17 @@ namespace UnityEngine
         public static float requestTimeout = 30f;
         public const string OriginalHostHeader = "X-Original-Host";
 
-        readonly string m_Url;
         volatile bool m_Done;
         byte[] m_Bytes = new byte[0];
         string m_Error;
-        Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
         Texture2D m_Texture;
-        readonly CancellationTokenSource cancel = new CancellationTokenSource();
 
-        public WWW(string url) : this(url, null, (Hashtable)null) { }
-        public WWW(string url, byte[] postData) : this(url, postData, (Hashtable)null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, ToTable(headers)) { }
+        public WWW(string url) : this(url, null, null) { }
         public WWW(string url, byte[] postData, Hashtable headers)
         {
-            m_Url = url;
             string target = Redirect(url, out string originalHost);
             Task t = Task.Run(() => Send(target, originalHost, postData, headers));
             Host.TrackRequest(t);
-        }
-
-        static Hashtable ToTable(Dictionary<string, string> headers)
-        {
-            var t = new Hashtable();
-            if (headers != null) foreach (var kv in headers) t[kv.Key] = kv.Value;
-            return t;
         }
 
         /// <summary>The URL as it will be sent: with hostOverride set, its scheme://host[:port] replaced by it.</summary>
@@ -95,17 +80,12 @@ namespace UnityEngine
                     content.Headers.TryAddWithoutValidation("Content-Type", contentType ?? "application/x-www-form-urlencoded");
                     request.Content = content;
                 }
-                using (var timeout = CancellationTokenSource.CreateLinkedTokenSource(cancel.Token))
+                using (var timeout = new CancellationTokenSource())
                 {
                     if (requestTimeout > 0) timeout.CancelAfter(TimeSpan.FromSeconds(requestTimeout));
                     using (HttpResponseMessage response = await client.SendAsync(request, timeout.Token).ConfigureAwait(false))
                     {
                         byte[] body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                        var hs = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                        foreach (var h in response.Headers) hs[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                        foreach (var h in response.Content.Headers) hs[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                        hs["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
-                        m_ResponseHeaders = hs;
                         m_Bytes = body ?? new byte[0];
                         if (!response.IsSuccessStatusCode) m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
                     }
@@ -121,15 +101,10 @@ namespace UnityEngine
             }
         }
 
-        public string url => m_Url;
         public bool isDone => m_Done;
-        public float progress => m_Done ? 1f : 0f;
-        public float uploadProgress => m_Done ? 1f : 0f;
         /// <summary>Null on success; "code reason" for a non-2xx status; the exception message on failure.</summary>
         public string error => m_Done ? m_Error : null;
-        public byte[] bytes => m_Done ? m_Bytes : new byte[0];
         public int size => m_Done ? m_Bytes.Length : 0;
-        public Dictionary<string, string> responseHeaders => m_Done ? m_ResponseHeaders : new Dictionary<string, string>();
 
         public string text
         {
@@ -154,20 +129,8 @@ namespace UnityEngine
                 return m_Texture;
             }
         }
-        public Texture2D textureNonReadable => texture;
-        public AudioClip audioClip => new AudioClip();
 
-        public void LoadImageIntoTexture(Texture2D tex) { if (tex != null && m_Done) tex.LoadImage(m_Bytes); }
-
-        public void Dispose()
-        {
-            if (!m_Done) cancel.Cancel();
-        }
-
-        public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
-        public static string EscapeURL(string s, Encoding e) => s == null ? null : WebUtility.UrlEncode(s);
-        public static string UnEscapeURL(string s) => UnEscapeURL(s, Encoding.UTF8);
-        public static string UnEscapeURL(string s, Encoding e) => s == null ? null : WebUtility.UrlDecode(s);
+        public static string UnEscapeURL(string s) => s == null ? null : WebUtility.UrlDecode(s);
     }
 
     /// <summary>Fields sent as application/x-www-form-urlencoded (Uri.EscapeDataString, joined by &amp;).</summary>
@@ -176,10 +139,6 @@ namespace UnityEngine
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-        public void AddField(string fieldName, string value, Encoding e) => AddField(fieldName, value);
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
-
-        public Hashtable headers => new Hashtable { { "Content-Type", "application/x-www-form-urlencoded" } };
 
         public byte[] data
         {
