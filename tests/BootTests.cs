@@ -34,4 +34,26 @@ public class BootTests : GameTest
 		Assert.Contains(SwrveComponent.Instance.SDK.recorded, r => r.StartsWith("Init 0 google"));
 		Assert.Equal(1, PlayerPrefs.GetInt("SWRVE_INITIALIZED"));
 	}
+
+	[Fact]
+	public void TheAtlasMeshesAreImportedFromTheObjTextsOfTheMeshFile()
+	{
+		Main main = Boot();
+		// Two OBJ texts joined by '|': a quad made of two triangles sharing corners, and a
+		// triangle with negative (relative) indices.
+		TextAsset file = new TextAsset("v 0 0 0\nv 1 0 0\nv 1 0 1\nv 0 0 1\nvt 0 0\nvt 1 0\nvt 1 1\nvt 0 1\n" +
+			"f 1/1 2/2 3/3 4/4\n|v 0 0 0\nv 2 0 0\nv 0 0 2\nvt 0.5 0.5\nf -3/1 -2/1 -1/1\n");
+		Texture2D texture = new Texture2D(8, 8);
+		Material material = new Material();
+		Mesh[] meshes = null;
+
+		main.ImportTextureAtlas(file, ref texture, ref material, ref meshes);
+
+		Assert.Same(texture, material.mainTexture);
+		Assert.Equal(2, meshes.Length);
+		Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, meshes[0].triangles);
+		Assert.Equal(new Vector2(1, 1), meshes[0].uv[2]);
+		Assert.Equal(new Vector3(2, 0, 0), meshes[1].vertices[1]);
+		Assert.Equal(3, meshes[1].uv.Length);
+	}
 }

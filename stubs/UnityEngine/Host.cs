@@ -115,7 +115,6 @@ namespace UnityEngine
         public static void Reset()
         {
             try { PlayerPrefs.SaveAndDrop(); } catch (Exception e) { Debug.LogException(e); }
-            bool wasInFrame = inFrame;
             inFrame = false;
             foreach (GameObject go in objects.ToArray())
                 if (go.transform.m_Parent == null) DestroyNow(go);

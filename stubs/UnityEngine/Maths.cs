@@ -67,6 +67,7 @@ namespace UnityEngine
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 
         public override bool Equals(object other) => other is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
+        public override int GetHashCode() => HashCode.Combine(x, y, z);
         public override string ToString() => "(" + F(x) + ", " + F(y) + ", " + F(z) + ")";
         static string F(float f) => f.ToString("F1", CultureInfo.InvariantCulture);
     }
@@ -252,6 +253,7 @@ namespace UnityEngine
 
         /// <summary>Exact per channel (the tests compare colours with Assert.Equal).</summary>
         public override bool Equals(object other) => other is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a);
+        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
     }
 
     public struct Rect
