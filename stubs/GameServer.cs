@@ -36,7 +36,8 @@ public sealed class GameServer : IDisposable
 	public sealed class PurchaseEntry { public string Product, PurchaseToken; public bool Accepted; }
 	public sealed class Tournament { public string Id; public DateTime Ends; }
 
-	const string Api = "/fat_fish_bubble_shot/api/";
+	/// <summary>The game's API lives under "/<game>/api/" on its host.</summary>
+	const string Api = "/api/";
 
 	readonly object gate = new object();
 	readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
@@ -237,9 +238,10 @@ public sealed class GameServer : IDisposable
 					Tournament current = tournaments[tournaments.Count - 1];
 					return Encoding.UTF8.GetBytes(current.Id + "|" + (int)Math.Max(0, (current.Ends - DateTime.UtcNow).TotalSeconds));
 				}
-				if (path.StartsWith(Api))
+				int api = path.IndexOf(Api);
+				if (api > 0 && path.IndexOf('/', 1) == api)
 				{
-					json = Call(method, path.Substring(Api.Length).Trim('/'), query, Fields(body));
+					json = Call(method, path.Substring(api + Api.Length).Trim('/'), query, Fields(body));
 				}
 				else
 				{

@@ -375,7 +375,7 @@ public class ProgressTests : GameTest
 	{
 		Main main = BootToMenu();
 		LivesManager.Instance.Add(-1, false);
-		foreach (string bad in new[] { Link("{\"gift\":[{\"item\":\"coins\""), Link("[1,2]"), "bubbleshotfree://json?coins", Link("{\"gift\":\"coins\"}") })
+		foreach (string bad in new[] { Link("{\"gift\":[{\"item\":\"coins\""), Link("[1,2]"), Link("coins"), Link("{\"gift\":\"coins\"}") })
 		{
 			main.DeepLink(bad);
 		}
