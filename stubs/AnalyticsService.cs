@@ -16,7 +16,8 @@ public static class AnalyticsService
 		recorded.Add("session" + Format(properties));
 	}
 
-	static string Format(Dictionary<string, string> values)
+	/// <summary>" key=value key=value", or nothing for no values; the Swrve stand-in records the same way.</summary>
+	internal static string Format(Dictionary<string, string> values)
 	{
 		if (values == null) { return string.Empty; }
 		List<string> pairs = new List<string>();

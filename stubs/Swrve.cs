@@ -77,12 +77,12 @@ public class SwrveSDK
 
 	public void NamedEvent(string name, Dictionary<string, string> payload = null)
 	{
-		recorded.Add("NamedEvent " + name + Format(payload));
+		recorded.Add("NamedEvent " + name + AnalyticsService.Format(payload));
 	}
 
 	public void UserUpdate(Dictionary<string, string> attributes)
 	{
-		recorded.Add("UserUpdate" + Format(attributes));
+		recorded.Add("UserUpdate" + AnalyticsService.Format(attributes));
 	}
 
 	public void CurrencyGiven(string currency, double amount)
@@ -98,14 +98,6 @@ public class SwrveSDK
 	public void Iap(int quantity, string productId, double price, string currency)
 	{
 		recorded.Add("Iap " + productId + " x" + quantity + " " + price.ToString(CultureInfo.InvariantCulture) + " " + currency);
-	}
-
-	static string Format(Dictionary<string, string> values)
-	{
-		if (values == null) { return string.Empty; }
-		List<string> pairs = new List<string>();
-		foreach (KeyValuePair<string, string> pair in values) { pairs.Add(pair.Key + "=" + pair.Value); }
-		return " " + string.Join(" ", pairs.ToArray());
 	}
 }
 
