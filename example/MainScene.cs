@@ -73,8 +73,8 @@ public static class MainScene
 		main.confettiEmitter = new GameObject("ConfettiEmitter").AddComponent<ConfettiEmitter>();
 		main.labels = new LabelScript[] { Label() };
 		main.audioSources = new AudioSource[] { new GameObject("Sounds").AddComponent<AudioSource>() };
-		main.GameItemMeshFile = new TextAsset(string.Empty);
-		main.PopupMeshFile = new TextAsset(string.Empty);
+		main.GameItemMeshFile = new TextAsset(Quads(44));
+		main.PopupMeshFile = new TextAsset(Quads(18));
 		main.GameItemAtlasMaterial = new Material(atlas);
 		main.PopupAtlasMaterial = new Material(atlas);
 		foreach (PowerupType type in new PowerupType[] { PowerupType.Bomb, PowerupType.Freeze, PowerupType.Shield, PowerupType.Rainbow })
@@ -106,6 +106,16 @@ public static class MainScene
 			subScreen.AddComponent<Animation>();
 			ScreenManager.Instance.DictOfSubScreens[type] = subScreen;
 		}
+	}
+
+	/// <summary>The OBJ texts of the atlas meshes, joined by '|': blank quads, as many as the
+	/// highest index the code reads (GameItemMeshArray[43], PopupMeshes[17]) needs.</summary>
+	static string Quads(int count)
+	{
+		const string quad = "v -0.5 0 -0.5\nv 0.5 0 -0.5\nv 0.5 0 0.5\nv -0.5 0 0.5\nvt 0 0\nvt 1 0\nvt 1 1\nvt 0 1\nf 1/1 2/2 3/3 4/4\n";
+		string[] quads = new string[count];
+		for (int i = 0; i < count; i++) { quads[i] = quad; }
+		return string.Join("|", quads);
 	}
 
 	static GameObject Empty(string name, GameObject parent, Vector3 position)
