@@ -36,9 +36,8 @@ namespace HTTP
 
 		public void Send()
 		{
-			HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method.ToUpperInvariant()), UnityEngine.WWW.Redirect(uri));
-			Uri original = new Uri(uri);
-			if (UnityEngine.WWW.hostOverride != null) { message.Headers.TryAddWithoutValidation("X-Original-Host", original.Authority); }
+			HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method.ToUpperInvariant()), UnityEngine.WWW.Redirect(uri, out string originalHost));
+			if (originalHost != null) { message.Headers.TryAddWithoutValidation(UnityEngine.WWW.OriginalHostHeader, originalHost); }
 			foreach (KeyValuePair<string, string> header in headers)
 			{
 				message.Headers.TryAddWithoutValidation(header.Key, header.Value);

@@ -40,10 +40,8 @@ namespace UnityEngine
             Host.TrackRequest(t);
         }
 
-        /// <summary>The URL as it will be sent: with hostOverride set, its scheme://host[:port] replaced by it.</summary>
-        public static string Redirect(string url) => Redirect(url, out _);
-
-        /// <summary>As Redirect(url); originalHost is the replaced host[:port], or null when the URL was kept.</summary>
+        /// <summary>The URL as it will be sent: with hostOverride set, its scheme://host[:port] replaced by
+        /// it; originalHost is the replaced host[:port], or null when the URL was kept.</summary>
         public static string Redirect(string url, out string originalHost)
         {
             originalHost = null;
@@ -58,11 +56,6 @@ namespace UnityEngine
         {
             try
             {
-                if (Uri.TryCreate(target, UriKind.Absolute, out Uri fileUri) && fileUri.IsFile)
-                {
-                    m_Bytes = System.IO.File.ReadAllBytes(fileUri.LocalPath);
-                    return;
-                }
                 var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, target);
                 if (originalHost != null) request.Headers.TryAddWithoutValidation(OriginalHostHeader, originalHost);
                 string contentType = null;
