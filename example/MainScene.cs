@@ -1,6 +1,7 @@
 // The host's part for the "Main" level: builds what the Unity scene would hold, the camera carrying
-// Camera, CameraSettings and Main, and blank placeholders for the objects and prefabs that Main's
-// code takes from the scene, each with only the components the code uses. No art, no layout.
+// Camera, CameraSettings, AndroidHelper and Main, and blank placeholders for the objects and prefabs
+// that Main's code takes from the scene, each with only the components the code uses. No art, no
+// layout.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -36,8 +37,8 @@ public static class MainScene
 		main.GO_CameraAlignment = new GameObject("CameraAlignment");
 		main.primedParent = Empty("PrimedParent", null, new Vector3(0, -20, -38));
 		main.nextParent = Empty("NextParent", null, new Vector3(-10, -20, -40));
-		main.group_Game = Empty("Group_Game", null, Vector3.zero);
-		scene.Remove(main.group_Game);
+		main.group_Game = new GameObject("Group_Game");
+		main.group_Game.SetActive(false);
 		main.GO_ProgressionGraphic = Empty("ProgressionGraphic", main.group_Game, Vector3.zero);
 		main.GO_Background = Sprite("MainBackground", null);
 		main.GO_Background.AddComponent<AudioSource>();
@@ -86,26 +87,7 @@ public static class MainScene
 		{
 			go.SetActive(true);
 		}
-		SubScreens();
 		return main;
-	}
-
-	/// <summary>ScreenManager loads its sub-screens from UI/Screens/Sub Screens, which are not
-	/// here; blank objects take their place in its dictionary, each with the Size and the first
-	/// child that the code measures.</summary>
-	static void SubScreens()
-	{
-		foreach (SubScreen type in System.Enum.GetValues(typeof(SubScreen)))
-		{
-			GameObject subScreen = new GameObject(type.ToString());
-			subScreen.SetActive(false);
-			subScreen.transform.parent = ScreenManager.Instance.transform;
-			GameObject header = Empty("Header", subScreen, new Vector3(0, 0, 30));
-			header.transform.localScale = new Vector3(60, 1, 8);
-			subScreen.AddComponent<Size>().LST_GameObject.Add(header);
-			subScreen.AddComponent<Animation>();
-			ScreenManager.Instance.DictOfSubScreens[type] = subScreen;
-		}
 	}
 
 	/// <summary>The OBJ texts of the atlas meshes, joined by '|': blank quads, as many as the
@@ -140,7 +122,7 @@ public static class MainScene
 		GameObject go = Empty(name, parent, Vector3.zero);
 		go.AddComponent<MeshFilter>();
 		go.AddComponent<MeshRenderer>().sharedMaterial = atlas;
-		go.AddComponent<MaterialTexture>().assetName = string.Empty;
+		go.AddComponent<MaterialTexture>();
 		return go;
 	}
 

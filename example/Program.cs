@@ -83,6 +83,6 @@ public static class Program
 				count += type != 0 ? 1 : 0;
 			}
 		}
-		return count > 0 ? rows : "not dealt (the deal comes after the Screen_Game push, whose prefab is not here)";
+		return count > 0 ? rows : "not dealt (the start stops at a screen prefab that is not here, before the deal)";
 	}
 }

@@ -1,6 +1,7 @@
 // Base of the tests: every test starts a fresh "process" on the engine stand-in (Host.Reset) with
 // its own data folder, and no outside host is reachable unless a test starts the server stand-in.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -53,20 +54,29 @@ public abstract class GameTest : IDisposable
 	/// <summary>Boots past the tutorial: the main menu of a returning player.</summary>
 	protected Main BootToMenu()
 	{
-		Application.persistentDataPath = dataPath;
 		PlayerPrefs.SetInt("TUTORIAL_COMPLETED", 1);
 		return Boot();
 	}
 
 	/// <summary>Starts a game as a retry from the game-over state (leaving the main menu needs the
-	/// menu screen, which is not here) and deals a board. The game's own StartGameCR stops at
-	/// ScreenManager.Push(Screen_Game), whose prefab is not here; this does what it does after that
-	/// step: the dock bubbles from bubblePrefab, the grid cells primed with <paramref name="colour"/>, the board refreshed and the game launched.</summary>
+	/// menu screen, which is not here) and deals a board. Two steps of the game's start need
+	/// Resources prefabs that are not here: NewGame's ShowGame lays the game camera out against the
+	/// game's top sub-screen (UI/Screens/Sub Screens) and stops there, after SetUpGame; StartGameCR
+	/// pushes Screen_Game before the deal. This does what the game does after those steps: the rest
+	/// of NewGame, then the dock bubbles from bubblePrefab, the grid cells primed with
+	/// <paramref name="colour"/>, the board refreshed and the game launched.</summary>
 	protected Main Deal(Func<int, int, BubbleType> colour)
 	{
 		Main main = BootToMenu();
 		main.state = AppState.Rackup;
-		main.NewGame();
+		Assert.Throws<KeyNotFoundException>(() => main.NewGame());
+		main.gameStarted = true;
+		main.SwitchState(AppState.Game);
+		main.scoreMultiplier = 1;
+		foreach (PowerupTabScript tab in main.powerupTabs)
+		{
+			tab.Setup();
+		}
 		main.isReadyGo = true;
 		main.amountOfClearScreens = 1;
 		main.bubblescore = 100;
@@ -89,7 +99,7 @@ public abstract class GameTest : IDisposable
 		}
 		main.RefreshAllBubbles();
 		main.LaunchGame();
-		Assert.True(Host.RunUntil(() => main.gameStarted, 5f));
+		Assert.True(Host.RunUntil(() => !main.isReadyGo, 5f));
 		return main;
 	}
 

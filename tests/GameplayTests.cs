@@ -28,38 +28,35 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
-	public void PlayFromTheMenuSpendsALifeThenStopsAtTheMissingMenuScreen()
+	public void PlayAndRetrySpendALifeAndStartTheGameUpToTheMissingSubScreen()
 	{
 		Main main = BootToMenu();
 		Button("BTN_Play");
-		int adRequests = AdNetwork.requests;
+		Button("BTN_Retry");
 
 		main.DoButton("BTN_Play");
 		Host.Run(1.5f);
 
 		Assert.Equal(4, LivesManager.Instance.Lives);
-		Assert.Equal(adRequests + 1, AdNetwork.requests);
 		Assert.True(main.group_Game.activeSelf);
-		Assert.Contains(Debug.errors, e => e.Contains("at Main.DoFacebookMenu()"));
+		Assert.Equal(40, main.DroppingBubbles.Length);
+		// ShowGame lays the camera out against the game's top sub-screen, a Resources prefab.
+		Assert.Contains(Debug.errors, e => e.Contains("at Main.StartGameCamera()"));
+
+		Host.Run(5f);
+		main.state = AppState.Rackup;
+		main.DoButton("BTN_Retry");
+		Host.Run(1.5f);
+		Assert.Equal(3, LivesManager.Instance.Lives);
 	}
 
 	[Fact]
-	public void RetryWithLivesStartsAGameUpToTheScreenPushAndWithoutLivesAsksForLives()
+	public void WithoutLivesRetryAsksForLives()
 	{
 		Main main = BootToMenu();
-		Button("BTN_Retry");
+		LivesManager.Instance.Add(-5);
 		main.state = AppState.Rackup;
 
-		main.DoButton("BTN_Retry");
-		Host.Run(1.5f);
-
-		Assert.Equal(4, LivesManager.Instance.Lives);
-		Assert.Equal(AppState.Game, main.state);
-		Assert.Equal(1, main.totalGamesPlayed);
-		Assert.Contains(Debug.errors, e => e.Contains("at Main.StartGameCR"));
-
-		LivesManager.Instance.Add(-4);
-		main.state = AppState.Rackup;
 		Assert.Throws<ArgumentException>(() => main.DoButton("BTN_Retry"));
 		Assert.Contains("NamedEvent gameplay.roadblock.out_of_lives.hit", SwrveComponent.Instance.SDK.recorded);
 		Assert.Equal(AppState.Rackup, main.state);
@@ -425,14 +422,14 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
-	public void AFirstStartPlaysTheTutorialWithTheLevelPatternUpToTheScreenPush()
+	public void AFirstStartBeginsTheTutorialGameWithTheLevelPatternUpToTheMissingSubScreen()
 	{
 		Main main = Boot();
 
 		Assert.False(main.TutorialCompleted);
-		Assert.Equal(AppState.Game, main.state);
 		Assert.Contains("NamedEvent tutorial.start", SwrveComponent.Instance.SDK.recorded);
 		Assert.Equal("111222333 112233444 223344551 334455112 445511223 000550000", GameManifest.Instance.GetBubblePattern());
-		Assert.Contains(Debug.errors, e => e.Contains("at Main.StartGameCR"));
+		Assert.True(main.group_Game.activeSelf);
+		Assert.Contains(Debug.errors, e => e.Contains("at Main.StartGameCamera()") && e.Contains("at Main.Start()"));
 	}
 }

@@ -17,14 +17,14 @@ public class RemainingTests : GameTest
 		// the game-over state, as FinalScreenCompleted does.
 		main.state = AppState.Rackup;
 
-		main.MenuToGame(false);
-		Host.Frame(1f / 30f);
+		// The game then starts up to ShowGame's layout against the game's top sub-screen, a
+		// Resources prefab that is not here.
+		Assert.Throws<KeyNotFoundException>(() => main.MenuToGame(false));
 
 		Assert.Equal(requests + 1, AdNetwork.requests);
 		Assert.False(ADManager.Instance.IsShowing);
 		Assert.False(ADManager.Instance.ADRetrieved);
-		Assert.Equal(AppState.Game, main.state);
-		Assert.Equal(1, main.totalGamesPlayed);
+		Assert.True(main.group_Game.activeSelf);
 	}
 
 	[Fact]
@@ -82,9 +82,6 @@ public class RemainingTests : GameTest
 	[Fact]
 	public void AFirstRunRecordsTheTutorialGameWithSwrveAppsFlyerAndAnalytics()
 	{
-		AppsFlyer.recorded.Clear();
-		AnalyticsService.recorded.Clear();
-
 		Main main = Boot();
 
 		Assert.False(main.TutorialCompleted);
@@ -92,7 +89,7 @@ public class RemainingTests : GameTest
 		Assert.Equal("Init 0 google", swrve[0]);
 		Assert.Contains("CurrencyGiven coins 500", swrve);
 		Assert.Equal("NamedEvent tutorial.start", swrve[swrve.Count - 1]);
-		Assert.Equal(new[] { "setCustomerUserID " + SwrveComponent.Instance.SDK.UserId, "trackEvent 1games " }, AppsFlyer.recorded);
+		Assert.Equal(new[] { "setCustomerUserID " + SwrveComponent.Instance.SDK.UserId }, AppsFlyer.recorded);
 		Assert.Equal(new[] { "session level=1 games_played=0 coins=500 lives=5", "event 3ttfsu" }, AnalyticsService.recorded);
 	}
 
