@@ -113,18 +113,24 @@ public static class FB
 		{
 			text = "{\"error\":{\"message\":\"Unsupported request: " + query + "\"}}";
 		}
-		if (callback != null) { StandInRunner.Later(() => callback(new FBResult(text))); }
+		Answer(callback, text);
 	}
 
 	public static void Feed(string toId = "", string link = "", string linkName = "", string linkCaption = "", string linkDescription = "", string picture = "", string mediaSource = "", string actionName = "", string actionLink = "", string reference = "", Dictionary<string, string[]> properties = null, FacebookDelegate callback = null)
 	{
 		calls.Add("Feed " + link + " " + linkCaption + " " + linkDescription);
 		string text = IsLoggedIn ? "{\"id\":\"" + UserId + "_" + (nextRequestId++) + "\"}" : "{\"error\":\"not logged in\"}";
-		if (callback != null) { StandInRunner.Later(() => callback(new FBResult(text))); }
+		Answer(callback, text);
 	}
 
 	/// <summary>A request dialog: answers {"request": id, "to": [...]} with the given recipients,
 	/// or with dialogFriends when none were given; "cancelled" when nobody is chosen.</summary>
+	/// <summary>The dialog's or request's answer arrives on a later frame.</summary>
+	static void Answer(FacebookDelegate callback, string text)
+	{
+		if (callback != null) { StandInRunner.Later(() => callback(new FBResult(text))); }
+	}
+
 	public static void AppRequest(string message, string[] to = null, List<object> filters = null, string[] excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate callback = null)
 	{
 		calls.Add("AppRequest " + message);
@@ -145,6 +151,6 @@ public static class FB
 			answer.Add("to", recipients);
 			text = Json.Serialize(answer);
 		}
-		if (callback != null) { StandInRunner.Later(() => callback(new FBResult(text))); }
+		Answer(callback, text);
 	}
 }

@@ -5,8 +5,9 @@
 // below, points the game's outside hosts here (WWW.hostOverride, WebRequest.DefaultWebProxy), and
 // reads back what the game posted. Every answer is made from that state, in the JSON shapes the
 // game's handlers parse; errors are JSON objects with "error" (bad call, unknown token) or
-// "user_error" (a limit the player met). It also answers the connectivity check (any request sent in
-// proxy form to www.google.com) and the tournament reset feed (remaining.php).
+// "user_error" (a limit the player met), and a page it does not have is a bare 404. It also
+// answers the connectivity check (any request sent in proxy form to www.google.com) and the
+// tournament reset feed (remaining.php).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,7 +57,7 @@ public sealed class GameServer : IDisposable
 	/// <summary>The tutorial level config/level/ answers: six rows of nine BubbleType digits.</summary>
 	public string Level = "123451234 234512345 345123451 451234512 512345123 000000000";
 	/// <summary>How long after a life or a request to a friend before the next one may go.</summary>
-	public TimeSpan LifeLockOut = TimeSpan.FromHours(24);
+	static readonly TimeSpan LifeLockOut = TimeSpan.FromHours(24);
 
 	GameServer() { }
 
@@ -235,7 +236,7 @@ public sealed class GameServer : IDisposable
 				if (path == "/facebook_weekly_tourny/remaining.php")
 				{
 					type = "text/plain";
-					Tournament current = tournaments[tournaments.Count - 1];
+					Tournament current = Current;
 					return Encoding.UTF8.GetBytes(current.Id + "|" + (int)Math.Max(0, (current.Ends - DateTime.UtcNow).TotalSeconds));
 				}
 				int api = path.IndexOf(Api);
@@ -286,7 +287,7 @@ public sealed class GameServer : IDisposable
 	JsonNode Graph(string[] path, Dictionary<string, string> query)
 	{
 		Account me = null;
-		if (query.TryGetValue("access_token", out string token)) { me = accounts.Values.FirstOrDefault(a => a.Token == token); }
+		if (query.TryGetValue("access_token", out string token)) { me = ByToken(token); }
 		if (path.Length == 1 && path[0] == "me" || path.Length == 3 && path[1] == "likes")
 		{
 			if (me == null || path[0] != "me" && path[0] != me.Id)
@@ -339,7 +340,7 @@ public sealed class GameServer : IDisposable
 	#region Game server API
 	JsonNode Call(string method, string route, Dictionary<string, string> query, Dictionary<string, string> form)
 	{
-		Tournament current = tournaments[tournaments.Count - 1];
+		Tournament current = Current;
 		switch (method + " " + route)
 		{
 			case "GET config/level":
@@ -367,7 +368,7 @@ public sealed class GameServer : IDisposable
 		switch (method + " " + route)
 		{
 			case "GET user/friends":
-				int limit = query.TryGetValue("limit", out string l) && int.TryParse(l, out int n) ? n : 1000;
+				int limit = Limit(query, 1000);
 				return new JsonObject { ["friends"] = new JsonArray(new[] { me }.Concat(friends).Where(a => a.Joined != null).Take(limit).Select(UserJson).ToArray()) };
 			case "POST user/token":
 				me.PushToken = Text(Body(form, "json"), "token");
@@ -382,7 +383,7 @@ public sealed class GameServer : IDisposable
 					return new JsonObject { ["scores"] = Ranked(current.Id, me, friends, 1000) };
 				}
 				if (!tournaments.Exists(t => t.Id == tournament)) { throw new Fail(404, "user_error", "Unknown tournament"); }
-				return new JsonObject { ["scores"] = Ranked(tournament, me, friends, query.TryGetValue("limit", out l) && int.TryParse(l, out n) ? n : 3) };
+				return new JsonObject { ["scores"] = Ranked(tournament, me, friends, Limit(query, 3)) };
 			case "POST score":
 				JsonNode posted = Body(form, "json");
 				if (!(posted["score"] is JsonValue value) || !value.TryGetValue(out int points) || points < 0) { throw new Fail(400, "error", "Bad score"); }
@@ -416,10 +417,20 @@ public sealed class GameServer : IDisposable
 		throw new Fail(404, "error", "Unknown API call: " + method + " " + route);
 	}
 
+	Account ByToken(string token) { return accounts.Values.FirstOrDefault(a => a.Token == token); }
+
+	/// <summary>The latest tournament: the one running now.</summary>
+	Tournament Current { get { return tournaments[tournaments.Count - 1]; } }
+
+	static int Limit(Dictionary<string, string> query, int otherwise)
+	{
+		return query.TryGetValue("limit", out string text) && int.TryParse(text, out int limit) ? limit : otherwise;
+	}
+
 	Account Caller(Dictionary<string, string> query)
 	{
 		string token = query.GetValueOrDefault("facebookToken");
-		Account me = string.IsNullOrEmpty(token) ? null : accounts.Values.FirstOrDefault(a => a.Token == token);
+		Account me = string.IsNullOrEmpty(token) ? null : ByToken(token);
 		if (me == null) { throw new Fail(401, "error", "Unknown facebookToken"); }
 		return me;
 	}
@@ -467,7 +478,7 @@ public sealed class GameServer : IDisposable
 
 	ScoreEntry NewScore(Account user, int score)
 	{
-		ScoreEntry entry = new ScoreEntry { Uuid = NewId("score"), User = user.Id, Tournament = tournaments[tournaments.Count - 1].Id, Score = score };
+		ScoreEntry entry = new ScoreEntry { Uuid = NewId("score"), User = user.Id, Tournament = Current.Id, Score = score };
 		scores.Add(entry);
 		return entry;
 	}

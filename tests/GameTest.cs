@@ -122,10 +122,12 @@ public abstract class GameTest : IDisposable
 		return BubbleManager.Instance.GetBubble(x, y).GetBubbleType();
 	}
 
-	/// <summary>Quits the app and starts it again with the same data folder.</summary>
-	protected Main Restart()
+	/// <summary>Goes to the background, quits the app and starts it again with the same data folder;
+	/// <paramref name="whileAway"/> runs while it is away.</summary>
+	protected Main Restart(Action whileAway = null)
 	{
 		Host.Pause(true);
+		if (whileAway != null) { whileAway(); }
 		Host.Reset();
 		return Boot();
 	}

@@ -116,12 +116,18 @@ public class OnlineTests : GameTest
 		Assert.DoesNotContain(server.Lives, l => l.Received);
 	}
 
-	[Fact]
-	public void ACoinPackPurchaseIsVerifiedByTheServerAndPaid()
+	/// <summary>Boots to the menu and waits for the store's products; returns the coins held.</summary>
+	int BootToStore()
 	{
 		BootToMenu();
 		Assert.True(Host.RunUntil(() => IAPManager.Instance.Products.Count > 0, 2f));
-		int coins = CurrencyManager.Instance.Coins;
+		return CurrencyManager.Instance.Coins;
+	}
+
+	[Fact]
+	public void ACoinPackPurchaseIsVerifiedByTheServerAndPaid()
+	{
+		int coins = BootToStore();
 
 		GoogleIAB.ApprovePurchasesForTest(1);
 		IAPManager.Instance.Purchase("bubblepackfree1");
@@ -139,9 +145,7 @@ public class OnlineTests : GameTest
 	public void AReceiptTheServerDidNotGetIsResentOnTheNextStart()
 	{
 		Program.PointOutsideHostsAt("http://127.0.0.1:9");
-		BootToMenu();
-		Assert.True(Host.RunUntil(() => IAPManager.Instance.Products.Count > 0, 2f));
-		int coins = CurrencyManager.Instance.Coins;
+		int coins = BootToStore();
 		GoogleIAB.ApprovePurchasesForTest(1);
 		IAPManager.Instance.Purchase("bubblepackfree2");
 		Assert.True(Host.RunUntil(() => failed.Contains("iap: No Internet Connection"), 2f));
@@ -165,9 +169,7 @@ public class OnlineTests : GameTest
 		IAPManager.purchaseFailedEvent += onFailure;
 		try
 		{
-			BootToMenu();
-			Assert.True(Host.RunUntil(() => IAPManager.Instance.Products.Count > 0, 2f));
-			int coins = CurrencyManager.Instance.Coins;
+			int coins = BootToStore();
 
 			IAPManager.Instance.Purchase("bubblepackfree1");
 			Assert.True(Host.RunUntil(() => failures > 0, 2f));

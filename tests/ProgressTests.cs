@@ -28,15 +28,6 @@ public class ProgressTests : GameTest
 		PlayerPrefs.SetString("PAUSE_TIME", (Main.Instance.TimeSinceEpoch() - seconds).ToString());
 	}
 
-	/// <summary>Goes to the background, stays away that long, and is started again.</summary>
-	Main Relaunch(double awaySeconds)
-	{
-		Host.Pause(true);
-		Away(awaySeconds);
-		Host.Reset();
-		return Boot();
-	}
-
 	static void AssertBubbles(int row, BubbleType type)
 	{
 		for (int x = 0; x < 9; x++) { Assert.Equal(type, At(x, row)); }
@@ -282,16 +273,16 @@ public class ProgressTests : GameTest
 		LivesManager.Instance.Add(-4, false);
 
 		// Two whole refreshes and 600 s: two lives, and the running timer loses the 600 s.
-		Relaunch(2 * Refresh + 600);
+		Restart(() => Away(2 * Refresh + 600));
 		Assert.Equal(3, Lives);
 		Assert.InRange(LivesManager.Instance.Timer, Refresh - 602, Refresh - 598);
 
 		// Away 1300 s with 1200 s left on the timer: one more life, and 100 s into the next one.
-		Relaunch(1300);
+		Restart(() => Away(1300));
 		Assert.Equal(4, Lives);
 		Assert.InRange(LivesManager.Instance.Timer, Refresh - 102, Refresh - 98);
 
-		Relaunch(10 * 3600);
+		Restart(() => Away(10 * 3600));
 		Assert.Equal(5, Lives);
 		Assert.Equal(Refresh, LivesManager.Instance.Timer);
 	}
@@ -456,7 +447,8 @@ public class ProgressTests : GameTest
 		main.IncrementXP(150);
 		main.DoButton("BTN_SFX");
 		ScoreManager.Instance.LevelScore = 4200;
-		// The tournament score is saved, then the current screen (none here) is read.
+		// The tournament score is saved, then the current screen (none here) is read; a second call
+		// finds the tournament score already equal and goes on to the high score.
 		Assert.Throws<NullReferenceException>(() => ScoreManager.Instance.GameOver());
 		ScoreManager.Instance.GameOver();
 		StatsManager.Instance.IncrementStat(Stat.TotalPlays);
@@ -486,7 +478,7 @@ public class ProgressTests : GameTest
 		BootToMenu();
 		// Main.StartGameCR makes this call for each game started, after pushing Screen_Game (no
 		// prefab here, so a game started here does not reach it).
-		Assert.Equal(1, StatsManager.Instance.IncrementStat(Stat.TotalPlays));
+		StatsManager.Instance.IncrementStat(Stat.TotalPlays);
 		Assert.Equal(TooltipType.NONE, TooltipManager.Instance.CheckTooltips(false));
 		Assert.Equal(2, StatsManager.Instance.IncrementStat(Stat.TotalPlays));
 		Assert.Equal(TooltipType.XP, TooltipManager.Instance.CheckTooltips(false));

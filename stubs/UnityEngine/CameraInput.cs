@@ -146,12 +146,11 @@ namespace UnityEngine
     public static class GUI
     {
         public static Color color { get; set; } = Color.white;
-        public static bool enabled { get; set; } = true;
 
         /// <summary>The controls drawn in the current or last frame, in drawing order.</summary>
         public static readonly List<GUIControl> controls = new List<GUIControl>();
         /// <summary>Index (drawing order in a frame) of the control with the keyboard focus, or -1.</summary>
-        public static int focusedControl { get; set; } = -1;
+        public static int focusedControl { get; private set; } = -1;
 
         internal static void BeginFrame() { controls.Clear(); }
 
@@ -160,7 +159,6 @@ namespace UnityEngine
             controls.Clear();
             focusedControl = -1;
             color = Color.white;
-            enabled = true;
         }
 
         static Vector2 MouseInGui => new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
@@ -174,7 +172,7 @@ namespace UnityEngine
         public static bool Button(Rect position, string text)
         {
             Record(position, text);
-            return enabled && Input.GetMouseButtonUp(0) && position.Contains(MouseInGui);
+            return Input.GetMouseButtonUp(0) && position.Contains(MouseInGui);
         }
 
         public static string TextField(Rect position, string text) => TextField(position, text, -1);
@@ -187,7 +185,7 @@ namespace UnityEngine
                 if (position.Contains(MouseInGui)) focusedControl = id;
                 else if (focusedControl == id) focusedControl = -1;
             }
-            if (focusedControl != id || !enabled || string.IsNullOrEmpty(Input.inputString)) return text;
+            if (focusedControl != id || string.IsNullOrEmpty(Input.inputString)) return text;
             var sb = new StringBuilder(text);
             foreach (char ch in Input.inputString)
             {

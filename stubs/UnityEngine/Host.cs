@@ -24,7 +24,7 @@ namespace UnityEngine
         static string pendingLevel;
 
         /// <summary>Real seconds a frame waits, at its start, for in-flight web requests.</summary>
-        public static float networkWait = 0.05f;
+        const float networkWait = 0.05f;
 
         /// <summary>True while Frame runs.</summary>
         public static bool inFrame { get; private set; }
@@ -110,7 +110,8 @@ namespace UnityEngine
         /// <summary>
         /// Models quitting and starting a fresh process: saves PlayerPrefs and drops their cache,
         /// destroys every object (kept ones too, with OnDisable/OnDestroy), and resets Time, Input,
-        /// Screen, GUI, Application's loader state, Debug logs and request tracking.
+        /// Screen, GUI, the physics contacts, the Resources cache, Application's loader and quit
+        /// state, Debug logs and request tracking.
         /// </summary>
         public static void Reset()
         {
@@ -150,7 +151,7 @@ namespace UnityEngine
                 requests.RemoveAll(t => t.IsCompleted);
                 pending = requests.ToArray();
             }
-            if (pending.Length == 0 || networkWait <= 0f) return;
+            if (pending.Length == 0) return;
             try { Task.WaitAll(pending, TimeSpan.FromSeconds(networkWait)); }
             catch (Exception) { }
         }
@@ -203,11 +204,18 @@ namespace UnityEngine
             }
         }
 
+        static readonly Dictionary<(Type, string, int), MethodInfo> messageCache = new Dictionary<(Type, string, int), MethodInfo>();
+
+        /// <summary>The message of that name taking that many parameters, looked up once per type.</summary>
         static MethodInfo FindMessage(Type type, string name, int parameterCount)
         {
-            foreach (MethodInfo m in Methods(type, name))
-                if (m.GetParameters().Length == parameterCount) return m;
-            return null;
+            lock (messageCache)
+            {
+                if (messageCache.TryGetValue((type, name, parameterCount), out MethodInfo found)) return found;
+                found = Array.Find(Methods(type, name), m => m.GetParameters().Length == parameterCount);
+                messageCache[(type, name, parameterCount)] = found;
+                return found;
+            }
         }
 
         /// <summary>Calls a message with its arguments, or with none when the receiver takes none. Errors are logged.</summary>

@@ -300,6 +300,7 @@ namespace UnityEngine
             contacts.RemoveWhere(k => !current.Contains(k));
         }
 
+        /// <summary>For a pair DetectContacts kept: a trigger on either side, or a moving body.</summary>
         static void Raise(Collider a, Collider b)
         {
             if (a.isTrigger || b.isTrigger)
@@ -308,9 +309,6 @@ namespace UnityEngine
                 Host.SendMessage(b.gameObject, "OnTriggerEnter", a, true, SendMessageOptions.DontRequireReceiver);
                 return;
             }
-            Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-            bool dynamicA = ra != null && !ra.isKinematic, dynamicB = rb != null && !rb.isKinematic;
-            if (!dynamicA && !dynamicB) return;
             Host.SendMessage(a.gameObject, "OnCollisionEnter", new Collision { collider = b }, true, SendMessageOptions.DontRequireReceiver);
             Host.SendMessage(b.gameObject, "OnCollisionEnter", new Collision { collider = a }, true, SendMessageOptions.DontRequireReceiver);
         }

@@ -23,8 +23,8 @@ namespace UnityEngine
         /// it and the original host is sent in the X-Original-Host header (not a Unity member).
         /// </summary>
         public static string hostOverride;
-        /// <summary>Seconds before a request is abandoned with the HttpClient's own error message (not a Unity member).</summary>
-        public static float requestTimeout = 30f;
+        /// <summary>Seconds before a request is abandoned with the HttpClient's own error message.</summary>
+        const float requestTimeout = 30f;
         public const string OriginalHostHeader = "X-Original-Host";
 
         volatile bool m_Done;
@@ -75,7 +75,7 @@ namespace UnityEngine
                 }
                 using (var timeout = new CancellationTokenSource())
                 {
-                    if (requestTimeout > 0) timeout.CancelAfter(TimeSpan.FromSeconds(requestTimeout));
+                    timeout.CancelAfter(TimeSpan.FromSeconds(requestTimeout));
                     using (HttpResponseMessage response = await client.SendAsync(request, timeout.Token).ConfigureAwait(false))
                     {
                         byte[] body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
