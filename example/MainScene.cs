@@ -58,9 +58,9 @@ public static class MainScene
 		main.MT_GameBottom = Sprite("GameBottom", main.group_Game).GetComponent<MaterialTexture>();
 		main.MT_FrameLeft = Sprite("FrameLeft", main.group_Game).GetComponent<MaterialTexture>();
 		main.MT_FrameRight = Sprite("FrameRight", main.group_Game).GetComponent<MaterialTexture>();
-		main.leftWall = Wall("LeftWall", -26f);
-		main.rightWall = Wall("RightWall", 26f);
-		Wall("Top", 0).transform.position = new Vector3(0, -20, 44);
+		main.leftWall = Wall("LeftWall", new Vector3(-26, -20, 10), new Vector3(2, 40, 200));
+		main.rightWall = Wall("RightWall", new Vector3(26, -20, 10), new Vector3(2, 40, 200));
+		Wall("Top", new Vector3(0, -20, 44), new Vector3(60, 40, 2));
 
 		main.bubblePrefab = BubblePrefab();
 		main.droppingBubblePrefab = Sprite("DroppingBubble", prefabs);
@@ -126,10 +126,10 @@ public static class MainScene
 		return go;
 	}
 
-	static GameObject Wall(string name, float x)
+	static GameObject Wall(string name, Vector3 position, Vector3 size)
 	{
-		GameObject wall = Empty(name, null, new Vector3(x, -20, 10));
-		wall.AddComponent<BoxCollider>().size = name == "Top" ? new Vector3(60, 40, 2) : new Vector3(2, 40, 200);
+		GameObject wall = Empty(name, null, position);
+		wall.AddComponent<BoxCollider>().size = size;
 		return wall;
 	}
 

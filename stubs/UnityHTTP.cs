@@ -14,8 +14,6 @@ namespace HTTP
 
 	public class Request
 	{
-		static readonly HttpClient client = new HttpClient();
-
 		readonly string method;
 		readonly string uri;
 		readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
@@ -49,7 +47,7 @@ namespace HTTP
 		{
 			try
 			{
-				using (HttpResponseMessage answer = await client.SendAsync(message))
+				using (HttpResponseMessage answer = await UnityEngine.WWW.client.SendAsync(message))
 				{
 					response = new Response { Text = await answer.Content.ReadAsStringAsync() };
 				}

@@ -646,6 +646,13 @@ namespace UnityEngine
         static readonly object Skip = new object();
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 
+        /// <summary>A new object through its parameterless constructor, or uninitialized when it has none.</summary>
+        static object NewInstance(Type t)
+        {
+            return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
+        }
+
         /// <summary>
         /// The fields Unity would serialize: for the game's types public or [SerializeField] ones of
         /// serializable types; for the stand-in's own types every field not marked [NonSerialized].
@@ -699,7 +706,7 @@ namespace UnityEngine
                 else if (t.IsGenericType) v = Activator.CreateInstance(t);
                 else if (!typeof(Object).IsAssignableFrom(t) && depth < 7)
                 {
-                    try { v = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t); }
+                    try { v = NewInstance(t); }
                     catch (Exception) { continue; }
                     FillSerializedDefaults(v, depth + 1);
                 }
@@ -755,8 +762,7 @@ namespace UnityEngine
             try
             {
                 if (t.IsValueType) target = RuntimeHelpers.GetObjectValue(v);
-                else if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) target = Activator.CreateInstance(t, true);
-                else target = RuntimeHelpers.GetUninitializedObject(t);
+                else target = NewInstance(t);
             }
             catch (Exception) { return v; }
             CopyFieldValues(v, target, map, depth + 1);

@@ -16,7 +16,7 @@ namespace UnityEngine
     /// </summary>
     public sealed class WWW
     {
-        static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false, AllowAutoRedirect = true }) { Timeout = Timeout.InfiniteTimeSpan };
+        internal static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false, AllowAutoRedirect = true }) { Timeout = Timeout.InfiniteTimeSpan };
 
         /// <summary>
         /// When set (e.g. "http://127.0.0.1:5123"), every request's scheme://host[:port] is replaced by
