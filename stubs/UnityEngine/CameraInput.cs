@@ -95,7 +95,7 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => button >= 0 && button < 3 && up[button];
 
         static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysPendingDown = new HashSet<KeyCode>(), keysPendingUp = new HashSet<KeyCode>();
-        static HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
 
         public static void SetKey(KeyCode key, bool isDown)
         {
@@ -113,8 +113,10 @@ namespace UnityEngine
                 down[i] = pendingDown[i]; up[i] = pendingUp[i];
                 pendingDown[i] = pendingUp[i] = false;
             }
-            keysDown = new HashSet<KeyCode>(keysPendingDown);
-            keysUp = new HashSet<KeyCode>(keysPendingUp);
+            keysDown.Clear();
+            keysDown.UnionWith(keysPendingDown);
+            keysUp.Clear();
+            keysUp.UnionWith(keysPendingUp);
             keysPendingDown.Clear();
             keysPendingUp.Clear();
         }

@@ -159,6 +159,10 @@ namespace UnityEngine
         {
             if (string.IsNullOrEmpty(path)) return null;
             string full = Path.Combine(root, path.Replace('\\', '/').Trim('/'));
+            lock (loaded)
+            {
+                if (loaded.TryGetValue(full, out Object known) && known != null) return known;
+            }
             string dir = Path.GetDirectoryName(full), baseName = Path.GetFileName(full);
             if (string.IsNullOrEmpty(baseName) || !Directory.Exists(dir)) return null;
             string file = null;
@@ -171,9 +175,9 @@ namespace UnityEngine
             if (file == null) return null;
             lock (loaded)
             {
-                if (loaded.TryGetValue(file, out Object cached) && cached != null) return cached;
-                Object asset = Read(file);
+                if (!loaded.TryGetValue(file, out Object asset) || asset == null) asset = Read(file);
                 loaded[file] = asset;
+                loaded[full] = asset;
                 return asset;
             }
         }
