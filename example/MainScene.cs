@@ -34,9 +34,12 @@ public static class MainScene
 
 		main.managerParent = new GameObject("Managers");
 		main.bubbleParent = new GameObject("Bubbles");
-		main.GO_CameraAlignment = new GameObject("CameraAlignment");
+		// The bottom edge of the game view, just below the launcher.
+		main.GO_CameraAlignment = Empty("CameraAlignment", null, new Vector3(0, 0, -42));
 		main.primedParent = Empty("PrimedParent", null, new Vector3(0, -20, -38));
 		main.nextParent = Empty("NextParent", null, new Vector3(-10, -20, -40));
+		// The swap control over the next ball: a touch on it swaps the active and the next ball.
+		Empty("Swap", main.nextParent, new Vector3(-10, -18, -40)).AddComponent<BoxCollider>().size = new Vector3(5, 1, 5);
 		main.group_Game = new GameObject("Group_Game");
 		main.group_Game.SetActive(false);
 		main.GO_ProgressionGraphic = Empty("ProgressionGraphic", main.group_Game, Vector3.zero);
@@ -179,9 +182,11 @@ public static class MainScene
 
 	static RaycastReflection DotReflection()
 	{
-		GameObject dots = Empty("DotReflection", null, new Vector3(0, -20, -38));
+		// The aim line lies just above the balls.
+		GameObject dots = Empty("DotReflection", null, new Vector3(0, -19, -38));
 		RaycastReflection reflection = dots.AddComponent<RaycastReflection>();
-		reflection.GO_DotParent = Empty("Dots", dots, new Vector3(0, -20, -38));
+		reflection.GO_DotParent = Empty("Dots", dots, new Vector3(0, -19, -38));
+		reflection.distanceBetweenDots = 2f;
 		reflection.dotPrefab = Sprite("Dot", prefabs);
 		reflection.reflectionPrefab = Sprite("ReflectionDot", prefabs);
 		reflection.dotPrefab.GetComponent<MaterialTexture>().assetName = "beam_dot_red";

@@ -1,26 +1,44 @@
 // The start: does Unity's part on the engine stand-in. It loads the boot scene (the GameManifest
-// object), builds the "Main" level when the game asks for it, runs the player loop for some seconds
-// of game time and prints what the game did. The game's outside hosts are pointed at the game-server
-// stand-in, started on 127.0.0.1.
+// object), builds the "Main" level when the game asks for it, runs the player loop and prints what
+// the game did. The game's outside hosts are pointed at the game-server stand-in, started on
+// 127.0.0.1. With standard input redirected it reads a phone's touches and app events, one a line:
+//   tap NAME | tap X Y | wait SECONDS | key NAME | background | foreground | print
+// Without it, it runs some seconds of game time.
 //   dotnet run --project example [data folder] [seconds]
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using UnityEngine;
 
 public static class Program
 {
+	const float FrameTime = 1f / 30f;
+
 	public static int Main(string[] args)
 	{
 		string dataPath = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "game-example");
-		float seconds = args.Length > 1 ? float.Parse(args[1], System.Globalization.CultureInfo.InvariantCulture) : 10f;
+		float seconds = args.Length > 1 ? float.Parse(args[1], CultureInfo.InvariantCulture) : 10f;
 		Directory.CreateDirectory(dataPath);
 
 		using (GameServer server = GameServer.Start())
 		{
 			PointOutsideHostsAt(server.Url);
 			Start(dataPath);
-			Host.RunUntil(() => Application.quitRequested, seconds);
+			if (Console.IsInputRedirected)
+			{
+				Host.RunUntil(() => global::Main.Instance != null && global::Main.Instance.state != AppState.Banner, 5f, FrameTime);
+				Host.Run(1f, FrameTime);
+				string line;
+				while ((line = Console.ReadLine()) != null && !Application.quitRequested)
+				{
+					Command(line.Trim());
+				}
+			}
+			else
+			{
+				Host.RunUntil(() => Application.quitRequested, seconds, FrameTime);
+			}
 			Report();
 			Host.Pause(true);
 			Host.Reset();
@@ -47,6 +65,73 @@ public static class Program
 		new GameObject("GameManifest").AddComponent<GameManifest>();
 	}
 
+	static bool BlockInputNow() => global::Main.BlockInput;
+	/// <summary>One line of the phone's input.</summary>
+	public static void Command(string line)
+	{
+		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#")) { return; }
+		switch (words[0])
+		{
+			case "tap" when words.Length == 3 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y):
+				Touch(new Vector3(x, y, 0));
+				break;
+			case "tap" when words.Length == 2:
+				if (!Tap(words[1])) { Console.WriteLine("tap: no active object " + words[1] + " on the screen"); }
+				break;
+			case "wait" when words.Length == 2:
+				Host.Run(float.Parse(words[1], CultureInfo.InvariantCulture), FrameTime);
+				break;
+			case "key" when words.Length == 2:
+				KeyCode key = Enum.Parse<KeyCode>(words[1]);
+				Input.SetKey(key, true);
+				Host.Frame(FrameTime);
+				Input.SetKey(key, false);
+				Host.Frame(FrameTime);
+				break;
+			case "background":
+			case "foreground":
+				Host.Pause(words[0] == "background");
+				Host.Frame(FrameTime);
+				break;
+			case "debug":
+				{
+					Main m = global::Main.Instance;
+					Console.WriteLine($"DEBUG state={m.state} ready={m.ballReady} firing={m.ballFiring} readyGo={m.isReadyGo} dot={m.dotReflection.GetDotActive()} faded={m.dotReflection.faded} cam={m.camera.transform.position} ortho={m.camera.orthographicSize} active={m.ActiveBubble.transform.position} dotpos={m.dotReflection.transform.position} block={BlockInputNow()}");
+					if (m.TutorialPanel != null) foreach (Transform t in m.TutorialPanel.FocusBubbles) Console.WriteLine("  focus " + t.position + " " + t.localScale + " " + t.name);
+				}
+				break;
+			case "print":
+				Report();
+				break;
+			default:
+				Console.WriteLine("unknown input: " + line);
+				break;
+		}
+	}
+
+	/// <summary>Touches the screen where the active object of that name shows (its collider's centre).</summary>
+	public static bool Tap(string name)
+	{
+		GameObject target = GameObject.Find(name);
+		if (target == null) { return false; }
+		Vector3 centre = target.collider != null ? target.collider.bounds.center : target.transform.position;
+		Touch(global::Main.Instance.camera.WorldToScreenPoint(centre));
+		return true;
+	}
+
+	/// <summary>A finger down and up at a screen point, a frame apart; then the frames the tap
+	/// sets going.</summary>
+	public static void Touch(Vector3 screenPoint)
+	{
+		Input.mousePosition = screenPoint;
+		Input.SetMouseButton(0, true);
+		Host.Frame(FrameTime);
+		Input.SetMouseButton(0, false);
+		Host.Frame(FrameTime);
+		Host.Run(0.2f, FrameTime);
+	}
+
 	static void Report()
 	{
 		Main main = global::Main.Instance;
@@ -54,8 +139,11 @@ public static class Program
 		Console.WriteLine("config: " + (UnityEngine.Debug.logs.Contains("Config fallback") ? "saved or bundled file (server not reached)" : "game server stand-in"));
 		if (main != null)
 		{
+			FFScreen screen = ScreenManager.Instance.GetCurrentScreen();
 			Console.WriteLine("state: " + main.state + (main.TutorialCompleted ? string.Empty : " (tutorial not completed)"));
+			Console.WriteLine("screen: " + (screen != null ? screen.GetType().Name : "none") + ", popups: " + string.Join(", ", PopupManager.Instance.Stack.ConvertAll(p => p.type.ToString())));
 			Console.WriteLine("coins: " + CurrencyManager.Instance.Coins + ", lives: " + LivesManager.Instance.Lives + ", level: " + main.currentLevel + ", xp: " + main.xpPercent + "%");
+			Console.WriteLine("score: " + ScoreManager.Instance.LevelScore + ", high score: " + ScoreManager.Instance.HighScore);
 			Console.WriteLine("games played: " + main.totalGamesPlayed + ", launches: " + PlayerPrefs.GetInt("REVIEW_LAUNCHES"));
 			Console.WriteLine("board: " + Board());
 		}
@@ -68,7 +156,7 @@ public static class Program
 		}
 	}
 
-	/// <summary>The visible rows, one digit a bubble (its BubbleType), or why there is no board.</summary>
+	/// <summary>The visible rows, one digit a bubble (its BubbleType), or none.</summary>
 	static string Board()
 	{
 		int count = 0;
@@ -83,6 +171,6 @@ public static class Program
 				count += type != 0 ? 1 : 0;
 			}
 		}
-		return count > 0 ? rows : "not dealt (the start stops at a screen prefab that is not here, before the deal)";
+		return count > 0 ? rows : "none";
 	}
 }

@@ -657,7 +657,7 @@ namespace UnityEngine
         /// The fields Unity would serialize: for the game's types public or [SerializeField] ones of
         /// serializable types; for the stand-in's own types every field not marked [NonSerialized].
         /// </summary>
-        static FieldInfo[] SerializedFields(Type type)
+        internal static FieldInfo[] SerializedFields(Type type)
         {
             lock (fieldCache)
             {
@@ -679,7 +679,7 @@ namespace UnityEngine
             }
         }
 
-        static bool IsEngineType(Type t) => t.Assembly == typeof(Object).Assembly && t.Namespace == "UnityEngine";
+        internal static bool IsEngineType(Type t) => t.Assembly == typeof(Object).Assembly && t.Namespace == "UnityEngine";
 
         static bool IsSerializable(Type t)
         {

@@ -141,7 +141,7 @@ namespace UnityEngine
     /// <summary>
     /// Loads from files under <see cref="root"/>: text files (.txt .json .bytes .xml .csv ...) as
     /// TextAsset, .asset as a Mesh (the stand-in's mesh asset form: JSON with "vertices", "uv" and
-    /// "triangles"), images as a Texture2D;
+    /// "triangles"), .prefab as an inactive GameObject template (see Prefab), images as a Texture2D;
     /// null when nothing is there, as Unity. The same path gives the same object until Host.Reset.
     /// </summary>
     public static class Resources
@@ -187,6 +187,7 @@ namespace UnityEngine
             string ext = Path.GetExtension(file).ToLowerInvariant();
             if (Array.IndexOf(textExtensions, ext) >= 0) return "text";
             if (Array.IndexOf(meshExtensions, ext) >= 0) return "mesh";
+            if (ext == ".prefab") return "prefab";
             if (Array.IndexOf(imageExtensions, ext) >= 0) return "image";
             return null;
         }
@@ -213,6 +214,8 @@ namespace UnityEngine
                         foreach (var t in data.GetProperty("triangles").EnumerateArray()) triangles.Add(t.GetInt32());
                         return new Mesh { name = name, vertices = vertices.ToArray(), uv = uv.ToArray(), triangles = triangles.ToArray() };
                     }
+                case "prefab":
+                    return Prefab.Read(file);
                 default:
                     var tex = new Texture2D { name = name };
                     tex.LoadImage(File.ReadAllBytes(file));
