@@ -39,7 +39,7 @@ public static class MainScene
 		main.primedParent = Empty("PrimedParent", null, new Vector3(0, -20, -38));
 		main.nextParent = Empty("NextParent", null, new Vector3(-10, -20, -40));
 		// The swap control over the next ball: a touch on it swaps the active and the next ball.
-		Empty("Swap", main.nextParent, new Vector3(-10, -18, -40)).AddComponent<BoxCollider>().size = new Vector3(5, 1, 5);
+		Empty("Swap", main.nextParent, new Vector3(-10, -15, -40)).AddComponent<BoxCollider>().size = new Vector3(5, 1, 5);
 		main.group_Game = new GameObject("Group_Game");
 		main.group_Game.SetActive(false);
 		main.GO_ProgressionGraphic = Empty("ProgressionGraphic", main.group_Game, Vector3.zero);
@@ -81,9 +81,12 @@ public static class MainScene
 		main.PopupMeshFile = new TextAsset(Quads(18));
 		main.GameItemAtlasMaterial = new Material(atlas);
 		main.PopupAtlasMaterial = new Material(atlas);
+		// The boost tabs stand in a column on the right of the launcher, over the balls' plane.
+		float z = -36;
 		foreach (PowerupType type in new PowerupType[] { PowerupType.Bomb, PowerupType.Freeze, PowerupType.Shield, PowerupType.Rainbow })
 		{
-			main.powerupTabs.Add(PowerupTab(type, main.group_Game));
+			main.powerupTabs.Add(PowerupTab(type, main.group_Game, new Vector3(22, -15, z)));
+			z += 6;
 		}
 
 		foreach (GameObject go in scene)
@@ -203,10 +206,11 @@ public static class MainScene
 		return label.AddComponent<LabelScript>();
 	}
 
-	static PowerupTabScript PowerupTab(PowerupType type, GameObject parent)
+	static PowerupTabScript PowerupTab(PowerupType type, GameObject parent, Vector3 position)
 	{
 		GameObject tab = Sprite("BTN_Powerup_Game_" + type, parent);
-		tab.AddComponent<BoxCollider>();
+		tab.transform.position = position;
+		tab.AddComponent<BoxCollider>().size = new Vector3(5, 1, 5);
 		tab.tag = "GameButton";
 		PowerupTabScript script = tab.AddComponent<PowerupTabScript>();
 		script.type = type;

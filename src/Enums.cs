@@ -171,8 +171,10 @@ public enum SubScreen { SubScreen_MenuTop, SubScreen_GameTop }
 public enum TooltipType { NONE, None = NONE, Bomb, Freeze, Shield, Rainbow, XP, Speed, Swap, Coins, Wall, Lives }
 
 /// <summary>
-/// Main sends MouseDown and MouseUp; the buttons read them as Down and Up.
+/// Main sends MouseDown and MouseUp; the buttons read them as Down and Up. In play Main sends
+/// Override to the game buttons it hits: a button reads it as a press that fires once the finger
+/// is up.
 /// </summary>
-public enum TouchState { Down, Up, Canceled, Override, MouseDown = Down, MouseUp = Up }
+public enum TouchState { Down, Up, Canceled, MouseDown = Down, MouseUp = Up, Override = Down }
 
 public enum UserCommState { }
