@@ -77,6 +77,8 @@ public static class MainScene
 		main.confettiEmitter = new GameObject("ConfettiEmitter").AddComponent<ConfettiEmitter>();
 		main.labels = new LabelScript[] { Label() };
 		main.audioSources = new AudioSource[] { new GameObject("Sounds").AddComponent<AudioSource>() };
+		// The clip whose length the game-over count reads; the other sounds play only when set.
+		main.AC_TickClock = new AudioClip { name = "TickClock" };
 		main.GameItemMeshFile = new TextAsset(Quads(44));
 		main.PopupMeshFile = new TextAsset(Quads(18));
 		main.GameItemAtlasMaterial = new Material(atlas);
@@ -214,7 +216,7 @@ public static class MainScene
 		tab.tag = "GameButton";
 		PowerupTabScript script = tab.AddComponent<PowerupTabScript>();
 		script.type = type;
-		script.MT_Main = tab.GetComponent<MaterialTexture>();
+		script.MT_Main = Sprite("Icon", tab).GetComponent<MaterialTexture>();
 		script.GO_Locked = Empty("Locked", tab, Vector3.zero);
 		script.GO_Unlocked = Empty("Unlocked", tab, Vector3.zero);
 		script.GO_Active = Empty("Active", tab, Vector3.zero);

@@ -3,6 +3,8 @@
 // the game did. The game's outside hosts are pointed at the game-server stand-in, started on
 // 127.0.0.1. With standard input redirected it reads a phone's touches and app events, one a line:
 //   tap NAME | tap X Y | wait SECONDS | key NAME | background | foreground | print
+// and what the world outside the phone does (the accounts and friends on the server stand-ins):
+//   signin ID NAME | friend ID NAME | score ID POINTS | life ID | ask ID | week
 // Without it, it runs some seconds of game time.
 //   dotnet run --project example [data folder] [seconds]
 using System;
@@ -15,13 +17,18 @@ public static class Program
 {
 	const float FrameTime = 1f / 30f;
 
+	static GameServer server;
+	/// <summary>The account the sign-in dialog signs in, chosen by "signin".</summary>
+	static string player;
+	static int week = 1;
+
 	public static int Main(string[] args)
 	{
 		string dataPath = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "game-example");
 		float seconds = args.Length > 1 ? float.Parse(args[1], CultureInfo.InvariantCulture) : 10f;
 		Directory.CreateDirectory(dataPath);
 
-		using (GameServer server = GameServer.Start())
+		using (server = GameServer.Start())
 		{
 			PointOutsideHostsAt(server.Url);
 			Start(dataPath);
@@ -104,10 +111,39 @@ public static class Program
 			case "print":
 				Report();
 				break;
+			case "signin" when words.Length > 2:
+				player = words[1];
+				Account(player, line, false);
+				FB.SignInAs(player, "token-" + player);
+				break;
+			case "friend" when words.Length > 2 && player != null:
+				Account(words[1], line, true);
+				server.AddFriendship(player, words[1]);
+				break;
+			case "score" when words.Length == 3:
+				server.AddScore(words[1], int.Parse(words[2], CultureInfo.InvariantCulture));
+				break;
+			case "life" when words.Length == 2 && player != null:
+				server.SendLife(words[1], player);
+				break;
+			case "ask" when words.Length == 2 && player != null:
+				server.RequestLife(words[1], player);
+				break;
+			case "week":
+				week++;
+				server.SetTournament("tournament-" + week, DateTime.UtcNow.AddDays(7));
+				break;
 			default:
 				Console.WriteLine("unknown input: " + line);
 				break;
 		}
+	}
+
+	/// <summary>A Facebook account named by the rest of the line after "WORD ID ".</summary>
+	static void Account(string id, string line, bool joined)
+	{
+		string name = line.Substring(line.IndexOf(id, line.IndexOf(' ')) + id.Length).Trim();
+		server.AddFacebookUser(id, name, id + "@mail.example", null, "token-" + id, joined);
 	}
 
 	/// <summary>Touches the screen where the active object of that name shows (its collider's centre).</summary>
@@ -144,6 +180,8 @@ public static class Program
 			Console.WriteLine("screen: " + (screen != null ? screen.GetType().Name : "none") + ", popups: " + string.Join(", ", PopupManager.Instance.Stack.ConvertAll(p => p.type.ToString())));
 			Console.WriteLine("coins: " + CurrencyManager.Instance.Coins + ", lives: " + LivesManager.Instance.Lives + ", level: " + main.currentLevel + ", xp: " + main.xpPercent + "%");
 			Console.WriteLine("score: " + ScoreManager.Instance.LevelScore + ", high score: " + ScoreManager.Instance.HighScore);
+			SocialNetworkingManager social = SocialNetworkingManager.Instance;
+			Console.WriteLine("signed in: " + (social.IsLoggedIn() ? social.UserName + ", leaderboard: " + string.Join(", ", UserManager.Instance.GetSortedListOfUsers(100).ConvertAll(u => u.name + " " + u.score)) : "no"));
 			Console.WriteLine("games played: " + main.totalGamesPlayed + ", launches: " + PlayerPrefs.GetInt("REVIEW_LAUNCHES"));
 			Console.WriteLine("board: " + Board());
 		}

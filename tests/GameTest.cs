@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -58,63 +57,36 @@ public abstract class GameTest : IDisposable
 		return Boot();
 	}
 
-	/// <summary>Starts a game as a retry from the game-over state (leaving the main menu needs the
-	/// menu screen, which is not here) and deals a board. Two steps of the game's start need
-	/// Resources prefabs that are not here: NewGame's ShowGame lays the game camera out against the
-	/// game's top sub-screen (UI/Screens/Sub Screens) and stops there, after SetUpGame; StartGameCR
-	/// pushes Screen_Game before the deal. This does what the game does after those steps: the rest
-	/// of NewGame, then the dock bubbles from bubblePrefab, the grid cells primed with
-	/// <paramref name="colour"/>, the board refreshed and the game launched.</summary>
-	protected Main Deal(Func<int, int, BubbleType> colour)
+	/// <summary>Taps where the active object of that name shows on the screen, as a finger does.</summary>
+	protected static void Tap(string name)
+	{
+		Assert.True(Program.Tap(name), name + " is not on the screen");
+	}
+
+	/// <summary>Starts a game from the main menu's Play as the player does (tapping away the
+	/// start-of-play hint) and waits for "Ready Go" to end; then picks the board for the test:
+	/// every cell set in place to <paramref name="colour"/>, and the active ball's colour.</summary>
+	protected Main Deal(Func<int, int, BubbleType> colour, BubbleType active = BubbleType.Red)
 	{
 		Main main = BootToMenu();
-		main.state = AppState.Rackup;
-		Assert.Throws<KeyNotFoundException>(() => main.NewGame());
-		main.gameStarted = true;
-		main.SwitchState(AppState.Game);
-		main.scoreMultiplier = 1;
-		foreach (PowerupTabScript tab in main.powerupTabs)
+		Tap("BTN_Play");
+		Func<bool> ready = () => main.state == AppState.Game && main.ballReady && !main.isReadyGo;
+		Assert.True(Host.RunUntil(() => ready() || PopupManager.Instance.GetCurrentPopup() is Popup_Tooltip, 8f));
+		if (!ready())
 		{
-			tab.Setup();
+			Tap("BTN_Tooltip");
+			Assert.True(Host.RunUntil(ready, 8f));
 		}
-		main.isReadyGo = true;
-		main.amountOfClearScreens = 1;
-		main.bubblescore = 100;
-		main.SetActive(main.barrier, false);
-		// The screen's bring-in (FFScreen) is what unblocks input after the push.
-		Main.BlockInput = false;
-		Set(main, "primeBubble", Bubble(main, main.primedParent));
-		BubbleScript next = Bubble(main, main.nextParent);
-		Set(main, "nextBubble", next);
-		Set(main, "nextBubbleType", BubbleType.Red);
-		main.SpawnBubble();
 		for (int x = 0; x < 9; x++)
 		{
 			for (int y = 0; y < 23; y++)
 			{
-				BubbleScript bubble = BubbleManager.Instance.GetBubble(x, y);
-				bubble.Prime(x, y, colour(x, y));
-				bubble.GoStart();
+				BubbleManager.Instance.GetBubble(x, y).Go(x, y, colour(x, y), PowerupType.NONE);
 			}
 		}
 		main.RefreshAllBubbles();
-		main.LaunchGame();
-		Assert.True(Host.RunUntil(() => !main.isReadyGo, 5f));
+		main.ActiveBubble.SetType(active);
 		return main;
-	}
-
-	static BubbleScript Bubble(Main main, GameObject parent)
-	{
-		BubbleScript bubble = PrefabFactory.Instantiate(main.bubblePrefab).GetComponent<BubbleScript>();
-		bubble.transform.parent = parent.transform;
-		bubble.transform.localPosition = Vector3.zero;
-		return bubble;
-	}
-
-	/// <summary>Sets a private field that only the blocked part of StartGameCR would set.</summary>
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
 	}
 
 	protected static BubbleType At(int x, int y)
