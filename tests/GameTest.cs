@@ -64,9 +64,8 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>Starts a game from the main menu's Play as the player does (tapping away the
-	/// start-of-play hint) and waits for "Ready Go" to end; then picks the board for the test:
-	/// every cell set in place to <paramref name="colour"/>, and the active ball's colour.</summary>
-	protected Main Deal(Func<int, int, BubbleType> colour, BubbleType active = BubbleType.Red)
+	/// start-of-play hint) and waits for "Ready Go" to end.</summary>
+	protected Main Play()
 	{
 		Main main = BootToMenu();
 		Tap("BTN_Play");
@@ -74,9 +73,19 @@ public abstract class GameTest : IDisposable
 		Assert.True(Host.RunUntil(() => ready() || PopupManager.Instance.GetCurrentPopup() is Popup_Tooltip, 8f));
 		if (!ready())
 		{
+			// A popup takes no close for 0.2 s after it opens.
+			Host.Run(0.3f);
 			Tap("BTN_Tooltip");
 			Assert.True(Host.RunUntil(ready, 8f));
 		}
+		return main;
+	}
+
+	/// <summary>Plays a game from the menu, then picks the board for the test: every cell set in
+	/// place to <paramref name="colour"/>, and the active ball's colour.</summary>
+	protected Main Deal(Func<int, int, BubbleType> colour, BubbleType active = BubbleType.Red)
+	{
+		Main main = Play();
 		for (int x = 0; x < 9; x++)
 		{
 			for (int y = 0; y < 23; y++)
@@ -87,6 +96,16 @@ public abstract class GameTest : IDisposable
 		main.RefreshAllBubbles();
 		main.ActiveBubble.SetType(active);
 		return main;
+	}
+
+	protected static T Current<T>() where T : FFScreen
+	{
+		return Assert.IsType<T>(ScreenManager.Instance.GetCurrentScreen());
+	}
+
+	protected static T Popup<T>() where T : FFPopup
+	{
+		return Assert.IsType<T>(PopupManager.Instance.GetCurrentPopup());
 	}
 
 	protected static BubbleType At(int x, int y)

@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs J2, J3, J4, J5, J7, J8, J10, J11 and J19: the game's own classes joined as the
-/// game joins them, on the engine stand-in.</summary>
+/// <summary>Jobs J2, J3, J4, J5, J7, J8, J9, J10, J11 and J19: games started from the menu as a
+/// player starts them, on the engine stand-in with the game's screens and popups.</summary>
 public class GameplayTests : GameTest
 {
 	/// <summary>No red near the landing cells: the hidden rows and rows 6 to 10 cycle through the
@@ -20,77 +20,58 @@ public class GameplayTests : GameTest
 		return y == 11 ? (x == 3 || x == 4 ? BubbleType.Red : BubbleType.Blue) : NoRed(x, y);
 	}
 
-	static GameObject Button(string name)
+	/// <summary>A finger down and up where the world point shows: in play it aims there and fires.</summary>
+	static void TouchAt(Vector3 world)
 	{
-		GameObject button = new GameObject(name);
-		button.AddComponent<Animation>();
-		return button;
+		Program.Touch(Main.Instance.camera.WorldToScreenPoint(world));
 	}
 
 	[Fact]
-	public void PlayAndRetrySpendALifeAndStartTheGameUpToTheMissingSubScreen()
+	public void PlayFromTheMenuSpendsALifeDealsTheBoardAndSaysReadyGo()
 	{
-		Main main = BootToMenu();
-		Button("BTN_Play");
-		Button("BTN_Retry");
-
-		main.DoButton("BTN_Play");
-		Host.Run(1.5f);
+		Main main = Play();
 
 		Assert.Equal(4, LivesManager.Instance.Lives);
-		Assert.True(main.group_Game.activeSelf);
-		Assert.Equal(40, main.DroppingBubbles.Length);
-		// ShowGame lays the camera out against the game's top sub-screen, a Resources prefab.
-		Assert.Contains(Debug.errors, e => e.Contains("at Main.StartGameCamera()"));
-
-		Host.Run(5f);
-		main.state = AppState.Rackup;
-		main.DoButton("BTN_Retry");
-		Host.Run(1.5f);
-		Assert.Equal(3, LivesManager.Instance.Lives);
+		Current<Screen_Game>();
+		Assert.True(ScreenManager.Instance.DictOfSubScreens[SubScreen.SubScreen_GameTop].activeSelf);
+		Assert.False(ScreenManager.Instance.DictOfSubScreens[SubScreen.SubScreen_MenuTop].activeSelf);
+		for (int x = 0; x < 9; x++)
+		{
+			Assert.NotEqual(BubbleType.None, At(x, 6));
+			Assert.NotEqual(BubbleType.None, At(x, 11));
+			Assert.Equal(BubbleType.None, At(x, 12));
+		}
+		GetReadyScript getReady = main.group_GetReady.GetComponent<GetReadyScript>();
+		Assert.Equal("label_go", getReady.readyPlane.GetComponent<MaterialTexture>().assetName);
+		Assert.Equal(1, StatsManager.Instance.GetStat(Stat.TotalPlays));
+		Assert.Empty(Debug.errors);
 	}
 
 	[Fact]
-	public void WithoutLivesRetryAsksForLives()
+	public void WithoutLivesPlayAsksForLives()
 	{
 		Main main = BootToMenu();
 		LivesManager.Instance.Add(-5);
-		main.state = AppState.Rackup;
 
-		Assert.Throws<ArgumentException>(() => main.DoButton("BTN_Retry"));
+		Tap("BTN_Play");
+
+		Popup<Popup_Lives>();
 		Assert.Contains("NamedEvent gameplay.roadblock.out_of_lives.hit", SwrveComponent.Instance.SDK.recorded);
-		Assert.Equal(AppState.Rackup, main.state);
+		Assert.Equal(AppState.MainMenu, main.state);
 	}
 
 	[Fact]
-	public void AFiredBallFliesSnapsToTheNearestEmptyCellAndPopsThreeOfItsColour()
+	public void ATapAimsAndFiresTheBallWhichSnapsToTheNearestEmptyCellAndPopsThreeOfItsColour()
 	{
 		Main main = Deal(RedPair);
-		Assert.Equal(BubbleType.Red, main.ActiveBubble.type);
 
-		main.FireBubble(new Vector3(0, -20, 60));
+		TouchAt(new Vector3(0, -20, 20));
 		Assert.True(Host.RunUntil(() => At(3, 11) == BubbleType.None && At(4, 11) == BubbleType.None && At(4, 12) == BubbleType.None, 3f));
 
 		Assert.Equal(BubbleType.Blue, At(5, 11));
 		Assert.Equal(300, ScoreManager.Instance.LevelScore);
 		Assert.Equal(1, main.combo);
 		Assert.Equal(1, main.ballsShot);
-	}
-
-	[Fact]
-	public void AimingWithTheMouseAndReleasingFiresTheBall()
-	{
-		Main main = Deal(RedPair);
-		Camera camera = main.camera;
-
-		Input.mousePosition = camera.WorldToScreenPoint(new Vector3(0, -20, 20));
-		Input.SetMouseButton(0, true);
-		Host.Run(0.2f);
-		Input.SetMouseButton(0, false);
-		Host.Frame(1f / 30f);
-
-		Assert.True(main.ballFiring);
-		Assert.True(Host.RunUntil(() => At(4, 11) == BubbleType.None, 3f));
 	}
 
 	[Fact]
@@ -210,17 +191,18 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
-	public void SwapExchangesTheActiveAndNextColoursButNotABombOrRainbow()
+	public void TappingTheSwapExchangesTheActiveAndNextColoursButNotABombOrRainbow()
 	{
 		Main main = Deal(NoRed);
 		BubbleType next = main.NextBubble.type;
 
-		main.SwapActive();
+		Tap("Swap");
 		Assert.Equal(next, main.ActiveBubble.type);
 		Assert.Equal(BubbleType.Red, main.NextBubble.type);
+		Assert.False(main.ballFiring);
 
 		main.ActiveBubble.SetType(BubbleType.Bomb);
-		main.SwapActive();
+		Tap("Swap");
 		Assert.Equal(BubbleType.Bomb, main.ActiveBubble.type);
 		Assert.Equal(BubbleType.Red, main.NextBubble.type);
 	}
@@ -232,9 +214,9 @@ public class GameplayTests : GameTest
 		BubbleScript lowest = BubbleManager.Instance.GetBubble(2, 10);
 		Assert.Equal(12f, main.dropDelay);
 
-		Host.Run(11f);
+		Host.Run(main.dropTime - 0.5f);
 		Assert.Equal(0, main.newLines);
-		Host.Run(1.5f);
+		Host.Run(1f);
 
 		Assert.Equal(1, main.newLines);
 		Assert.Same(lowest, BubbleManager.Instance.GetBubble(2, 11));
@@ -292,65 +274,96 @@ public class GameplayTests : GameTest
 		Assert.Equal(2, main.ColourIndex);
 	}
 
+	/// <summary>A ball on the death row: the second chance screen comes in.</summary>
+	static Screen_SecondChance ReachTheDeathRow(Main main)
+	{
+		Stack(17);
+		main.RefreshAllBubbles();
+		Assert.Equal(AppState.Pause, main.state);
+		Assert.True(Host.RunUntil(() => !Main.BlockInput, 3f));
+		return Current<Screen_SecondChance>();
+	}
+
 	[Fact]
-	public void ReachingTheDeathRowOffersTheSecondChanceOnceAndPayingClearsARow()
+	public void PayingForTheSecondChanceClearsARowAndReachingTheDeathRowAgainEndsTheGame()
 	{
 		Main main = Deal(NoRed);
-		Stack(17);
 		CurrencyManager.Instance.Add(1000);
+		ReachTheDeathRow(main);
 
-		Assert.Throws<ArgumentException>(() => main.RefreshAllBubbles());
-		Assert.Equal(AppState.Pause, main.state);
-
-		main.DoButton("BTN_SecondChance");
+		Tap("BTN_SecondChance");
 		Assert.Equal(500, CurrencyManager.Instance.Coins);
 		Assert.Equal(AppState.Game, main.state);
 		Assert.True(Host.RunUntil(() => BubbleManager.Instance.GetBubble(0, 14).WillBeDestroyed(), 2f));
 		Assert.False(main.gameover);
+		Current<Screen_Game>();
+
+		main.IncrementScore(500000);
+		Stack(17);
+		main.RefreshAllBubbles();
+		Assert.True(main.gameover);
+		Assert.Equal(100, main.coinsEarned);
 	}
 
 	[Fact]
-	public void WithoutCoinsTheSecondChanceAsksForTheCoinShop()
+	public void WithoutCoinsTheSecondChanceOpensTheCoinShop()
 	{
 		Main main = Deal(NoRed);
-		Stack(17);
-		Assert.Throws<ArgumentException>(() => main.RefreshAllBubbles());
+		ReachTheDeathRow(main);
 
-		Assert.Throws<ArgumentException>(() => main.DoButton("BTN_SecondChance"));
+		Tap("BTN_SecondChance");
+
+		Popup<Popup_Coins>();
 		Assert.Equal(500, CurrencyManager.Instance.Coins);
 		Assert.Contains("NamedEvent gameplay.roadblock.2ndchance.out_of_coins.hit", SwrveComponent.Instance.SDK.recorded);
 	}
 
 	[Fact]
-	public void DecliningTheSecondChanceEndsTheGameWithCoinsEarnedFromTheScore()
+	public void DecliningTheSecondChanceEndsTheGameTheResultsArePaidAndRetryStartsTheNext()
 	{
 		Main main = Deal(NoRed);
-		Stack(17);
-		new GameObject("AN_Timer").AddComponent<Animation>().clip = new AnimationClip();
-		Assert.Throws<ArgumentException>(() => main.RefreshAllBubbles());
+		ReachTheDeathRow(main);
 		main.IncrementScore(45678);
 
-		main.DoButton("BTN_QuitSecondChance");
-
+		Tap("BTN_QuitSecondChance");
 		Assert.True(main.gameover);
 		Assert.Equal(45, main.coinsEarned);
 		Assert.True(Host.RunUntil(() => main.state == AppState.Rackup, 3f));
+		Screen_GameOver results = Current<Screen_GameOver>();
+		Assert.True(Host.RunUntil(() => results.HasFinished, 20f));
+
+		// The level bonus of 1% a level is added to the score before it is kept.
+		Assert.Equal(46134, ScoreManager.Instance.HighScore);
+		Assert.Equal(545, CurrencyManager.Instance.Coins);
+		Assert.Equal(main.xpEarned, main.xpPercent);
 		Assert.Equal(1, PlayerPrefs.GetInt("PLAYS"));
+		Assert.Empty(Debug.errors);
+
+		Tap("BTN_Retry");
+		Assert.Equal(3, LivesManager.Instance.Lives);
+		Assert.True(Host.RunUntil(() => main.state == AppState.Game && Current<Screen_Game>() != null, 5f));
+		Assert.False(main.gameover);
+		Assert.Equal(2, main.totalGamesPlayed);
 	}
 
 	[Fact]
-	public void ReachingTheDeathRowAgainEndsTheGameWithTheCoinsCapped()
+	public void ATapSkipsTheResultsCountAndBackToMenuReturnsToTheMenu()
 	{
 		Main main = Deal(NoRed);
-		Stack(17);
-		Assert.Throws<ArgumentException>(() => main.RefreshAllBubbles());
-		main.state = AppState.Game;
-		main.IncrementScore(500000);
+		ReachTheDeathRow(main);
+		main.IncrementScore(3000);
+		Tap("BTN_QuitSecondChance");
+		Assert.True(Host.RunUntil(() => main.state == AppState.Rackup && !Main.BlockInput, 5f));
+		Screen_GameOver results = Current<Screen_GameOver>();
 
-		main.RefreshAllBubbles();
+		Program.Touch(new Vector3(320, 480, 0));
+		Assert.True(results.HasFinished);
+		Assert.Equal(503, CurrencyManager.Instance.Coins);
 
-		Assert.True(main.gameover);
-		Assert.Equal(100, main.coinsEarned);
+		Tap("BTN_BackToMenu");
+		Assert.Equal(AppState.MainMenu, main.state);
+		Current<Screen_MainMenu>();
+		Assert.False(main.group_Game.activeSelf);
 	}
 
 	[Fact]
@@ -374,62 +387,94 @@ public class GameplayTests : GameTest
 	public void PauseStopsTheTimersResumeGoesOnAfterReadyGoAndQuitReturnsToTheMenu()
 	{
 		Main main = Deal(NoRed);
-		main.Pause(false);
+		Tap("BTN_Pause");
+		Popup<Popup_Pause>();
 		float dropTime = main.dropTime;
 		Host.Run(20f);
 		Assert.Equal(dropTime, main.dropTime);
 
-		Assert.Throws<NullReferenceException>(() => main.DoButton("BTN_Pause_Resume"));
-		main.SwitchState(AppState.Game);
+		Tap("BTN_Pause_Resume");
 		Assert.Equal(AppState.Game, main.state);
 		Assert.True(main.isReadyGo);
 		Assert.True(Host.RunUntil(() => !main.isReadyGo, 4f));
 		Host.Run(1f);
 		Assert.True(main.dropTime < dropTime);
 
-		main.Pause(false);
-		Assert.Throws<ArgumentException>(() => main.DoButton("BTN_Quit_Yes"));
+		Tap("BTN_Pause");
+		Tap("BTN_Pause_Exit");
+		Popup<Popup_QuitToMenu>();
+		Tap("BTN_Quit_No");
+		Popup<Popup_Pause>();
+		Tap("BTN_Pause_Exit");
+		Tap("BTN_Quit_Yes");
 		Assert.Equal(AppState.MainMenu, main.state);
+		Assert.Empty(PopupManager.Instance.Stack);
+		Current<Screen_MainMenu>();
 		Assert.Equal(BubbleType.None, At(1, 7));
 		Assert.False(main.group_Game.activeSelf);
 	}
 
 	[Fact]
-	public void GoingToTheBackgroundAsksToPauseARunningGame()
+	public void GoingToTheBackgroundPausesARunningGameAndSaves()
 	{
 		Main main = Deal(NoRed);
 
 		Host.Pause(true);
 
-		Assert.Contains(Debug.errors, e => e.Contains("at Main.Pause(Boolean showPopup)"));
+		Assert.Equal(AppState.Pause, main.state);
+		Popup<Popup_Pause>();
 		Assert.Equal(1, PlayerPrefs.GetInt("XP_LEVEL"));
 	}
 
+	static void BackKey()
+	{
+		Input.SetKey(KeyCode.Escape, true);
+		Input.SetKey(KeyCode.Escape, false);
+		Host.Run(0.5f);
+	}
+
 	[Fact]
-	public void TheBackKeyAsksToPauseAGameAndQuitsFromTheMenu()
+	public void TheBackKeyPausesAGameAsksToQuitAndQuitsFromTheMenu()
 	{
 		Main main = Deal(NoRed);
-		Input.SetKey(KeyCode.Escape, true);
-		Input.SetKey(KeyCode.Escape, false);
-		Host.Frame(1f / 30f);
-		Assert.Contains(Debug.errors, e => e.Contains("at Main.Pause(Boolean showPopup)") && e.Contains("at AndroidHelper.Update()"));
 
-		main.state = AppState.MainMenu;
-		Input.SetKey(KeyCode.Escape, true);
-		Input.SetKey(KeyCode.Escape, false);
-		Host.Frame(1f / 30f);
+		BackKey();
+		Popup<Popup_Pause>();
+		BackKey();
+		Popup<Popup_QuitToMenu>();
+		BackKey();
+		Assert.Equal(AppState.MainMenu, main.state);
+		Assert.True(Host.RunUntil(() => !Main.BlockInput, 2f));
+		Assert.False(Application.quitRequested);
+
+		BackKey();
 		Assert.True(Application.quitRequested);
 	}
 
 	[Fact]
-	public void AFirstStartBeginsTheTutorialGameWithTheLevelPatternUpToTheMissingSubScreen()
+	public void AFirstStartPlaysTheTutorialOnTheLevelPatternToTheEndOfItsGame()
 	{
 		Main main = Boot();
-
-		Assert.False(main.TutorialCompleted);
 		Assert.Contains("NamedEvent tutorial.start", SwrveComponent.Instance.SDK.recorded);
-		Assert.Equal("111222333 112233444 223344551 334455112 445511223 000550000", GameManifest.Instance.GetBubblePattern());
-		Assert.True(main.group_Game.activeSelf);
-		Assert.Contains(Debug.errors, e => e.Contains("at Main.StartGameCamera()") && e.Contains("at Main.Start()"));
+		Assert.True(Host.RunUntil(() => main.state == AppState.Tutorial_A_1, 3f));
+		// The bundled pattern "111222333 112233444 223344551 334455112 445511223 000550000".
+		Assert.Equal(new[] { BubbleType.Blue, BubbleType.Green, BubbleType.Red }, new[] { At(0, 6), At(3, 6), At(8, 6) });
+		Assert.Equal(BubbleType.Purple, At(4, 11));
+		Assert.Equal(BubbleType.None, At(0, 11));
+
+		Tap("BTN_Tutorial_A_1");
+		Assert.True(Host.RunUntil(() => main.state == AppState.Tutorial_A_2, 3f));
+		TouchAt(new Vector3(0, 0, 20));
+		Assert.True(Host.RunUntil(() => main.state == AppState.Tutorial_A_3, 3f));
+		Assert.Equal(1, main.ballsShot);
+		Assert.True(Host.RunUntil(() => main.state == AppState.Tutorial_A_4, 6f));
+		Tap("BTN_Tutorial_A_4");
+		Assert.True(Host.RunUntil(() => main.state == AppState.Game && main.ballReady && !main.isReadyGo, 6f));
+
+		Assert.True(Host.RunUntil(() => main.state == AppState.Rackup, 200f, 0.1f));
+		Assert.True(main.TutorialCompleted);
+		Assert.Equal(1, PlayerPrefs.GetInt("TUTORIAL_COMPLETED"));
+		Current<Screen_GameOver>();
+		Assert.Empty(Debug.errors);
 	}
 }
