@@ -36,6 +36,20 @@ public class BootTests : GameTest
 	}
 
 	[Fact]
+	public void AReturningPlayersStartShowsTheMainMenuWithItsTopAndLogsNoError()
+	{
+		BootToMenu();
+		Host.Run(1f);
+
+		Current<Screen_MainMenu>();
+		Assert.True(ScreenManager.Instance.DictOfSubScreens[SubScreen.SubScreen_MenuTop].activeSelf);
+		Assert.False(ScreenManager.Instance.DictOfSubScreens[SubScreen.SubScreen_GameTop].activeSelf);
+		Assert.Equal("5", GameObject.Find("GO_MenuLife").GetComponent<TextMesh>().text);
+		Assert.Empty(PopupManager.Instance.Stack);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
 	public void TheAtlasMeshesAreImportedFromTheObjTextsOfTheMeshFile()
 	{
 		Main main = Boot();

@@ -1,7 +1,6 @@
 // Progress jobs on the stand-in: powerups (J6), tooltips (J12), lives (J13), deep links (J20),
-// settings (J21), saving (J22) and stats (J23), through the game's own classes with the bundled
-// swrve_manifest defaults. Screens and popups from Resources ("UI/...") have no prefab here and
-// instantiating them throws: where that stops a job, the test checks what it did up to that step.
+// settings (J21), saving (J22) and stats (J23), through the game's screens, popups and buttons
+// with the bundled swrve_manifest defaults.
 using System;
 using System.Collections.Generic;
 using MiniJSON;
@@ -40,43 +39,89 @@ public class ProgressTests : GameTest
 
 	// ---------------------------------------------------------------- J6 powerups
 
-	[Fact]
-	public void PowerupsAreBoughtAndUnlockedWithCoins()
+	/// <summary>Waits until taps are taken again: a screen blocks input while it comes in, and a
+	/// popup takes no close for 0.2 s after it opens.</summary>
+	static void Settle()
 	{
-		Main main = BootToMenu();
-		Assert.Equal(500, Coins);
+		Host.Run(0.3f);
+		Assert.True(Host.RunUntil(() => !Main.BlockInput, 3f));
+	}
 
-		Powerups.PurchasingType = PowerupType.Bomb;
-		// Then Popup_PowerupPurchased is pushed: no prefab.
-		Assert.Throws<ArgumentException>(() => main.DoButton("BTN_BuyPowerup"));
+	[Fact]
+	public void ATapOnAnUnlockedBoostWithNoneOwnedOffersItAndTheBoughtOneIsLoaded()
+	{
+		PlayerPrefs.SetInt("PUPUNLOCKED_1", 1);
+		PlayerPrefs.SetInt("PUPACTIVE_1", 0);
+		Main main = Play();
+
+		Tap("BTN_Powerup_Game_Bomb");
+		Settle();
+		Current<Screen_Powerup>();
+		Popup<Popup_PowerupBuy>();
+		Assert.Equal(AppState.Pause, main.state);
+		Tap("BTN_BuyPowerup");
 		Assert.Equal(200, Coins);
 		Assert.Equal(3, Powerups.GetAmount(PowerupType.Bomb));
 		Assert.Contains("Purchase Bomb coins 300 x1", Recorded);
+		Popup<Popup_PowerupPurchased>();
 
-		CurrencyManager.Instance.Add(1300);
-		Powerups.PurchasingType = PowerupType.Shield;
-		// Then Popup_PowerupUnlocked is pushed: no prefab.
-		Assert.Throws<ArgumentException>(() => main.DoButton("BTN_UnlockPowerup"));
+		Settle();
+		Tap("BTN_PurchasedPowerup");
+		Assert.Equal(BubbleType.Bomb, main.ActiveBubble.type);
+		Assert.True(Host.RunUntil(() => main.state == AppState.Game && main.ballReady && !main.isReadyGo, 5f));
+		Current<Screen_Game>();
+		Assert.Empty(PopupManager.Instance.Stack);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void ALockedBoostIsUnlockedWithCoinsAndItsTipHandsItOn()
+	{
+		Main main = Play();
+		CurrencyManager.Instance.Add(1000);
+		// A locked tab keeps its collider off; the game dispatches the tab by name.
+		main.DoButton("BTN_Powerup_Game_Shield");
+		Settle();
+		Popup<Popup_PowerupUnlock>();
+
+		Tap("BTN_UnlockPowerup");
 		Assert.Equal(0, Coins);
 		Assert.True(Powerups.IsUnlocked(PowerupType.Shield));
 		Assert.Equal(1, Powerups.GetAmount(PowerupType.Shield));
 		Assert.Contains("Purchase Shield coins 1500 x1", Recorded);
+		Popup<Popup_PowerupUnlocked>();
+
+		Settle();
+		Tap("BTN_ContinuePowerup");
+		Assert.True(Host.RunUntil(() => PopupManager.Instance.GetCurrentPopup() is Popup_Tooltip, 2f));
+		Assert.Equal(TooltipType.Shield, Popup<Popup_Tooltip>().TooltipType);
+		Settle();
+		Tap("BTN_Tooltip");
+		Assert.True(main.barrier.activeSelf);
+		Assert.Equal(0, Powerups.GetAmount(PowerupType.Shield));
 	}
 
 	[Fact]
-	public void PowerupPurchasesWithoutEnoughCoinsAskForCoinsAndChangeNothing()
+	public void WithoutEnoughCoinsTheBoostPopupsOpenTheCoinShopAndChangeNothing()
 	{
-		Main main = BootToMenu();
-		Powerups.PurchasingType = PowerupType.Rainbow;
-		// Popup_Coins is pushed (no prefab) for the 1500 unlock price.
-		Assert.Throws<ArgumentException>(() => main.DoButton("BTN_UnlockPowerup"));
+		PlayerPrefs.SetInt("PUPUNLOCKED_1", 1);
+		PlayerPrefs.SetInt("PUPACTIVE_1", 0);
+		Main main = Play();
 		CurrencyManager.Instance.Add(-400);
-		Powerups.PurchasingType = PowerupType.Bomb;
-		Assert.Throws<ArgumentException>(() => main.DoButton("BTN_BuyPowerup"));
+
+		Tap("BTN_Powerup_Game_Bomb");
+		Settle();
+		Tap("BTN_BuyPowerup");
+		Popup<Popup_Coins>();
+		Settle();
+		Tap("BTN_PopupClose");
+		Popup<Popup_PowerupBuy>();
+		Settle();
+		Tap("BTN_GetCoins");
+		Popup<Popup_Coins>();
 
 		Assert.Equal(100, Coins);
-		Assert.Equal(-1, Powerups.GetAmount(PowerupType.Rainbow));
-		Assert.Equal(-1, Powerups.GetAmount(PowerupType.Bomb));
+		Assert.Equal(0, Powerups.GetAmount(PowerupType.Bomb));
 		Assert.DoesNotContain(Recorded, r => r.StartsWith("Purchase"));
 	}
 
@@ -104,9 +149,9 @@ public class ProgressTests : GameTest
 		Powerups.Unlock(PowerupType.Rainbow);
 		BubbleType colour = main.ActiveBubble.type;
 
-		main.DoButton("BTN_Powerup_Game_Rainbow");
+		Tap("BTN_Powerup_Game_Rainbow");
 		Assert.Equal(BubbleType.Rainbow, main.ActiveBubble.type);
-		main.DoButton("BTN_Powerup_Game_Rainbow");
+		Tap("BTN_Powerup_Game_Rainbow");
 		Assert.Equal(colour, main.ActiveBubble.type);
 		Assert.Equal(1, Powerups.GetAmount(PowerupType.Rainbow));
 
@@ -176,15 +221,16 @@ public class ProgressTests : GameTest
 		Powerups.Add(PowerupType.Bomb, 4);
 		for (int i = 0; i < 3; i++)
 		{
-			main.DoButton("BTN_Powerup_Game_Bomb");
+			Tap("BTN_Powerup_Game_Bomb");
 			Assert.Equal(BubbleType.Bomb, main.ActiveBubble.type);
 			main.FireBubble(new Vector3(0, -20, 40));
 			Host.Run(1.5f);
 		}
 
-		// bomb_max_usage is 3: the fourth tap pauses for Popup_PowerupMaxed (pushing Popup_Pause
-		// first, which has no prefab) instead of loading a bomb.
-		Assert.Throws<ArgumentException>(() => main.DoButton("BTN_Powerup_Game_Bomb"));
+		// bomb_max_usage is 3: the fourth tap pauses and says so instead of loading a bomb.
+		Tap("BTN_Powerup_Game_Bomb");
+		Popup<Popup_PowerupMaxed>();
+		Assert.Equal(AppState.Pause, main.state);
 		Assert.NotEqual(BubbleType.Bomb, main.ActiveBubble.type);
 		Assert.Equal(2, Powerups.GetAmount(PowerupType.Bomb));
 	}
@@ -194,19 +240,21 @@ public class ProgressTests : GameTest
 	[Fact]
 	public void TheUnseenTipWithTheHighestPriorityIsShownOnce()
 	{
-		BootToMenu();
-		StatsManager.Instance.SetStat(Stat.TotalPlays, 2);
-		Assert.Equal(TooltipType.Swap, TooltipManager.Instance.CheckTooltips(true));
-		Assert.Equal(TooltipType.XP, TooltipManager.Instance.CheckTooltips(false));
+		StatsManager.Instance.SetStat(Stat.TotalPlays, 1);
+		Main main = BootToMenu();
+		Tap("BTN_Play");
+		Assert.True(Host.RunUntil(() => PopupManager.Instance.GetCurrentPopup() is Popup_Tooltip, 5f));
+		Assert.Equal(TooltipType.Swap, Popup<Popup_Tooltip>().TooltipType);
+		Assert.Equal(AppState.Pause, main.state);
+		Settle();
+		Tap("BTN_Tooltip");
+		Assert.True(Host.RunUntil(() => main.state == AppState.Game && main.ballReady, 5f));
 
-		// What Popup_Tooltip.Setup does when the tip is shown.
-		TooltipManager.Instance.DictionaryOfTips[TooltipType.Swap] = true;
-		TooltipManager.Instance.RecordSeen();
-		Assert.Equal(TooltipType.Wall, TooltipManager.Instance.CheckTooltips(true));
-
-		Restart();
+		main = Restart();
 		Assert.Equal(1, PlayerPrefs.GetInt("Swap"));
-		Assert.Equal(TooltipType.Wall, TooltipManager.Instance.CheckTooltips(true));
+		Tap("BTN_Play");
+		Assert.True(Host.RunUntil(() => PopupManager.Instance.GetCurrentPopup() is Popup_Tooltip, 5f));
+		Assert.Equal(TooltipType.Wall, Popup<Popup_Tooltip>().TooltipType);
 	}
 
 	[Fact]
@@ -288,16 +336,26 @@ public class ProgressTests : GameTest
 	}
 
 	[Fact]
-	public void BuyingLivesStopsAtTheMissingLivesPopup()
+	public void LivesAreRefilledWithCoinsOnTheLivesPopupAndWithoutCoinsItOpensTheCoinShop()
 	{
-		Main main = BootToMenu();
+		BootToMenu();
 		LivesManager.Instance.Add(-3, false);
 
-		// The button sits on Popup_Lives, whose prefab is not here: the first thing it reads is
-		// that popup, so nothing is spent and the refill (done by the popup) does not start.
-		Assert.Throws<NullReferenceException>(() => main.DoButton("BTN_BuyLives"));
-		Assert.Equal(500, Coins);
-		Assert.Equal(2, Lives);
+		Tap("BTN_AddLives");
+		Popup<Popup_Lives>();
+		Settle();
+		Tap("BTN_BuyLives");
+		Assert.Equal(0, Coins);
+		Assert.True(Host.RunUntil(() => Lives == 5, 5f));
+		Assert.True(Host.RunUntil(() => PopupManager.Instance.Stack.Count == 0, 2f));
+
+		LivesManager.Instance.Add(-1, false);
+		Tap("BTN_AddLives");
+		Settle();
+		Tap("BTN_BuyLives");
+		Popup<Popup_Coins>();
+		Assert.Equal(4, Lives);
+		Assert.Empty(Debug.errors);
 	}
 
 	[Fact]
@@ -317,11 +375,6 @@ public class ProgressTests : GameTest
 		LivesManager.Instance.RemoveLife();
 		Host.Run(5.1f);
 		LivesManager.Instance.RemoveLife();
-		Assert.Equal(0, Lives);
-
-		// With no lives, Play asks for Popup_Lives (no prefab).
-		Assert.Throws<ArgumentException>(() => main.DoButton("BTN_Play"));
-		Assert.Contains("NamedEvent gameplay.roadblock.out_of_lives.hit", Recorded);
 		Assert.Equal(0, Lives);
 	}
 
@@ -354,11 +407,10 @@ public class ProgressTests : GameTest
 		Assert.Equal(new[] { "http://news.example/bubbles" }, NativeDevice.openedPages);
 		Assert.Contains("purchaseProduct bubblepackfree2", GoogleIAB.calls);
 
-		// A push notification opened: the coin shop popup is pushed, which has no prefab; DeepLink
-		// catches that and logs it.
+		// A push notification opened: the coin shop.
 		Dictionary<string, object> push = new Dictionary<string, object> { { "deeplink", Link("{\"navigation\":\"coin_shop\"}") } };
 		SwrveComponent.Instance.SDK.PushNotificationListener.OnOpenedFromPushNotification(push);
-		Assert.Equal("***CAUGHT***", Debug.logs[Debug.logs.Count - 1]);
+		Popup<Popup_Coins>();
 	}
 
 	[Fact]
@@ -381,6 +433,13 @@ public class ProgressTests : GameTest
 
 	// ---------------------------------------------------------------- J21 settings
 
+	/// <summary>Slides the settings buttons out of the menu's options button.</summary>
+	static void OpenOptions()
+	{
+		Tap("BTN_Options");
+		Host.Run(0.5f);
+	}
+
 	[Fact]
 	public void SettingsFlipAndPersist()
 	{
@@ -393,9 +452,10 @@ public class ProgressTests : GameTest
 		Assert.True(main.music && main.sound && main.notifications);
 		Assert.NotNull(NativeDevice.pushToken);
 
-		main.DoButton("BTN_Music");
-		main.DoButton("BTN_SFX");
-		main.DoButton("BTN_Notifications");
+		OpenOptions();
+		Tap("BTN_Music");
+		Tap("BTN_SFX");
+		Tap("BTN_Notifications");
 		Assert.False(music.isPlaying);
 		Assert.Null(NativeDevice.pushToken);
 
@@ -403,7 +463,8 @@ public class ProgressTests : GameTest
 		Assert.False(main.music);
 		Assert.False(main.sound);
 		Assert.False(main.notifications);
-		main.DoButton("BTN_Notifications");
+		OpenOptions();
+		Tap("BTN_Notifications");
 		Assert.NotNull(NativeDevice.pushToken);
 	}
 
@@ -428,7 +489,8 @@ public class ProgressTests : GameTest
 		}
 
 		Host.Pause(false);
-		main.DoButton("BTN_Notifications");
+		OpenOptions();
+		Tap("BTN_Notifications");
 		Assert.Empty(NativeDevice.scheduled);
 		Host.Pause(true);
 		Assert.Empty(NativeDevice.scheduled);
@@ -445,11 +507,9 @@ public class ProgressTests : GameTest
 		Powerups.Unlock(PowerupType.Shield);
 		Powerups.Add(PowerupType.Rainbow, 2);
 		main.IncrementXP(150);
-		main.DoButton("BTN_SFX");
+		OpenOptions();
+		Tap("BTN_SFX");
 		ScoreManager.Instance.LevelScore = 4200;
-		// The tournament score is saved, then the current screen (none here) is read; a second call
-		// finds the tournament score already equal and goes on to the high score.
-		Assert.Throws<NullReferenceException>(() => ScoreManager.Instance.GameOver());
 		ScoreManager.Instance.GameOver();
 		StatsManager.Instance.IncrementStat(Stat.TotalPlays);
 
@@ -475,10 +535,8 @@ public class ProgressTests : GameTest
 	[Fact]
 	public void TotalPlaysCountsGamesGatesTipsAndIsSavedOnPause()
 	{
-		BootToMenu();
-		// Main.StartGameCR makes this call for each game started, after pushing Screen_Game (no
-		// prefab here, so a game started here does not reach it).
-		StatsManager.Instance.IncrementStat(Stat.TotalPlays);
+		Play();
+		Assert.Equal(1, StatsManager.Instance.GetStat(Stat.TotalPlays));
 		Assert.Equal(TooltipType.NONE, TooltipManager.Instance.CheckTooltips(false));
 		Assert.Equal(2, StatsManager.Instance.IncrementStat(Stat.TotalPlays));
 		Assert.Equal(TooltipType.XP, TooltipManager.Instance.CheckTooltips(false));
