@@ -72,7 +72,6 @@ public static class Program
 		new GameObject("GameManifest").AddComponent<GameManifest>();
 	}
 
-	static bool BlockInputNow() => global::Main.BlockInput;
 	/// <summary>One line of the phone's input.</summary>
 	public static void Command(string line)
 	{
@@ -100,13 +99,6 @@ public static class Program
 			case "foreground":
 				Host.Pause(words[0] == "background");
 				Host.Frame(FrameTime);
-				break;
-			case "debug":
-				{
-					Main m = global::Main.Instance;
-					Console.WriteLine($"DEBUG state={m.state} ready={m.ballReady} firing={m.ballFiring} readyGo={m.isReadyGo} dot={m.dotReflection.GetDotActive()} faded={m.dotReflection.faded} cam={m.camera.transform.position} ortho={m.camera.orthographicSize} active={m.ActiveBubble.transform.position} dotpos={m.dotReflection.transform.position} block={BlockInputNow()}");
-					if (m.TutorialPanel != null) foreach (Transform t in m.TutorialPanel.FocusBubbles) Console.WriteLine("  focus " + t.position + " " + t.localScale + " " + t.name);
-				}
 				break;
 			case "print":
 				Report();
