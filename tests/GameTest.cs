@@ -125,6 +125,13 @@ public abstract class GameTest : IDisposable
 
 	public virtual void Dispose()
 	{
+		// A popup lets go of the game's static events in its OnDestroy, which reaches the managers:
+		// the popups close while those are up, as they would before a phone's process ends.
+		if (Main.Instance != null)
+		{
+			PopupManager.Instance.PopAll();
+			Host.Frame(1f / 30f);
+		}
 		Host.Reset();
 		Directory.Delete(dataPath, true);
 	}
