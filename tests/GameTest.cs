@@ -28,6 +28,7 @@ public abstract class GameTest : IDisposable
 	{
 		Main.BlockInput = false;
 		FB.Logout();
+		FB.SignInAs(null, null);
 		FB.calls.Clear();
 		FB.dialogFriends.Clear();
 		GoogleIAB.owned.Clear();
@@ -64,10 +65,11 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>Starts a game from the main menu's Play as the player does (tapping away the
-	/// start-of-play hint) and waits for "Ready Go" to end.</summary>
-	protected Main Play()
+	/// start-of-play hint) and waits for "Ready Go" to end; boots to the menu first unless
+	/// <paramref name="main"/> is at it.</summary>
+	protected Main Play(Main main = null)
 	{
-		Main main = BootToMenu();
+		main = main ?? BootToMenu();
 		Tap("BTN_Play");
 		Func<bool> ready = () => main.state == AppState.Game && main.ballReady && !main.isReadyGo;
 		Assert.True(Host.RunUntil(() => ready() || PopupManager.Instance.GetCurrentPopup() is Popup_Tooltip, 8f));
@@ -96,6 +98,32 @@ public abstract class GameTest : IDisposable
 		main.RefreshAllBubbles();
 		main.ActiveBubble.SetType(active);
 		return main;
+	}
+
+	/// <summary>Hangs blue bubbles in column 0 from row 11 down to <paramref name="row"/>.</summary>
+	protected static void Stack(int row)
+	{
+		for (int y = 11; y <= row; y++)
+		{
+			BubbleManager.Instance.GetBubble(0, y).Go(0, y, BubbleType.Blue, PowerupType.NONE);
+		}
+	}
+
+	/// <summary>A ball on the death row: the second chance screen comes in.</summary>
+	protected static Screen_SecondChance ReachTheDeathRow(Main main)
+	{
+		Stack(17);
+		main.RefreshAllBubbles();
+		Assert.Equal(AppState.Pause, main.state);
+		Assert.True(Host.RunUntil(() => !Main.BlockInput, 3f));
+		return Current<Screen_SecondChance>();
+	}
+
+	/// <summary>Slides the settings buttons out of the menu's options button.</summary>
+	protected static void OpenOptions()
+	{
+		Tap("BTN_Options");
+		Host.Run(0.5f);
 	}
 
 	protected static T Current<T>() where T : FFScreen

@@ -236,15 +236,6 @@ public class GameplayTests : GameTest
 		Assert.Equal(1f, main.dropDelay);
 	}
 
-	/// <summary>Hangs blue bubbles in column 0 from row 11 down to <paramref name="row"/>.</summary>
-	static void Stack(int row)
-	{
-		for (int y = 11; y <= row; y++)
-		{
-			BubbleManager.Instance.GetBubble(0, y).Go(0, y, BubbleType.Blue, PowerupType.NONE);
-		}
-	}
-
 	[Fact]
 	public void ABubbleOnTheWarningRowShowsTheGlass()
 	{
@@ -272,16 +263,6 @@ public class GameplayTests : GameTest
 		Assert.Equal(20000, main.CurrentProgressionLimit);
 		main.IncrementScore(10000);
 		Assert.Equal(2, main.ColourIndex);
-	}
-
-	/// <summary>A ball on the death row: the second chance screen comes in.</summary>
-	static Screen_SecondChance ReachTheDeathRow(Main main)
-	{
-		Stack(17);
-		main.RefreshAllBubbles();
-		Assert.Equal(AppState.Pause, main.state);
-		Assert.True(Host.RunUntil(() => !Main.BlockInput, 3f));
-		return Current<Screen_SecondChance>();
 	}
 
 	[Fact]

@@ -1,6 +1,6 @@
-// The online jobs (J1 online part, J9, J14-J18) run through the game's own code against the game
-// server stand-in (stubs/GameServer.cs) started by each test, with the Facebook, billing and device
-// stand-ins. Screens and popups from Resources have no prefab here: a job is run up to such a step.
+// The online jobs (J1 online part, J9, J14-J18) run through the game's screens, popups and buttons
+// against the game server stand-in (stubs/GameServer.cs) started by each test, with the Facebook,
+// billing and device stand-ins.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,7 +45,7 @@ public class OnlineTests : GameTest
 	{
 		Main main = BootToMenu();
 		FB.SignInAs(Ann, "tok-ann");
-		main.DoButton("BTN_Login");
+		Tap("BTN_Login");
 		string[] chain = { "register", "getusers", "getscores", "getlives", "getrequests", "getsendusers", "getrequestusers" };
 		Assert.True(Host.RunUntil(() => chain.All(answered.Contains), 5f));
 		return main;
@@ -79,109 +79,178 @@ public class OnlineTests : GameTest
 		Assert.Equal(Gender.female, SocialNetworkingManager.Instance.UserGender);
 		Assert.Equal(new[] { "Bob Stone 3000", "Ann Lee 1200", "Cat Moss 800" }, UserManager.Instance.GetSortedListOfUsers(10).Select(u => u.name + " " + u.score));
 		Assert.Equal(1200, ScoreManager.Instance.TournamentScore);
+		FBLeaderboardScript[] rows = Current<Screen_MainMenu>().socialList.GetComponentsInChildren<FBLeaderboardScript>();
+		Assert.Equal(new[] { "Bob Stone", "Ann Lee", "Cat Moss" }, rows.Select(r => r.L_Name.text));
+		Assert.Equal("3,000", rows[0].L_Score.text);
+		Assert.Empty(Debug.errors);
 	}
 
 	[Fact]
-	public void LivesAreSentToAndRequestedFromFriends()
+	public void ALoginWithNoAccountChosenStaysSignedOut()
+	{
+		BootToMenu();
+
+		Tap("BTN_Login");
+		Host.Run(1f);
+
+		Assert.False(FB.IsLoggedIn);
+		Assert.Null(server.GetAccount(Ann).Joined);
+		Assert.DoesNotContain("register", answered);
+		Assert.Empty(Debug.errors);
+	}
+
+	/// <summary>Waits until a popup that has just opened takes taps.</summary>
+	static void Settle()
+	{
+		Host.Run(0.3f);
+		Assert.True(Host.RunUntil(() => !Main.BlockInput && !PopupManager.Instance.IsBlocked, 3f));
+	}
+
+	[Fact]
+	public void LivesAreSentFromTheLeaderboardAndRequestedThroughTheFriendPicker()
 	{
 		SignIn();
+		Settle();
 
-		SocialNetworkingManager.Instance.SendLives(new List<string> { Bob }, false);
-		SocialNetworkingManager.Instance.RequestLives(new List<string> { Cat });
-		Assert.True(Host.RunUntil(() => answered.Contains("postsend") && answered.Contains("postrequest") && answered.Count(id => id == "getsendusers") == 2 && answered.Count(id => id == "getrequestusers") == 2, 5f));
+		Tap("BTN_Leaderboard_" + Bob + "-SendLife");
+		Popup<Popup_FriendPicker>();
+		Settle();
+		// The friend the leaderboard row is for is left off the list and always sent to; the
+		// others start picked, and a tap unpicks one.
+		Assert.Null(GameObject.Find("BTN_FriendCell_" + Bob));
+		Tap("BTN_FriendCell_" + Cat);
+		Tap("BTN_Picker_Send");
+		Assert.True(Host.RunUntil(() => answered.Contains("postsend"), 5f));
+		PopupManager.Instance.PopAll();
+		Settle();
+
+		Tap("BTN_RequestLives");
+		Popup<Popup_FriendPicker>();
+		Settle();
+		Tap("BTN_FriendCell_" + Bob);
+		Tap("BTN_Picker_Request");
+		Assert.True(Host.RunUntil(() => answered.Contains("postrequest"), 5f));
 
 		GameServer.LifeEntry life = Assert.Single(server.Lives);
-		GameServer.RequestEntry request = Assert.Single(server.Requests);
 		Assert.Equal(new[] { Ann, Bob }, new[] { life.From, life.To });
+		GameServer.RequestEntry request = Assert.Single(server.Requests);
 		Assert.Equal(new[] { Ann, Cat }, new[] { request.From, request.To });
-		Assert.Equal(new[] { Cat }, UserManager.Instance.SendUsers.Keys);
-		Assert.Equal(new[] { Bob }, UserManager.Instance.RequestUsers.Select(u => u.ID));
 		Assert.Contains(Bob, PlayerPrefs.GetString("LifeSendEligble"));
+		Assert.Empty(Debug.errors);
 	}
 
 	[Fact]
-	public void TheLifeFeedIsPolledAndAcceptingStopsAtTheMissingFeedPopup()
+	public void TheLifeFeedOpensAfterLoginAndAcceptingAllTakesTheLivesAndAnswersTheRequest()
 	{
 		server.AddFacebookUser(Dan, "Dan Oak", "dan@mail.example", "male", "tok-dan", true);
 		server.AddFriendship(Ann, Dan);
 		server.SendLife(Bob, Ann);
 		server.SendLife(Dan, Ann);
 		server.RequestLife(Cat, Ann);
-		Main main = SignIn();
+		// A player who has two lives left.
+		PlayerPrefs.SetInt("NEW_USER", 1);
+		PlayerPrefs.SetInt("LIFE_COUNT", 2);
+		SignIn();
 
-		Assert.Equal(new[] { Bob, Dan }, LivesManager.Instance.LivesReceived.Select(l => l.userFacebookID).OrderBy(id => id));
-		Assert.Equal(Cat, Assert.Single(LivesManager.Instance.LivesRequested).userFacebookID);
-		// Accepting is done by Popup_LifeFeed, whose prefab is not here.
-		Assert.Throws<NullReferenceException>(() => main.DoButton("BTN_AcceptAllLives"));
-		Assert.DoesNotContain(server.Lives, l => l.Received);
+		Assert.True(Host.RunUntil(() => PopupManager.Instance.GetCurrentPopup() is Popup_LifeFeed, 3f));
+		Settle();
+		Tap("BTN_AcceptAllLives");
+		Assert.True(Host.RunUntil(() => server.Lives.Count(l => l.Received) == 2 && server.Requests.All(r => r.Answered), 5f));
+
+		Assert.Equal(4, LivesManager.Instance.Lives);
+		Assert.Contains(server.Lives, l => l.From == Ann && l.To == Cat);
+		Assert.Empty(Debug.errors);
 	}
 
-	/// <summary>Boots to the menu and waits for the store's products; returns the coins held.</summary>
-	int BootToStore()
+	/// <summary>Boots to the menu, waits for the store's products and opens the coin shop; returns
+	/// the coins held.</summary>
+	int OpenTheCoinShop()
 	{
 		BootToMenu();
 		Assert.True(Host.RunUntil(() => IAPManager.Instance.Products.Count > 0, 2f));
+		Tap("BTN_AddCoins");
+		Popup<Popup_Coins>();
+		Settle();
 		return CurrencyManager.Instance.Coins;
 	}
 
 	[Fact]
 	public void ACoinPackPurchaseIsVerifiedByTheServerAndPaid()
 	{
-		int coins = BootToStore();
+		int coins = OpenTheCoinShop();
 
 		GoogleIAB.ApprovePurchasesForTest(1);
-		IAPManager.Instance.Purchase("bubblepackfree1");
+		Tap("BTN_IAP_1");
 		Assert.True(Host.RunUntil(() => answered.Contains("iap"), 5f));
 
 		GameServer.PurchaseEntry purchase = Assert.Single(server.Purchases);
 		Assert.Equal("bubblepackfree1", purchase.Product);
 		Assert.True(purchase.Accepted);
 		Assert.Empty(GoogleIAB.owned);
-		Assert.Equal(coins + 1000, CurrencyManager.Instance.Coins);
+		Assert.True(Host.RunUntil(() => CurrencyManager.Instance.Coins == coins + 1000, 5f));
 		Assert.Equal(string.Empty, PlayerPrefs.GetString("IAP_TransitJson"));
 	}
 
 	[Fact]
-	public void AReceiptTheServerDidNotGetIsResentOnTheNextStart()
+	public void AReceiptTheServerDidNotAnswerIsResentOnTheNextStart()
 	{
-		Program.PointOutsideHostsAt("http://127.0.0.1:9");
-		int coins = BootToStore();
+		server.Hang("api/purchase");
+		int coins = OpenTheCoinShop();
 		GoogleIAB.ApprovePurchasesForTest(1);
-		IAPManager.Instance.Purchase("bubblepackfree2");
-		Assert.True(Host.RunUntil(() => failed.Contains("iap: No Internet Connection"), 2f));
+		Tap("BTN_IAP_2");
+		// A post times out after 60 s.
+		Assert.True(Host.RunUntil(() => failed.Contains("iap: Request timed out..."), 70f, 1f));
 		string pending = PlayerPrefs.GetString("IAP_TransitJson");
 
-		Program.PointOutsideHostsAt(server.Url);
+		using GameServer next = GameServer.Start();
+		Program.PointOutsideHostsAt(next.Url);
 		Restart();
 		Assert.True(Host.RunUntil(() => answered.Contains("iap"), 5f));
 
 		Assert.Contains("bubblepackfree2", pending);
-		Assert.True(Assert.Single(server.Purchases).Accepted);
+		Assert.True(Assert.Single(next.Purchases).Accepted);
 		Assert.Equal(coins + 2250, CurrencyManager.Instance.Coins);
 		Assert.Equal(string.Empty, PlayerPrefs.GetString("IAP_TransitJson"));
 	}
 
 	[Fact]
-	public void AnUnpaidPurchasePaysNothingAndReportsTheFailure()
+	public void AnUnpaidPurchasePaysNothingAndShowsTheFailure()
 	{
-		int failures = 0;
-		Action onFailure = () => failures++;
-		IAPManager.purchaseFailedEvent += onFailure;
-		try
-		{
-			int coins = BootToStore();
+		int coins = OpenTheCoinShop();
 
-			IAPManager.Instance.Purchase("bubblepackfree1");
-			Assert.True(Host.RunUntil(() => failures > 0, 2f));
+		Tap("BTN_IAP_1");
+		Assert.True(Host.RunUntil(() => PopupManager.Instance.GetCurrentPopup() is Popup_Template, 2f));
 
-			Assert.Equal(coins, CurrencyManager.Instance.Coins);
-			Assert.Empty(server.Purchases);
-			Assert.Contains("NamedEvent monetization.store.purchase_failed", SwrveComponent.Instance.SDK.recorded);
-		}
-		finally
-		{
-			IAPManager.purchaseFailedEvent -= onFailure;
-		}
+		Host.Run(1f);
+		Assert.Equal(coins, CurrencyManager.Instance.Coins);
+		Assert.Empty(server.Purchases);
+		Assert.Contains("NamedEvent monetization.store.purchase_failed", SwrveComponent.Instance.SDK.recorded);
+	}
+
+	[Fact]
+	public void LastWeeksWinnersShowAtTheNextLoginAndCollectPaysThePlayersPrize()
+	{
+		server.SetTournament("week-1", DateTime.UtcNow.AddDays(7));
+		server.AddScore(Ann, 5000);
+		server.AddScore(Bob, 3000);
+		server.AddScore(Cat, 800);
+		SignIn();
+
+		// The next start signs in again with the session Facebook kept.
+		Restart(() => server.SetTournament("week-2", DateTime.UtcNow.AddDays(7)));
+		Assert.True(Host.RunUntil(() => ScreenManager.Instance.GetCurrentScreen() is Screen_Tournament && !Main.BlockInput, 5f));
+		Screen_Tournament prize = Current<Screen_Tournament>();
+		int coins = CurrencyManager.Instance.Coins;
+
+		Assert.Equal(new[] { "Ann", "Bob", "" }, prize.LST_Names.Select(n => n.text));
+		Assert.Equal("1,000", prize.L_Award.text);
+		Host.Run(8f);
+		Tap("BTN_Collect");
+		Assert.True(Host.RunUntil(() => ScreenManager.Instance.GetCurrentScreen() is Screen_MainMenu && !Main.BlockInput, 10f));
+		Host.Run(3f);
+
+		Assert.Equal(coins + 1000, CurrencyManager.Instance.Coins);
+		Assert.Empty(Debug.errors);
 	}
 
 	[Fact]
@@ -206,21 +275,23 @@ public class OnlineTests : GameTest
 	}
 
 	[Fact]
-	public void InvitesAndSharePostsGoToFacebookAndEmailAndSmsToTheDevice()
+	public void InvitesGoToFacebookAndEmailAndSmsToTheDevice()
 	{
 		PlayerPrefs.SetInt("SCOREMANAGER_TOURNAMENT", 1200);
-		Main main = SignIn();
+		SignIn();
+		Settle();
 		FB.dialogFriends.AddRange(new[] { Bob, Cat });
 
-		main.DoButton("BTN_Facebook");
-		main.DoButton("BTN_Brag_GameOver");
-		main.DoButton("BTN_Email");
-		main.DoButton("BTN_SMS");
-		Assert.True(Host.RunUntil(() => FB.calls.Any(c => c.StartsWith("Feed")) && AnalyticsService.recorded.Any(r => r.StartsWith("event hwdc2b")), 1f));
+		Tap("BTN_Facebook");
+		OpenOptions();
+		Tap("BTN_Email");
+		// Any tap but the settings' own closes the options.
+		OpenOptions();
+		Tap("BTN_SMS");
+		Assert.True(Host.RunUntil(() => AnalyticsService.recorded.Any(r => r.StartsWith("event hwdc2b")), 1f));
 
 		string score = 1200.ToString("N0");
 		Assert.Contains("event hwdc2b invited_userID=" + Bob + "," + Cat, AnalyticsService.recorded);
-		Assert.Contains(FB.calls, c => c.StartsWith("Feed http://app.adjust.io/c885xp Beat that! I scored " + score + " in this week's tournament."));
 		Assert.Equal(2, NativeDevice.composed.Count);
 		Assert.StartsWith("mail  | ", NativeDevice.composed[0]);
 		Assert.Contains("I just scored " + score + " points", NativeDevice.composed[0]);
@@ -229,21 +300,25 @@ public class OnlineTests : GameTest
 	}
 
 	[Fact]
-	public void TheGameOverScoreIsSavedAndPostedAndAWaitingBragFollows()
+	public void TheGameOverScoreIsPostedAndTheBragIsFedToFacebook()
 	{
-		SignIn();
-		SocialNetworkingManager.Instance.Brag(BragType.GameOver);
-		ScoreManager.Instance.LevelScore = 1200;
+		Main main = Play(SignIn());
+		ReachTheDeathRow(main);
+		main.IncrementScore(1200);
+		Tap("BTN_QuitSecondChance");
+		Assert.True(Host.RunUntil(() => main.state == AppState.Rackup && Current<Screen_GameOver>().HasFinished, 20f));
+		Assert.True(Host.RunUntil(() => answered.Contains("postscore") && !Main.BlockInput, 5f));
 
-		// The week's best is saved, then the menu screen's label is read: no screen here.
-		Assert.Throws<NullReferenceException>(() => ScoreManager.Instance.GameOver());
-		NetworkComm.Instance.PostScore("postscore", ScoreManager.Instance.TournamentScore);
-		Assert.True(Host.RunUntil(() => server.Scores.Any(s => s.Bragged), 5f));
-
+		// The level bonus of 1% a level is added before the score is kept and posted.
 		GameServer.ScoreEntry posted = Assert.Single(server.Scores);
-		Assert.Equal(new[] { Ann, "1200", "tournament-1" }, new[] { posted.User, posted.Score.ToString(), posted.Tournament });
+		Assert.Equal(new[] { Ann, "1212", "tournament-1" }, new[] { posted.User, posted.Score.ToString(), posted.Tournament });
 		Assert.Equal(posted.Uuid, ScoreManager.Instance.PostedScoreID);
-		Assert.Equal(1200, PlayerPrefs.GetInt("SCOREMANAGER_TOURNAMENT"));
+		Assert.Equal(1212, PlayerPrefs.GetInt("SCOREMANAGER_TOURNAMENT"));
+
+		Tap("BTN_Brag_GameOver");
+		Assert.True(Host.RunUntil(() => PopupManager.Instance.GetCurrentPopup() is Popup_Template, 2f));
+		Assert.Contains(FB.calls, c => c.StartsWith("Feed http://app.adjust.io/c885xp Beat that! I scored " + 1212.ToString("N0") + " in this week's tournament."));
+		Assert.Empty(Debug.errors);
 	}
 
 	[Fact]

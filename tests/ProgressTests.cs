@@ -433,13 +433,6 @@ public class ProgressTests : GameTest
 
 	// ---------------------------------------------------------------- J21 settings
 
-	/// <summary>Slides the settings buttons out of the menu's options button.</summary>
-	static void OpenOptions()
-	{
-		Tap("BTN_Options");
-		Host.Run(0.5f);
-	}
-
 	[Fact]
 	public void SettingsFlipAndPersist()
 	{

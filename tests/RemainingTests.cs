@@ -13,40 +13,35 @@ public class RemainingTests : GameTest
 		Main main = BootToMenu();
 		Assert.False(ADManager.Instance.ADRetrieved);
 		int requests = AdNetwork.requests;
-		// Leaving the main menu needs the menu screen, which is not here: start as a retry from
-		// the game-over state, as FinalScreenCompleted does.
-		main.state = AppState.Rackup;
 
-		// The game then starts up to ShowGame's layout against the game's top sub-screen, a
-		// Resources prefab that is not here.
-		Assert.Throws<KeyNotFoundException>(() => main.MenuToGame(false));
+		Play(main);
 
 		Assert.Equal(requests + 1, AdNetwork.requests);
 		Assert.False(ADManager.Instance.IsShowing);
 		Assert.False(ADManager.Instance.ADRetrieved);
-		Assert.True(main.group_Game.activeSelf);
+		Current<Screen_Game>();
 	}
 
 	[Fact]
 	public void TheMenuHeaderAdFeedIsFetchedAndItsFailureKeepsTheDefaultBanner()
 	{
 		using GameServer server = GameServer.Start();
-		BootToMenu();
 		Program.PointOutsideHostsAt(server.Url);
-		MenuHeaderAdScript ad = HeaderAd();
-		Debug.Clear();
+		BootToMenu();
+		MenuHeaderAdScript ad = GameObject.Find("MenuHeaderTabGroup").GetComponent<MenuHeaderAdScript>();
 
 		// Main.RefreshAds asks for the feed 2 s after Main.Start.
 		// The server stand-in has no such feed and answers 404.
 		Assert.True(Host.RunUntil(() => Array.Exists(server.Log, line => line.Contains("/advert_android.json")), 4f, 0.1f));
 		Host.Run(0.5f, 0.1f);
 
-		Assert.Equal("More games", ad.strapline.GetComponent<TextMesh>().text);
-		Assert.Equal("http://games.example/more", ad.GetLink());
+		Assert.Equal(ad.defaultText, ad.strapline.GetComponent<TextMesh>().text);
+		Assert.Equal(ad.defaultURL, ad.GetLink());
+		Assert.NotNull(ad.defaultAd);
 		Assert.Same(ad.defaultAd, ad.advert.renderer.material.mainTexture);
 		Assert.True(ad.lockBanner);
 		Assert.Equal(AppState.MainMenu, Main.Instance.state);
-		Assert.DoesNotContain(Debug.errors, e => e.Contains("MenuHeaderAdScript"));
+		Assert.Empty(Debug.errors);
 	}
 
 	[Fact]
@@ -89,22 +84,8 @@ public class RemainingTests : GameTest
 		Assert.Equal("Init 0 google", swrve[0]);
 		Assert.Contains("CurrencyGiven coins 500", swrve);
 		Assert.Equal("NamedEvent tutorial.start", swrve[swrve.Count - 1]);
-		Assert.Equal(new[] { "setCustomerUserID " + SwrveComponent.Instance.SDK.UserId }, AppsFlyer.recorded);
+		Assert.Equal(new[] { "setCustomerUserID " + SwrveComponent.Instance.SDK.UserId, "trackEvent 1games " }, AppsFlyer.recorded);
 		Assert.Equal(new[] { "session level=1 games_played=0 coins=500 lives=5", "event 3ttfsu" }, AnalyticsService.recorded);
-	}
-
-	/// <summary>The scene's "MenuHeaderTabGroup" with the parts MenuHeaderAdScript uses.</summary>
-	static MenuHeaderAdScript HeaderAd()
-	{
-		MenuHeaderAdScript ad = new GameObject("MenuHeaderTabGroup").AddComponent<MenuHeaderAdScript>();
-		ad.strapline = new GameObject("Strapline");
-		ad.strapline.AddComponent<TextMesh>();
-		ad.advert = new GameObject("Advert");
-		ad.advert.AddComponent<MeshRenderer>();
-		ad.defaultAd = new Texture2D(4, 4) { name = "default_ad" };
-		ad.defaultText = "More games";
-		ad.defaultURL = "http://games.example/more";
-		return ad;
 	}
 
 	/// <summary>The button of cell (x, y) as drawn last frame: after the text field, column by column.</summary>
