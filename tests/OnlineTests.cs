@@ -227,13 +227,19 @@ public class OnlineTests : GameTest
 		Assert.Contains("NamedEvent monetization.store.purchase_failed", SwrveComponent.Instance.SDK.recorded);
 	}
 
-	[Fact]
-	public void LastWeeksWinnersShowAtTheNextLoginAndCollectPaysThePlayersPrize()
+	/// <summary>A tournament that ends then, in which Ann, Bob and Cat have played.</summary>
+	void WeekOne(DateTime ends)
 	{
-		server.SetTournament("week-1", DateTime.UtcNow.AddDays(7));
+		server.SetTournament("week-1", ends);
 		server.AddScore(Ann, 5000);
 		server.AddScore(Bob, 3000);
 		server.AddScore(Cat, 800);
+	}
+
+	[Fact]
+	public void LastWeeksWinnersShowAtTheNextLoginAndCollectPaysThePlayersPrize()
+	{
+		WeekOne(DateTime.UtcNow.AddDays(7));
 		SignIn();
 
 		// The next start signs in again with the session Facebook kept.
@@ -256,10 +262,7 @@ public class OnlineTests : GameTest
 	[Fact]
 	public void TheTournamentCountsDownAndLastWeeksWinnersLoadWhenItEnds()
 	{
-		server.SetTournament("week-1", DateTime.UtcNow.AddSeconds(20));
-		server.AddScore(Ann, 5000);
-		server.AddScore(Bob, 3000);
-		server.AddScore(Cat, 800);
+		WeekOne(DateTime.UtcNow.AddSeconds(20));
 		Main main = SignIn();
 		Assert.True(Host.RunUntil(() => ScoreManager.Instance.TimeLeftInTournament > 0 && main.FBtourneyHash == "week-1", 2f));
 		double countdown = ScoreManager.Instance.TimeLeftInTournament;
