@@ -75,8 +75,7 @@ public abstract class GameTest : IDisposable
 		Assert.True(Host.RunUntil(() => ready() || PopupManager.Instance.GetCurrentPopup() is Popup_Tooltip, 8f));
 		if (!ready())
 		{
-			// A popup takes no close for 0.2 s after it opens.
-			Host.Run(0.3f);
+			Settle();
 			Tap("BTN_Tooltip");
 			Assert.True(Host.RunUntil(ready, 8f));
 		}
@@ -98,6 +97,14 @@ public abstract class GameTest : IDisposable
 		main.RefreshAllBubbles();
 		main.ActiveBubble.SetType(active);
 		return main;
+	}
+
+	/// <summary>Waits until taps are taken again: a screen blocks input while it comes in, and a
+	/// popup takes no close for 0.2 s after it opens.</summary>
+	protected static void Settle()
+	{
+		Host.Run(0.3f);
+		Assert.True(Host.RunUntil(() => !Main.BlockInput && !PopupManager.Instance.IsBlocked, 3f));
 	}
 
 	/// <summary>Hangs blue bubbles in column 0 from row 11 down to <paramref name="row"/>.</summary>

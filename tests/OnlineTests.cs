@@ -99,13 +99,6 @@ public class OnlineTests : GameTest
 		Assert.Empty(Debug.errors);
 	}
 
-	/// <summary>Waits until a popup that has just opened takes taps.</summary>
-	static void Settle()
-	{
-		Host.Run(0.3f);
-		Assert.True(Host.RunUntil(() => !Main.BlockInput && !PopupManager.Instance.IsBlocked, 3f));
-	}
-
 	[Fact]
 	public void LivesAreSentFromTheLeaderboardAndRequestedThroughTheFriendPicker()
 	{

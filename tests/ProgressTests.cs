@@ -39,14 +39,6 @@ public class ProgressTests : GameTest
 
 	// ---------------------------------------------------------------- J6 powerups
 
-	/// <summary>Waits until taps are taken again: a screen blocks input while it comes in, and a
-	/// popup takes no close for 0.2 s after it opens.</summary>
-	static void Settle()
-	{
-		Host.Run(0.3f);
-		Assert.True(Host.RunUntil(() => !Main.BlockInput, 3f));
-	}
-
 	[Fact]
 	public void ATapOnAnUnlockedBoostWithNoneOwnedOffersItAndTheBoughtOneIsLoaded()
 	{
