@@ -3,11 +3,16 @@
 // the game did. The game's outside hosts are pointed at the game-server stand-in, started on
 // 127.0.0.1. With standard input redirected it reads a phone's touches and app events, one a line:
 //   tap NAME | tap X Y | wait SECONDS | key NAME | background | foreground | print
+// what the phone and the Swrve SDK hand the game (a link it was opened by, a push opened, an
+// in-app message's button):
+//   link URL | push JSON | message ACTION
 // and what the world outside the phone does (the accounts and friends on the server stand-ins):
 //   signin ID NAME | friend ID NAME | score ID POINTS | life ID | ask ID | week
 // Without it, it runs some seconds of game time.
 //   dotnet run --project example [data folder] [seconds]
+// "editor" in place of the data folder opens the level editor's scene instead (Editor below).
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net;
@@ -24,6 +29,7 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
+		if (args.Length > 0 && args[0] == "editor") { return Editor(); }
 		string dataPath = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "game-example");
 		float seconds = args.Length > 1 ? float.Parse(args[1], CultureInfo.InvariantCulture) : 10f;
 		Directory.CreateDirectory(dataPath);
@@ -51,6 +57,58 @@ public static class Program
 			Host.Reset();
 		}
 		return 0;
+	}
+
+	/// <summary>Stands in for opening the level editor's scene: one object with LevelEditor and the
+	/// frames the scene runs. It reads tap X Y, wait SECONDS, type TEXT (keys typed into the
+	/// focused field in one frame; \b is a backspace) and print.</summary>
+	static int Editor()
+	{
+		new GameObject("LevelEditor").AddComponent<LevelEditor>();
+		Host.Frame(FrameTime);
+		string line;
+		while (Console.IsInputRedirected && (line = Console.ReadLine()) != null)
+		{
+			line = line.Trim();
+			string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			switch (words.Length > 0 ? words[0] : string.Empty)
+			{
+				case "type" when words.Length > 1:
+					Input.inputString = Rest(line).Replace("\\b", "\b");
+					Host.Frame(FrameTime);
+					break;
+				case "print":
+					EditorReport();
+					break;
+				case "tap" when words.Length == 3:
+				case "wait":
+					Command(line);
+					break;
+				default:
+					if (words.Length > 0 && !words[0].StartsWith("#")) { Console.WriteLine("unknown input: " + line); }
+					break;
+			}
+		}
+		EditorReport();
+		Host.Reset();
+		return 0;
+	}
+
+	/// <summary>The editor's screen: its cells row by row, as their buttons read, and the text field.</summary>
+	static void EditorReport()
+	{
+		// The text field is drawn first, then the cells column by column, six to a column.
+		for (int y = 0; y < 6; y++)
+		{
+			string row = y % 2 != 0 ? "   " : string.Empty;
+			for (int x = 0; x < 9; x++)
+			{
+				row += GUI.controls[1 + x * 6 + y].text.PadRight(7);
+			}
+			Console.WriteLine("row " + (y + 1) + ": " + row.TrimEnd());
+		}
+		Console.WriteLine("text: " + GUI.controls[0].text);
+		Errors();
 	}
 
 	/// <summary>The settings that send every outside host the game names (its server, the Facebook
@@ -103,6 +161,18 @@ public static class Program
 			case "print":
 				Report();
 				break;
+			case "link" when words.Length > 1:
+				GameObject receiver = GameObject.Find("XcodeMessageReceiver");
+				if (receiver == null) { Console.WriteLine("link: no XcodeMessageReceiver object yet"); }
+				else { receiver.SendMessage("URLMessage", Rest(line)); }
+				break;
+			case "push" when words.Length > 1:
+				if (MiniJSON.Json.Deserialize(Rest(line)) is Dictionary<string, object> push) { SwrveComponent.Instance.SDK.PushNotificationListener.OnOpenedFromPushNotification(push); }
+				else { Console.WriteLine("push: not a JSON object: " + Rest(line)); }
+				break;
+			case "message" when words.Length > 1:
+				SwrveComponent.Instance.SDK.GlobalCustomButtonListener.OnAction(Rest(line));
+				break;
 			case "signin" when words.Length > 2:
 				player = words[1];
 				Account(player, line, false);
@@ -130,6 +200,9 @@ public static class Program
 				break;
 		}
 	}
+
+	/// <summary>The line after its first word.</summary>
+	static string Rest(string line) => line.Substring(line.IndexOf(' ') + 1);
 
 	/// <summary>A Facebook account named by the rest of the line after "WORD ID ".</summary>
 	static void Account(string id, string line, bool joined)
@@ -177,6 +250,15 @@ public static class Program
 			Console.WriteLine("games played: " + main.totalGamesPlayed + ", launches: " + PlayerPrefs.GetInt("REVIEW_LAUNCHES"));
 			Console.WriteLine("board: " + Board());
 		}
+		Console.WriteLine("phone: pages opened: " + List(NativeDevice.openedPages) + "; composed: " + List(NativeDevice.composed)
+			+ "; reminders: " + List(NativeDevice.scheduled.ConvertAll(n => n.text + " (" + n.fireTime.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture) + ")")));
+		Errors();
+	}
+
+	static string List(List<string> items) => items.Count > 0 ? string.Join(", ", items) : "none";
+
+	static void Errors()
+	{
 		Console.WriteLine("errors logged: " + UnityEngine.Debug.errors.Count);
 		foreach (string error in UnityEngine.Debug.errors)
 		{
