@@ -94,9 +94,11 @@ public static class Program
 		return 0;
 	}
 
-	/// <summary>The editor's screen: its cells row by row, as their buttons read, and the text field.</summary>
+	/// <summary>The editor's screen as it draws it two frames on, once it has taken or refused typed
+	/// keys: its cells row by row, as their buttons read, and the text field.</summary>
 	static void EditorReport()
 	{
+		Host.Run(2 * FrameTime, FrameTime);
 		// The text field is drawn first, then the cells column by column, six to a column.
 		for (int y = 0; y < 6; y++)
 		{
