@@ -123,14 +123,14 @@ public static class FB
 		Answer(callback, text);
 	}
 
-	/// <summary>A request dialog: answers {"request": id, "to": [...]} with the given recipients,
-	/// or with dialogFriends when none were given; "cancelled" when nobody is chosen.</summary>
 	/// <summary>The dialog's or request's answer arrives on a later frame.</summary>
 	static void Answer(FacebookDelegate callback, string text)
 	{
 		if (callback != null) { StandInRunner.Later(() => callback(new FBResult(text))); }
 	}
 
+	/// <summary>A request dialog: answers {"request": id, "to": [...]} with the given recipients,
+	/// or with dialogFriends when none were given; "cancelled" when nobody is chosen.</summary>
 	public static void AppRequest(string message, string[] to = null, List<object> filters = null, string[] excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate callback = null)
 	{
 		calls.Add("AppRequest " + message);
