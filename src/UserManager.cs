@@ -175,8 +175,8 @@ public class UserManager : MonoBehaviour
             Dictionary<string, object> mainDict = Json.Deserialize(json) as Dictionary<string, object>;
             List<object> listOfUsers = mainDict["friends"] as List<object>;
             if (id == "getsendusers") { Debug.Log("USER - FOUND SEND: " + listOfUsers.Count); }
-            // The getting flag is only cleared inside the loop, so an empty friends list leaves it
-            // set and GetSendUsers will not ask again until ClearList is called.
+            // The getting flag is cleared by any list, an empty one too, so GetSendUsers may ask again.
+            if (id == "getrequestusers") { gettingRequesters = false; } else { gettingSenders = false; }
             foreach (object obj in listOfUsers)
             {
                 Dictionary<string, object> user = obj as Dictionary<string, object>;
@@ -205,12 +205,12 @@ public class UserManager : MonoBehaviour
     private void networkRequestFailed(string id, string error)
     {
         // Failing to load friends or scores ends the login as failed; the eligibility lists are
-        // retried instead with no limit.
+        // retried instead with no limit while online.
         if (id == "getusers" || id == "getscores") {
                 Main.Instance.PostFBLogin(false);
         } else if (id == "getrequestusers") { 
-            // Can't find anyone, reload
-            NetworkComm.Instance.GetLifeRequestUsers("getrequestusers");
+            // Can't find anyone, reload (not offline, where the reload fails at once and calls this again)
+            if (error != "No Internet Connection") { NetworkComm.Instance.GetLifeRequestUsers("getrequestusers"); }
         } else if (id == "getsendusers") {
             // Can't find anyone, reload
             Debug.Log("USER - GETTING AGAIN: " + error);

@@ -346,6 +346,20 @@ public class OnlineTests : GameTest
 	}
 
 	[Fact]
+	public void AConnectionLostWhileTheFriendsToAskLoadIsAFailure()
+	{
+		server.Hang("filter=request");
+		BootToMenu();
+		FB.SignInAs(Ann, "tok-ann");
+		Tap("BTN_Login");
+		Assert.True(Host.RunUntil(() => answered.Contains("getscores"), 5f));
+
+		// The phone goes offline while the friends it may ask for lives load.
+		server.Stop();
+		Assert.True(Host.RunUntil(() => failed.Contains("getrequestusers: No Internet Connection"), 2f));
+	}
+
+	[Fact]
 	public void ARequestTheServerDoesNotAnswerTimesOut()
 	{
 		server.Hang("api/tournament");
