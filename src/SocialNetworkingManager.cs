@@ -123,8 +123,8 @@ public class SocialNetworkingManager : MonoBehaviour
 	private bool isAuthorizing = false;
 	
 	/// <summary>
-	/// Keeps GetMeCR to one /me request at a time. It is cleared on the error and empty-response
-	/// paths.
+	/// Keeps GetMeCR to one /me request at a time. It is cleared on every path, once the reply has
+	/// been read or given up on.
 	/// </summary>
 	private bool gettingUser = false;
 
@@ -339,6 +339,7 @@ public class SocialNetworkingManager : MonoBehaviour
 		}
 
 		preLoginData.Clear();
+		preLoginAction = SocialAction.None;
 	}
 	
 	void permissionsCallback(FBResult result)
@@ -782,7 +783,9 @@ public class SocialNetworkingManager : MonoBehaviour
 		else
 		{
 			preLoginAction = SocialAction.Brag;
-			preLoginData.Add("brag", type.ToString());
+			preLoginData["brag"] = type.ToString();
+
+			Login (true);
 		}
 	}
 
@@ -872,7 +875,7 @@ public class SocialNetworkingManager : MonoBehaviour
 				yield return null;
 			}
 			
-			if (!string.IsNullOrEmpty(www.error))
+			if (!www.isDone || !string.IsNullOrEmpty(www.error))
 			{
 				Debug.Log ("ERROR: "+www.error);
 				gettingUser = false;
@@ -888,7 +891,7 @@ public class SocialNetworkingManager : MonoBehaviour
 				userID = System.Convert.ToString(dict["id"]);
 				userName = System.Convert.ToString(dict["name"]);
 
-				byte[] emailBytes = System.Text.Encoding.UTF8.GetBytes(System.Convert.ToString(dict["email"]));
+				byte[] emailBytes = System.Text.Encoding.UTF8.GetBytes(System.Convert.ToString(dict.ContainsKey("email") ? dict["email"] : string.Empty));
 				userEmail = System.Text.Encoding.UTF8.GetString(emailBytes);
 
 				string gender = System.Convert.ToString(dict["gender"]);
@@ -903,6 +906,7 @@ public class SocialNetworkingManager : MonoBehaviour
 				NetworkComm.Instance.PostRegisterUser("register");
 				
 				StartCoroutine(GetLikedCR());
+				gettingUser = false;
 			}
 			else
 			{

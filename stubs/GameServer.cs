@@ -296,7 +296,10 @@ public sealed class GameServer : IDisposable
 			}
 			if (path[0] == "me")
 			{
-				return new JsonObject { ["id"] = me.Id, ["name"] = me.Name, ["email"] = me.Email, ["gender"] = me.Gender };
+				// An account that declined the email permission has no email in the reply.
+				JsonObject profile = new JsonObject { ["id"] = me.Id, ["name"] = me.Name, ["gender"] = me.Gender };
+				if (me.Email != null) { profile["email"] = me.Email; }
+				return profile;
 			}
 			// No page can be liked here, so the likes list is always empty.
 			return new JsonObject { ["data"] = new JsonArray() };

@@ -86,6 +86,31 @@ public class OnlineTests : GameTest
 	}
 
 	[Fact]
+	public void ALoginThatDeclinedTheEmailRegistersAndLoadsTheFriends()
+	{
+		server.GetAccount(Ann).Email = null;
+
+		SignIn();
+
+		Assert.Equal(new[] { "Ann Lee", "" }, new[] { SocialNetworkingManager.Instance.UserName, SocialNetworkingManager.Instance.UserEmail });
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void ABragAskedForTwiceWhileSignedOutSignsInAndThenWaitsForTheScore()
+	{
+		BootToMenu();
+		FB.SignInAs(Ann, "tok-ann");
+
+		SocialNetworkingManager.Instance.Brag(BragType.GameOver);
+		SocialNetworkingManager.Instance.Brag(BragType.GameOver);
+		Assert.True(Host.RunUntil(() => answered.Contains("getscores"), 5f));
+
+		Assert.True(SocialNetworkingManager.Instance.WaitingForScore);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
 	public void ALoginWithNoAccountChosenStaysSignedOut()
 	{
 		BootToMenu();
