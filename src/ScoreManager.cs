@@ -191,6 +191,7 @@ public class ScoreManager : MonoBehaviour
 		if (id == "tournamentdata")
 		{
 			Debug.Log(string.Concat("TOURNEY - COULD NOT RETRIEVE ENTERED TOURNEY DATA: ", error));
+			Main.Instance.TourneyAndLifeFeedLoaded();
 			return;
 		}
 		if (id == "postscore" && SocialNetworkingManager.Instance.WaitingForScore)
@@ -223,6 +224,7 @@ public class ScoreManager : MonoBehaviour
 					{
 						Debug.Log("TOURNEY - NEW FROM OLD....gonna get old");
 						requestedOld = true;
+						this.SetAndSaveTournament(0);
 						this.GetTouranmentData();
 						Screen_MainMenu mainMenu = ScreenManager.Instance.GetCurrentScreen().GetComponent<Screen_MainMenu>();
 						if (mainMenu != null)

@@ -296,6 +296,21 @@ public class OnlineTests : GameTest
 	}
 
 	[Fact]
+	public void ANewWeekStartsTheTournamentScoreAtZeroAndTheLoginEndsThoughLastWeeksResultsFailToLoad()
+	{
+		// Last played in a week this server does not know; a friend has sent a life.
+		PlayerPrefs.SetString("SCOREMANAGER_TOURNAMENTID", "week-0");
+		PlayerPrefs.SetInt("SCOREMANAGER_TOURNAMENT", 5000);
+		server.SendLife(Bob, Ann);
+		SignIn();
+
+		Assert.True(Host.RunUntil(() => PopupManager.Instance.GetCurrentPopup() is Popup_LifeFeed, 3f));
+		Assert.Contains("tournamentdata: Unknown error", failed);
+		Assert.Equal(0, ScoreManager.Instance.TournamentScore);
+		Assert.Equal(0, PlayerPrefs.GetInt("SCOREMANAGER_TOURNAMENT"));
+	}
+
+	[Fact]
 	public void InvitesGoToFacebookAndEmailAndSmsToTheDevice()
 	{
 		PlayerPrefs.SetInt("SCOREMANAGER_TOURNAMENT", 1200);
