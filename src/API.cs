@@ -111,6 +111,7 @@ public class Network {
 			// error first.
 			if (w.isDone) {
 				text = w.text;
+				error = w.error ?? error;
 			} else {
 				text = string.Empty;
 			}

@@ -366,7 +366,7 @@ public class OnlineTests : GameTest
 		Assert.True(Host.RunUntil(() => failed.Count > 0, 2f));
 		Host.Run(0.5f);
 
-		Assert.Equal(new[] { "postscore: Unknown error" }, failed);
+		Assert.Equal(new[] { "postscore: 401 Error" }, failed);
 		Assert.Empty(server.Scores);
 		Assert.DoesNotContain(server.Log, line => line.StartsWith("POST") && line.Contains("/api/user/"));
 	}
@@ -381,7 +381,7 @@ public class OnlineTests : GameTest
 		NetworkComm.Instance.PostLife("postsend", Bob, "8", false);
 		Assert.True(Host.RunUntil(() => failed.Count > 0, 2f));
 
-		Assert.Equal(new[] { "postsend: Unknown error" }, failed);
+		Assert.Equal(new[] { "postsend: 403 Error" }, failed);
 		Assert.Single(server.Lives);
 	}
 
