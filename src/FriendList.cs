@@ -95,9 +95,8 @@ public class FriendList : FFList
             Dictionary<string, UserData> SendUsers = new Dictionary<string, UserData>(UserManager.Instance.SendUsers);
 
             Debug.Log("SEND USERS: " + UserManager.Instance.SendUsers.Count);
-            // With requesting false this throws if excludedUserID is null, since a Dictionary does
-            // not accept a null key.
-            if (SendUsers.ContainsKey(excludedUserID))
+            // A null excludedUserID leaves nobody out.
+            if (excludedUserID != null && SendUsers.ContainsKey(excludedUserID))
             {
                 SendUsers.Remove(excludedUserID);
             }

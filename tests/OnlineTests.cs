@@ -180,6 +180,18 @@ public class OnlineTests : GameTest
 		Assert.Empty(Debug.errors);
 	}
 
+	[Fact]
+	public void TheSendPickerWithNobodyLeftOffListsEveryFriendWhoCanGetALife()
+	{
+		SignIn();
+		Settle();
+
+		Popup_FriendPicker picker = PopupManager.Instance.Push(PopupLayout.Popup_FriendPicker).GetComponent<Popup_FriendPicker>();
+		picker.SetUp(false, null);
+
+		Assert.Equal(new[] { Bob, Cat }, picker.list.Cells.Keys.OrderBy(id => id));
+	}
+
 	/// <summary>Boots to the menu, waits for the store's products and opens the coin shop; returns
 	/// the coins held.</summary>
 	int OpenTheCoinShop()
