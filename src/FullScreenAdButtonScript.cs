@@ -44,7 +44,7 @@ public class FullScreenAdButtonScript : MonoBehaviour
         {
             buttonColor.a = 1f;
             text1Color.a = 1f;
-            text2Color.a = 0.5f;
+            text2Color.a = 1f;
 
             button.collider.enabled = true;
         }

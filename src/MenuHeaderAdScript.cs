@@ -64,10 +64,10 @@ public class MenuHeaderAdScript : MonoBehaviour {
 		WWW w2 = new WWW(url_image);
 		yield return w2;
 		
-		Texture2D ad = w2.texture;
+		Texture2D ad = string.IsNullOrEmpty(w2.error) ? w2.texture : null;
 		SetAd(ad, title, link);
 	
-		lockBanner = false;
+		lockBanner = (ad == null);
 		} else {
 			SetAd(defaultAd, defaultText, defaultURL);
 			lockBanner = true;
