@@ -154,9 +154,8 @@ public class Screen_SecondChance : FFScreen
 
                 // The +1 makes it a strict win; e.g. friend 1000, score 900 shows 101.
                 int beat = above.score - ScoreManager.Instance.GetModifiedLevelScore() + 1;
-                // Keeps the name up to its last space; a name with no space makes LastIndexOf
-                // return -1 and Substring throw.
-                string otherGuyName = above.name.Substring(0, above.name.LastIndexOf(" "));  
+                // Keeps the name up to its last space; a name with no space stays whole.
+                string otherGuyName = above.name.LastIndexOf(" ") > 0 ? above.name.Substring(0, above.name.LastIndexOf(" ")) : above.name;  
                 text = string.Format(Copy.Text("Just {0} Pts to beat {1}!"), beat.ToString("N0"), otherGuyName);
             }
         }

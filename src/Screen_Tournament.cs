@@ -89,7 +89,7 @@ public class Screen_Tournament : FFScreen
                 if (rank > 0 && rank < 3 && UserManager.Instance.DictionaryOfUserData.ContainsKey(userId))
                 {
                     string name = UserManager.Instance.DictionaryOfUserData[userId].name;
-                    name = name.Substring(0, name.LastIndexOf(" "));
+                    name = name.LastIndexOf(" ") > 0 ? name.Substring(0, name.LastIndexOf(" ")) : name;
                     LST_Names[rank - 1].text = Helper.TruncateName(name, 12); 
                     LST_Scores[rank - 1].text = Convert.ToInt32(userData["score"]).ToString("N0");
                     StartCoroutine(GetPicture(userId, rank));

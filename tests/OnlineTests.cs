@@ -323,6 +323,25 @@ public class OnlineTests : GameTest
 	}
 
 	[Fact]
+	public void AFriendWithAOneWordNameIsNamedWholeOnTheSecondChanceAndAmongLastWeeksWinners()
+	{
+		server.AddFacebookUser(Dan, "Dan", "dan@mail.example", "male", "tok-dan", true);
+		server.AddFriendship(Ann, Dan);
+		server.SetTournament("week-1", DateTime.UtcNow.AddDays(7));
+		server.AddScore(Ann, 1000);
+		server.AddScore(Dan, 3000);
+		Main main = Play(SignIn());
+
+		Screen_SecondChance chance = ReachTheDeathRow(main);
+		Assert.Equal("Just 3,001 Pts to beat Dan!", chance.L_Body.text.Replace("\n", string.Empty));
+
+		Restart(() => server.SetTournament("week-2", DateTime.UtcNow.AddDays(7)));
+		Assert.True(Host.RunUntil(() => ScreenManager.Instance.GetCurrentScreen() is Screen_Tournament && !Main.BlockInput, 5f));
+		Assert.Equal(new[] { "Dan", "Ann", "" }, Current<Screen_Tournament>().LST_Names.Select(n => n.text));
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
 	public void InvitesGoToFacebookAndEmailAndSmsToTheDevice()
 	{
 		PlayerPrefs.SetInt("SCOREMANAGER_TOURNAMENT", 1200);
