@@ -535,13 +535,13 @@ public class Screen_GameOver : FFScreen
 
 
     /// <summary>
-    /// The unlock scan runs only while overlayType is NONE. Otherwise this goes straight to the
-    /// dismiss or to the power-up panel.
+    /// The unlock scan runs only while the level-up panel shows. Otherwise this goes straight to
+    /// the dismiss.
     /// </summary>
     public void Resume()
     {
         powerType = PowerupType.NONE;
-        if (overlayType == OverlayType.NONE)
+        if (overlayType == OverlayType.LevelUp)
         {
             // Every power-up whose unlock level has been reached is unlocked, but the overlay
             // shows only the one with the highest unlockLevel. On a tie, the first in enum order
@@ -632,6 +632,7 @@ public class Screen_GameOver : FFScreen
                 {
                     xpReward = 0f;
                     xpAward += xr;
+                    xpAward = Mathf.Round(xpAward);
                 }
                 else
                 {

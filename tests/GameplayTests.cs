@@ -348,6 +348,31 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
+	public void OneXPEarnedIsPaidAndTheLevelUpItBringsUnlocksTheBoostReachedAndShowsIt()
+	{
+		Main main = Deal(NoRed);
+		main.xpPercent = 99;
+		ReachTheDeathRow(main);
+		main.IncrementScore(5500);
+		Tap("BTN_QuitSecondChance");
+		Assert.True(Host.RunUntil(() => main.state == AppState.Rackup, 3f));
+		Screen_GameOver results = Current<Screen_GameOver>();
+
+		Assert.True(Host.RunUntil(() => results.CurrentOverlay == OverlayType.LevelUp, 20f));
+		Assert.Equal(2, main.currentLevel);
+		Host.Run(2f);
+		Tap("BTN_DismissXP");
+		Assert.True(PowerupManager.Instance.IsUnlocked(PowerupType.Bomb));
+		Assert.Equal(PowerupType.Bomb, results.PowerUnlocked);
+		Assert.True(Host.RunUntil(() => results.GO_Overlay_Powerup.activeSelf, 3f));
+
+		Tap("BTN_DismissXP");
+		Assert.True(Host.RunUntil(() => results.HasFinished, 10f));
+		Assert.False(results.GO_Overlay.activeSelf);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
 	public void XPLevelsThePlayerUpAtAHundredPercentUpToNinetyNineAndIsSaved()
 	{
 		Main main = Deal(NoRed);
