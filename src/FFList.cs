@@ -109,6 +109,7 @@ public class FFList : MonoBehaviour
             // in the XZ plane and lists are hit from above.
             Ray ray = Main.Instance.camera.ScreenPointToRay(Input.mousePosition);
             ray.direction = Vector3.down;
+            startedInScroll = false;
             if (Physics.Raycast(ray, out hit))
             {
                 if (hit.collider.gameObject.layer == LayerMask.NameToLayer(layerName))

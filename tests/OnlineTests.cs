@@ -192,6 +192,39 @@ public class OnlineTests : GameTest
 		Assert.Equal(new[] { Bob, Cat }, picker.list.Cells.Keys.OrderBy(id => id));
 	}
 
+	/// <summary>A finger pressed at a screen point, moved up by <paramref name="up"/> pixels over ten
+	/// frames and lifted.</summary>
+	static void Drag(Vector3 from, float up)
+	{
+		Input.mousePosition = from;
+		Input.SetMouseButton(0, true);
+		for (int i = 1; i <= 10; i++)
+		{
+			Host.Frame(1f / 30f);
+			Input.mousePosition = from + new Vector3(0, up * i / 10f, 0);
+		}
+		Input.SetMouseButton(0, false);
+		Host.Run(0.5f);
+	}
+
+	[Fact]
+	public void TheLifeFeedScrollsOnlyForADragThatStartsOnIt()
+	{
+		for (int i = 0; i < 3; i++) { server.SendLife(Bob, Ann); server.SendLife(Cat, Ann); }
+		SignIn();
+		Assert.True(Host.RunUntil(() => PopupManager.Instance.GetCurrentPopup() is Popup_LifeFeed, 3f));
+		Settle();
+		LifeList list = Popup<Popup_LifeFeed>().list;
+		Transform cells = list.cellParent.transform;
+
+		Drag(Main.Instance.camera.WorldToScreenPoint(list.Cells[0].transform.position), 300);
+		float scrolled = cells.localPosition.y;
+		Assert.True(scrolled > 0);
+		Drag(new Vector3(20, 900, 0), -300);
+
+		Assert.Equal(scrolled, cells.localPosition.y);
+	}
+
 	/// <summary>Boots to the menu, waits for the store's products and opens the coin shop; returns
 	/// the coins held.</summary>
 	int OpenTheCoinShop()
