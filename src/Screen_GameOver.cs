@@ -912,15 +912,15 @@ public class Screen_GameOver : FFScreen
     #region Coin and XP Processing
     /// <summary>
     /// With force false, only the gradual payout in Update is switched on. With force true,
-    /// everything still owed is paid at once, rounded up.
+    /// everything still owed, the carry of the gradual payout included, is paid at once.
     /// </summary>
     void Reward(bool force)
     {
         if (force)
         {
             rewarding = false;
-            CurrencyManager.Instance.Add(Mathf.CeilToInt(coinReward));
-            Main.Instance.IncrementXP(Mathf.CeilToInt(xpReward));
+            CurrencyManager.Instance.Add((int)Mathf.Round(coinReward + coinAward));
+            Main.Instance.IncrementXP((int)Mathf.Round(xpReward + xpAward));
         }
         else
         {
