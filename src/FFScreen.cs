@@ -45,9 +45,8 @@ public abstract class FFScreen : MonoBehaviour
 				if (!bringIn && screen != null && screen.subScreens.Contains(ss))
 				{
 					Debug.Log("break break break");
-					// This stops the whole loop, so sub-screens later in enum order are skipped as
-					// well.
-					break;
+					// Only this sub-screen is skipped; those later in enum order are still placed.
+					continue;
 				}
 				
 				GameObject subScreen = ScreenManager.Instance.DictOfSubScreens[ss];
@@ -62,7 +61,8 @@ public abstract class FFScreen : MonoBehaviour
 				
 				subScreen.SetActive(true);
 				
-				// If no clip name matches, it stays empty; FinishAnim then uses the default clip.
+				// If no clip name matches, it stays empty; FinishAnim then uses the default clip, and
+				// a change that is not instant plays and waits for nothing.
 				string clipName = string.Empty;
 				
 				foreach (AnimationState state in subScreen.animation)
@@ -82,7 +82,7 @@ public abstract class FFScreen : MonoBehaviour
 					// at the beginning if "Dismiss")
 					FinishAnim(subScreen.animation, clipName);
 				}
-				else
+				else if (clipName != string.Empty)
 				{
 					subScreen.animation.Play(clipName);
 					
