@@ -171,9 +171,9 @@ public class EndOfLevelScore : MonoBehaviour {
         yield return new WaitForSeconds(skip ? 0.0001f : after);
         skip = false;
 
-		// Without force, a switch to the current state does nothing; Go and Stop force it so the
-		// tally can be restarted or ended from any state.
-		if (state != newState || force) {
+		// Without force, a switch to the current state or out of Done does nothing; Go and Stop
+		// force it so the tally can be restarted or ended from any state.
+		if (state != newState && state != ScoreState.Done || force) {
 
             state = newState;
 
@@ -225,16 +225,12 @@ public class EndOfLevelScore : MonoBehaviour {
                     break;
                 case ScoreState.RankCount:
 
-                    // Target is not set here, so the rank count runs to whatever target was left,
-                    // and the percent shown follows from that.
+                    // The rank count runs to the XP percent reached towards the next level.
                     actual = 0;
+                    target = Main.Instance.xpPercent;
 
                     break;
                 case ScoreState.BlueBarEntry:
-
-                    // Done is queued first; it waits for switching to clear, which happens only
-                    // after every bar has bounced in.
-                    StartCoroutine(SwitchState(ScoreState.Done, 0f, false));
 
                     foreach (GameObject go in bluebars)
                     {
@@ -248,6 +244,9 @@ public class EndOfLevelScore : MonoBehaviour {
 
                         yield return new WaitForSeconds(0.1f);
                     }
+
+                    // Done is queued only after every bar has bounced in.
+                    StartCoroutine(SwitchState(ScoreState.Done, 0f, false));
 
                     fish.animation.Play("FishBob2");
 
