@@ -90,9 +90,8 @@ public class PopupScript : MonoBehaviour {
 	{
 		if(isPopupVisible())
 		{
-			// HidePopup is a coroutine and is not started here, so this call neither waits nor
-			// hides anything.
-			HidePopup();
+			// Hiding first parks the previous advanced prefab and clears old PopupText lines.
+			SetVisible(false);
 		}//end of if
 		// The type is set before SetVisible so that SetVisible skips the PopupAdditional work for
 		// text-only popups.
@@ -177,9 +176,9 @@ public class PopupScript : MonoBehaviour {
 		switch (fi)
 		{
 		case FishType.NoFish:
-			// HappyFish has no case here, so the fish keeps whatever active state it had before.
 			Main.Instance.SetActive(fish, false);
 			break;
+		case FishType.HappyFish:
 		case FishType.NormalFish:
 			Main.Instance.SetActive(fish, true);
 			fish.animation.Play("FishBob");
@@ -190,8 +189,8 @@ public class PopupScript : MonoBehaviour {
 			break;
 		}
 
-		// The eyes are reset on every call: the sad eyes stay on whenever they exist, and the
-		// happy overlay shows only for HappyFish.
+		// The eyes are reset on every call: the sad eyes show only for SadFish, and the happy
+		// overlay only for HappyFish.
 		GameObject FishSad = GameObject.Find ("FishSadEyes");
 		GameObject FishHappy = GameObject.Find ("FishHappy");
 		if (FishSad != null && FishHappy != null)
@@ -199,7 +198,7 @@ public class PopupScript : MonoBehaviour {
 			FishSad.renderer.enabled = false;
 			FishHappy.renderer.enabled = false;
 		}
-		if(FishSad != null)
+		if(FishSad != null && fi == FishType.SadFish)
 		{
 			FishSad.renderer.enabled = true;
 		}
@@ -393,10 +392,11 @@ public class PopupScript : MonoBehaviour {
 		float z = 4.4f;
 		foreach(string text in PopupContents)
 		{
-			// The line objects are created without a position; z only counts down from 4.4 and is
-			// not applied to them.
+			// Each line keeps the prefab's x and y and goes 3 lower in z than the one before,
+			// from 4.4.
 			GameObject gTemp = (GameObject)Object.Instantiate(textPrefab);
 			gTemp.transform.parent = this.gameObject.transform;
+			gTemp.transform.localPosition = new Vector3(textPrefab.transform.localPosition.x, textPrefab.transform.localPosition.y, z);
 			gTemp.GetComponent<TextMesh>().text = text;
 			z -= lineGap;
 		}//end of foreach text
