@@ -96,6 +96,7 @@ public class Popup_Lives : FFPopup
 				// One life per heart, so the total equals the number of hearts spawned.
 				LivesManager.Instance.Add(1,true,true);
 				LST_Hearts.Remove(go);
+				i--;
 				Destroy(go);
 				ApplyChanges();
 				// The popup closes itself only after the last heart arrives and lives are full.

@@ -30,7 +30,7 @@ public class UnlockedPopupScript : MonoBehaviour {
 		burst.renderer.material = bursts[thisOne];
 		burst.animation.Play("AnimationRotateBurst");
 		
-		unlockText.text = ((thisOne == 1) ? "Bomb" : (thisOne == 2) ? "Barrier" : "Freeze") + " Power Up!";
-		unlockTextShadow.text = ((thisOne == 1) ? "Bomb" : (thisOne == 2) ? "Barrier" : "Freeze") + " Power Up!";
+		unlockText.text = ((thisOne == 1) ? "Bomb" : (thisOne == 2) ? "Barrier" : (thisOne == 3) ? "Freeze" : "Beam") + " Power Up!";
+		unlockTextShadow.text = ((thisOne == 1) ? "Bomb" : (thisOne == 2) ? "Barrier" : (thisOne == 3) ? "Freeze" : "Beam") + " Power Up!";
 	}
 }
