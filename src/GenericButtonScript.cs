@@ -167,6 +167,10 @@ public class GenericButtonScript : MonoBehaviour
                     {
                         StartCoroutine(Flash());
                     }
+                    else
+                    {
+                        Do();
+                    }
                 }
                 else
                 {

@@ -421,6 +421,18 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
+	public void ThePauseButtonWithItsArtHiddenStillPauses()
+	{
+		Main main = Deal(NoRed);
+		GameObject.Find("BTN_Pause").renderer.enabled = false;
+
+		Tap("BTN_Pause");
+
+		Popup<Popup_Pause>();
+		Assert.Equal(AppState.Pause, main.state);
+	}
+
+	[Fact]
 	public void GoingToTheBackgroundPausesARunningGameAndSaves()
 	{
 		Main main = Deal(NoRed);
