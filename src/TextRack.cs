@@ -110,8 +110,9 @@ public class TextRack : MonoBehaviour
 			}
 		}
 		current = Convert.ToSingle(textMesh.text.Substring(wordAIndex, wordBIndex-wordAIndex));
-		// duration 0 makes the step infinite, and the count finishes on the next frame.
-		step = (target - current)/duration;
+		// duration 0 makes the step infinite, and the count finishes on the next frame; a target
+		// equal to the value shown needs no step.
+		step = target == current ? 0 : (target - current)/duration;
 		if(target > current)
 		{
 			incrementing = true;

@@ -340,6 +340,10 @@ public class GameplayTests : GameTest
 		Program.Touch(new Vector3(320, 480, 0));
 		Assert.True(results.HasFinished);
 		Assert.Equal(503, CurrencyManager.Instance.Coins);
+		// A count of no time to the score shown keeps it.
+		results.L_Score.GetComponent<TextRack>().SetTarget(3030, 0);
+		Host.Frame(1f / 30f);
+		Assert.Equal("3,030", results.L_Score.text);
 
 		Tap("BTN_BackToMenu");
 		Assert.Equal(AppState.MainMenu, main.state);
