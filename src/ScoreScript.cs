@@ -40,6 +40,7 @@ public class ScoreScript : MonoBehaviour
 	{
 		if (startType == StartType.Empty)
 		{
+			actual = target = 0;
 			foreach(TextMesh TM_Score in LST_Score)
 			{
 				TM_Score.text = "0";

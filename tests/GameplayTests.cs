@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -284,6 +285,32 @@ public class GameplayTests : GameTest
 		main.RefreshAllBubbles();
 		Assert.True(main.gameover);
 		Assert.Equal(100, main.coinsEarned);
+	}
+
+	[Fact]
+	public void AScoreLabelThatStartsEmptyCountsUpToTheScoreAgainWhenTheGameComesBackFromTheBoostShop()
+	{
+		PlayerPrefs.SetInt("PUPUNLOCKED_1", 1);
+		PlayerPrefs.SetInt("PUPACTIVE_1", 0);
+		Main main = Deal(NoRed);
+		GameObject label = new GameObject("Score");
+		label.SetActive(false);
+		label.transform.parent = ScreenManager.Instance.DictOfSubScreens[SubScreen.SubScreen_GameTop].transform;
+		label.AddComponent<ScoreScript>().LST_Score = new List<TextMesh> { label.AddComponent<TextMesh>() };
+		label.SetActive(true);
+		main.IncrementScore(300);
+		Host.Run(1f);
+		Assert.Equal("300", label.GetComponent<TextMesh>().text);
+
+		Tap("BTN_Powerup_Game_Bomb");
+		Settle();
+		Tap("BTN_BuyPowerup");
+		Settle();
+		Tap("BTN_PurchasedPowerup");
+		Assert.True(Host.RunUntil(() => main.state == AppState.Game && label.activeInHierarchy, 5f));
+		Host.Run(1f);
+
+		Assert.Equal("300", label.GetComponent<TextMesh>().text);
 	}
 
 	[Fact]
