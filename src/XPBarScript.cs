@@ -11,8 +11,8 @@ public class XPBarScript : MonoBehaviour {
 	/// <summary>
 	/// -1 differs from any real value, so the first Update writes the texts.
 	/// </summary>
-	int target_level = -1;
-	int target_percent = -1;
+	float target_level = -1;
+	float target_percent = -1;
 
 	/// <summary>
 	/// Snaps the fill straight to the current percent; _CutoffX takes 0 to 1, e.g. 45% gives 0.45.
@@ -27,10 +27,10 @@ public class XPBarScript : MonoBehaviour {
 	{
 		if(target_level != Main.Instance.currentLevel)
 		{
-			// Counts 250 per second, truncated to int; at 60 fps each frame moves about 4.
-			target_level = (int)Vector3.MoveTowards(new Vector3(target_level, 0.0f, 0.0f), new Vector3(Main.Instance.currentLevel, 0.0f, 0.0f), Time.deltaTime*250.0f).x;
+			// Counts 250 per second; at 60 fps each frame moves about 4, and the texts show whole numbers.
+			target_level = Vector3.MoveTowards(new Vector3(target_level, 0.0f, 0.0f), new Vector3(Main.Instance.currentLevel, 0.0f, 0.0f), Time.deltaTime*250.0f).x;
 			
-			string _value = target_level.ToString();
+			string _value = ((int)target_level).ToString();
 			
 			levelText.text = _value;
 			levelShadow.text = _value;
@@ -38,10 +38,10 @@ public class XPBarScript : MonoBehaviour {
 		
 		if(target_percent != Main.Instance.xpPercent)
 		{
-			target_percent = (int)Vector3.MoveTowards(new Vector3(target_percent, 0.0f, 0.0f), new Vector3(Main.Instance.xpPercent, 0.0f, 0.0f), Time.deltaTime*250.0f).x;
+			target_percent = Vector3.MoveTowards(new Vector3(target_percent, 0.0f, 0.0f), new Vector3(Main.Instance.xpPercent, 0.0f, 0.0f), Time.deltaTime*250.0f).x;
 			
 			foreach(TextMesh mesh in LST_Percent)
-				mesh.text = target_percent + "%";
+				mesh.text = (int)target_percent + "%";
 			
 			if(fillRender != null)
 				fillRender.material.SetFloat("_CutoffX", target_percent/100.0f);

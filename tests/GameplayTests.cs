@@ -421,6 +421,23 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
+	public void TheMenusXPBarCountsUpToTheLevelAndPercentAboveTwoHundredFiftyFramesASecond()
+	{
+		Main main = BootToMenu();
+		GameObject xp = new GameObject("XPBar");
+		xp.transform.parent = GameObject.Find("GO_MenuXP").transform;
+		XPBarScript bar = xp.AddComponent<XPBarScript>();
+		bar.levelText = bar.levelShadow = xp.AddComponent<TextMesh>();
+		bar.LST_Percent = new List<TextMesh> { new GameObject("Percent").AddComponent<TextMesh>() };
+
+		main.IncrementXP(150);
+		Host.Run(0.5f, 1f / 500f);
+
+		Assert.Equal("2", bar.levelText.text);
+		Assert.Equal("51%", bar.LST_Percent[0].text);
+	}
+
+	[Fact]
 	public void PauseStopsTheTimersResumeGoesOnAfterReadyGoAndQuitReturnsToTheMenu()
 	{
 		Main main = Deal(NoRed);
