@@ -40,6 +40,7 @@ public class PowerupButton : MonoBehaviour
         {
             GO_Unlocked.SetActive(true);
             GO_Locked.SetActive(false);
+            GetComponent<GenericButtonScript>().enabled = true;
             // Jumps straight to the end of the selected animation without replaying it when the
             // player already holds some.
             if (PowerupManager.Instance.GetAmount(type) > 0)
@@ -52,7 +53,7 @@ public class PowerupButton : MonoBehaviour
         {
             GO_Unlocked.SetActive(false);
             GO_Locked.SetActive(true);
-            // The locked state turns off the button script, and nothing here turns it back on.
+            // The locked state turns off the button script; the unlocked state turns it back on.
             GetComponent<GenericButtonScript>().enabled = false;
         }
     }

@@ -94,6 +94,40 @@ public class ProgressTests : GameTest
 	}
 
 	[Fact]
+	public void TheBoostShopsButtonOfABoostUnlockedThereTakesTapsAgainWhenItShows()
+	{
+		Main main = Play();
+		CurrencyManager.Instance.Add(1000);
+		main.DoButton("BTN_Powerup_Game_Shield");
+		Settle();
+		GameObject row = new GameObject("BTN_Powerup_Shield");
+		row.SetActive(false);
+		row.transform.parent = Current<Screen_Powerup>().transform;
+		row.AddComponent<Animation>().clip = new AnimationClip { name = "PowerupSelected" };
+		GenericButtonScript script = row.AddComponent<GenericButtonScript>();
+		PowerupButton button = row.AddComponent<PowerupButton>();
+		button.type = PowerupType.Shield;
+		button.GO_Unlocked = new GameObject("Unlocked");
+		button.GO_Locked = new GameObject("Locked");
+		button.LST_Price = new List<TextMesh>();
+		button.LST_UnlockLvl = new List<TextMesh>();
+		GameObject state = new GameObject("State");
+		state.AddComponent<MeshFilter>();
+		state.AddComponent<MeshRenderer>().sharedMaterial = main.ActiveBubble.renderer.sharedMaterial;
+		button.MT_State = state.AddComponent<MaterialTexture>();
+		row.SetActive(true);
+		Assert.False(script.enabled);
+
+		Tap("BTN_UnlockPowerup");
+		row.SetActive(false);
+		row.SetActive(true);
+
+		Assert.True(script.enabled);
+		Assert.True(button.GO_Unlocked.activeSelf);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
 	public void WithoutEnoughCoinsTheBoostPopupsOpenTheCoinShopAndChangeNothing()
 	{
 		PlayerPrefs.SetInt("PUPUNLOCKED_1", 1);
