@@ -10,7 +10,8 @@ public class GameMessageScript : MonoBehaviour
 
     public void Go(string msg)
     {
-        StartCoroutine(ShowMsg(msg));
+        StopCoroutine("ShowMsg");
+        StartCoroutine("ShowMsg", msg);
     }
 
     private IEnumerator ShowMsg(string msg)
