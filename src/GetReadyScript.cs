@@ -57,7 +57,7 @@ public class GetReadyScript : MonoBehaviour
     private IEnumerator JustBurst(float length)
     {
         readyPlane.renderer.enabled = false;
-        yield return 0;
+        yield return new WaitForSeconds(length);
         Hide();
     }
 
