@@ -43,7 +43,7 @@ public class RayToOffsetMatch : MonoBehaviour
 		if(Physics.Raycast(newRay, out hit, float.PositiveInfinity, maskToRay.value))
 		{
 			// Get object position
-			float objectStart = hit.collider.transform.position.z - (hit.collider.bounds.size.z / 2);
+			float objectStart = hit.collider.bounds.center.z - (hit.collider.bounds.size.z / 2);
 			float objectWholeSize = hit.collider.bounds.size.z;
 			
 			float distance = hit.point.z - objectStart;
