@@ -41,9 +41,8 @@ public class SizeLanding : MonoBehaviour
 			}
 		}
 		
-		// Integer division runs before the cast, so an odd height loses half a unit, e.g. 1023
-		// gives 511.
-		sizeCamera.orthographicSize=(float)(tex.height/2);
+		// Half the height in float, so an odd height keeps its half unit, e.g. 1023 gives 511.5.
+		sizeCamera.orthographicSize=tex.height/2f;
 		switch (sizeTech) {
 		case SizeTechnique.Stretch:
 			float height=sizeCamera.orthographicSize*2;
