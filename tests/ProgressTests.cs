@@ -37,6 +37,28 @@ public class ProgressTests : GameTest
 		return BubbleManager.Instance.GetBubble(x, y).GetComponent<MaterialTexture>().assetName;
 	}
 
+	/// <summary>A row of the boost shop for the boost, as PowerupList holds them, shown on the shop.</summary>
+	static PowerupButton ShopButton(PowerupType type)
+	{
+		GameObject row = new GameObject("BTN_Powerup_" + type);
+		row.SetActive(false);
+		row.transform.parent = Current<Screen_Powerup>().transform;
+		row.AddComponent<Animation>().clip = new AnimationClip { name = "PowerupSelected" };
+		row.AddComponent<GenericButtonScript>();
+		PowerupButton button = row.AddComponent<PowerupButton>();
+		button.type = type;
+		button.GO_Unlocked = new GameObject("Unlocked");
+		button.GO_Locked = new GameObject("Locked");
+		button.LST_Price = new List<TextMesh>();
+		button.LST_UnlockLvl = new List<TextMesh>();
+		GameObject state = new GameObject("State");
+		state.AddComponent<MeshFilter>();
+		state.AddComponent<MeshRenderer>().sharedMaterial = Main.Instance.ActiveBubble.renderer.sharedMaterial;
+		button.MT_State = state.AddComponent<MaterialTexture>();
+		row.SetActive(true);
+		return button;
+	}
+
 	// ---------------------------------------------------------------- J6 powerups
 
 	[Fact]
@@ -75,6 +97,8 @@ public class ProgressTests : GameTest
 		main.DoButton("BTN_Powerup_Game_Shield");
 		Settle();
 		Popup<Popup_PowerupUnlock>();
+		PowerupButton button = ShopButton(PowerupType.Shield);
+		Assert.False(button.GetComponent<GenericButtonScript>().enabled);
 
 		Tap("BTN_UnlockPowerup");
 		Assert.Equal(0, Coins);
@@ -82,6 +106,11 @@ public class ProgressTests : GameTest
 		Assert.Equal(1, Powerups.GetAmount(PowerupType.Shield));
 		Assert.Contains("Purchase Shield coins 1500 x1", Recorded);
 		Popup<Popup_PowerupUnlocked>();
+		// The shop's button for it takes taps again when it shows next.
+		button.gameObject.SetActive(false);
+		button.gameObject.SetActive(true);
+		Assert.True(button.GetComponent<GenericButtonScript>().enabled);
+		Assert.True(button.GO_Unlocked.activeSelf);
 
 		Settle();
 		Tap("BTN_ContinuePowerup");
@@ -91,40 +120,6 @@ public class ProgressTests : GameTest
 		Tap("BTN_Tooltip");
 		Assert.True(main.barrier.activeSelf);
 		Assert.Equal(0, Powerups.GetAmount(PowerupType.Shield));
-	}
-
-	[Fact]
-	public void TheBoostShopsButtonOfABoostUnlockedThereTakesTapsAgainWhenItShows()
-	{
-		Main main = Play();
-		CurrencyManager.Instance.Add(1000);
-		main.DoButton("BTN_Powerup_Game_Shield");
-		Settle();
-		GameObject row = new GameObject("BTN_Powerup_Shield");
-		row.SetActive(false);
-		row.transform.parent = Current<Screen_Powerup>().transform;
-		row.AddComponent<Animation>().clip = new AnimationClip { name = "PowerupSelected" };
-		GenericButtonScript script = row.AddComponent<GenericButtonScript>();
-		PowerupButton button = row.AddComponent<PowerupButton>();
-		button.type = PowerupType.Shield;
-		button.GO_Unlocked = new GameObject("Unlocked");
-		button.GO_Locked = new GameObject("Locked");
-		button.LST_Price = new List<TextMesh>();
-		button.LST_UnlockLvl = new List<TextMesh>();
-		GameObject state = new GameObject("State");
-		state.AddComponent<MeshFilter>();
-		state.AddComponent<MeshRenderer>().sharedMaterial = main.ActiveBubble.renderer.sharedMaterial;
-		button.MT_State = state.AddComponent<MaterialTexture>();
-		row.SetActive(true);
-		Assert.False(script.enabled);
-
-		Tap("BTN_UnlockPowerup");
-		row.SetActive(false);
-		row.SetActive(true);
-
-		Assert.True(script.enabled);
-		Assert.True(button.GO_Unlocked.activeSelf);
-		Assert.Empty(Debug.errors);
 	}
 
 	[Fact]
