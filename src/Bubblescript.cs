@@ -963,6 +963,7 @@ public class BubbleScript : MonoBehaviour {
 			p.GetComponent<BubblePop>().Go("10", exppos, false, true);
 			Main.Instance.IncrementScore(10);
 		} else if (col.name.Equals("Top")) {
+			bubbleState = BubbleState.Bubble;
 			HasHit(true);
 		} else {
 			lastBubble = col.gameObject;

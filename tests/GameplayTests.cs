@@ -89,6 +89,24 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
+	public void ABallMeetingTheTopAndABubbleInOneStepTakesOneCell()
+	{
+		Main main = Deal((x, y) => y < 6 ? BubbleType.Blue : BubbleType.None);
+		main.FireBubble(new Vector3(0, -20, 60));
+		GameObject ball = null;
+		Assert.True(Host.RunUntil(() => (ball = GameObject.Find("Active(Clone)")) != null && ball.transform.position.z > 33, 3f));
+
+		// Both contacts of one physics step, the top's first.
+		ball.SendMessage("OnTriggerEnter", GameObject.Find("Top").collider);
+		ball.SendMessage("OnTriggerEnter", BubbleManager.Instance.GetBubble(4, 5).collider);
+		Host.Run(1f);
+
+		Assert.Equal(BubbleType.Red, At(4, 6));
+		Assert.Equal(BubbleType.None, At(4, 7));
+		Assert.Equal(1, main.ballsShot);
+	}
+
+	[Fact]
 	public void AMatchPopsTheGroupAndDropsWhatHangsOnlyFromIt()
 	{
 		Main main = Deal((x, y) => y == 12 && x == 5 ? BubbleType.Green : y == 11 && x == 5 ? BubbleType.None : RedPair(x, y));
