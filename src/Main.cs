@@ -2845,7 +2845,7 @@ public class Main : MonoBehaviour {
         {
             go.animation.Play();
         }
-        yield return new WaitForSeconds( go.animation.clip.length);
+        yield return new WaitForSeconds( go != null ? go.animation.clip.length : 0);
 
         numberOfPlays++;
         PlayerPrefs.SetInt("PLAYS", numberOfPlays);
