@@ -294,6 +294,8 @@ public class RaycastReflection : MonoBehaviour
                                                 dots[dotIndex].renderer.enabled = false;
                                             }
                                             dots[dotIndex].transform.position = newDotLocation;
+                                            // A bounced aim may have deactivated this dot.
+                                            dots[dotIndex].SetActive(true);
 
                                             remainingDots--;
                                             dotIndex++;
@@ -327,6 +329,10 @@ public class RaycastReflection : MonoBehaviour
 
                                         reflectionDots[i].transform.position = reflectPosition;
                                         reflectionDots[i].transform.rotation = Quaternion.identity;
+                                        // Reset and the checks below hide the marker; each bounce
+                                        // shows it again.
+                                        reflectionDots[i].SetActive(true);
+                                        reflectionDots[i].renderer.enabled = true;
 
                                         if (Main.Instance.pointAtWall == Vector3.zero)
                                         {
@@ -350,10 +356,11 @@ public class RaycastReflection : MonoBehaviour
                                         fitsInArea = false;            
                                         int reflectedCount = 0;
 
-                                        // After a bounce at most 5 more dot slots are used, and
-                                        // the first one is hidden to leave a gap at the wall.
+                                        // After a bounce at most 5 more dot slots are used, within
+                                        // the pool, and the first one is hidden to leave a gap at
+                                        // the wall.
                                         int extraDots = 5;
-                                        int remainder = dotIndex + extraDots;
+                                        int remainder = Mathf.Min(dotIndex + extraDots, amountOfDots);
 
                                         while (!fitsInArea && dotIndex < remainder)
                                         {

@@ -106,6 +106,47 @@ public class GameplayTests : GameTest
 		Assert.Equal(1, main.ballsShot);
 	}
 
+	/// <summary>A finger held down where the world point shows: in play the aim line follows it.</summary>
+	static void HoldAt(Vector3 world)
+	{
+		Input.mousePosition = Main.Instance.camera.WorldToScreenPoint(world);
+		Input.SetMouseButton(0, true);
+		Host.Frame(1f / 30f);
+		Host.Frame(1f / 30f);
+	}
+
+	static int DotsShown()
+	{
+		int shown = 0;
+		foreach (Transform dot in Main.Instance.dotReflection.GO_DotParent.transform)
+		{
+			if (dot.name == "Dot(Clone)" && dot.gameObject.activeSelf && dot.renderer.enabled) { shown++; }
+		}
+		return shown;
+	}
+
+	[Fact]
+	public void TheAimLineBouncesOffAWallWithItsMarkerAndShowsWholeAgainStraightUp()
+	{
+		Main main = Deal((x, y) => y < 6 ? BubbleType.Blue : BubbleType.None);
+		HoldAt(new Vector3(0, -20, 30));
+		int straight = DotsShown();
+
+		HoldAt(new Vector3(20, -20, 20));
+		GameObject marker = GameObject.Find("ReflectionDot(Clone)");
+		Assert.True(marker != null && marker.renderer.enabled);
+		Assert.True(DotsShown() < straight);
+
+		HoldAt(new Vector3(0, -20, 30));
+		Assert.Equal(straight, DotsShown());
+
+		// Dots a unit apart: a shallow aim fills the pool before it reaches the wall.
+		main.dotReflection.distanceBetweenDots = 1f;
+		HoldAt(new Vector3(10, -20, 28));
+		Assert.Equal(59, DotsShown());
+		Assert.Empty(Debug.errors);
+	}
+
 	[Fact]
 	public void AMatchPopsTheGroupAndDropsWhatHangsOnlyFromIt()
 	{
