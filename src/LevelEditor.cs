@@ -33,22 +33,23 @@ public class LevelEditor : MonoBehaviour
     {
         string test = display;
         display = GUI.TextField(new Rect(0, Screen.height - (Screen.height / 10), Screen.width, Screen.height / 10), display);
-        // Typed text is parsed only when it changed. A digit of 6 or more, or any character other
-        // than a digit or space, rejects the edit and restores the previous text.
+        // Typed text is parsed only when it changed. A text that is not JSON with a "level" entry,
+        // a digit of 6 or more, a row past nine digits or six rows, or any character other than a
+        // digit or space, rejects the edit and restores the previous text.
         if (string.Compare(test, display) != 0)
         {
-            Dictionary<string, object> dict = (Dictionary<string, object>)Json.Deserialize(display);
-            string temp = Convert.ToString(dict["level"]);
-            bool success = true;
+            Dictionary<string, object> dict = Json.Deserialize(display) as Dictionary<string, object>;
+            string temp = dict != null && dict.ContainsKey("level") ? Convert.ToString(dict["level"]) : null;
+            bool success = temp != null;
             int[,] tempData = new int[data.GetLength(0), data.GetLength(1)];
             int index = 0;
             int line = 0;
-            foreach (char c in temp)
+            foreach (char c in temp ?? string.Empty)
             {
                 if (Char.IsNumber(c))
                 {
                     int value = Convert.ToInt32(Char.GetNumericValue(c));
-                    if (value < 6)
+                    if (value < 6 && index < tempData.GetLength(0) && line < tempData.GetLength(1))
                     {
                         tempData[index, line] = value;
                         ++index;

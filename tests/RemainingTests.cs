@@ -75,6 +75,26 @@ public class RemainingTests : GameTest
 	}
 
 	[Fact]
+	public void TheLevelEditorRefusesATypedTextThatIsNotALevelOrOverrunsTheGrid()
+	{
+		new GameObject("LevelEditor").AddComponent<LevelEditor>();
+		Host.Frame(0.1f);
+		string blank = GUI.controls[0].text;
+		Click(GUI.controls[0].rect.center);
+
+		// An unclosed text, one without the level, a tenth digit in a row and a seventh row.
+		foreach (string keys in new[] { "\b", new string('\b', 80) + "{}", "\b\b\b1111\"}", "\b\b\b 1\"}" })
+		{
+			Input.inputString = keys;
+			Host.Frame(0.1f);
+			Host.Frame(0.1f);
+			Assert.Equal(blank, GUI.controls[0].text);
+			Assert.Equal("None", Cell(8, 5).text);
+		}
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
 	public void AFirstRunRecordsTheTutorialGameWithSwrveAppsFlyerAndAnalytics()
 	{
 		Main main = Boot();
