@@ -71,14 +71,17 @@ public class LivesManager : MonoBehaviour
     private void OnApplicationPause(bool paused)
     {
         // The wall-clock pause time and the remaining timer are saved as strings so Resume can
-        // credit the time spent away.
+        // credit the time spent away. A resume with no pause before it (the one after the start,
+        // whose time away MyAwake credited) credits nothing again.
         if (paused)
         {
+            away = true;
             PlayerPrefs.SetString("PAUSE_TIME", Main.Instance.TimeSinceEpoch().ToString());
             PlayerPrefs.SetString("TIMER", timer.ToString());
         }
-        else
+        else if (away)
         {
+            away = false;
             Resume();
         }
     }
@@ -394,6 +397,7 @@ public class LivesManager : MonoBehaviour
     private bool polling;
     private double timePolling;
     private bool loaded;
+    private bool away;
 
     private List<LifeData> livesRequested;
     public List<LifeData> LivesRequested

@@ -357,6 +357,19 @@ public class ProgressTests : GameTest
 	}
 
 	[Fact]
+	public void TimeAwayIsCreditedOnceWhenTheStartIsFollowedByAResume()
+	{
+		BootToMenu();
+		LivesManager.Instance.Add(-3, false);
+
+		Restart(() => Away(Refresh + 600));
+		Assert.Equal(3, Lives);
+		// The resume the platform sends once the app has started.
+		Host.Pause(false);
+		Assert.Equal(3, Lives);
+	}
+
+	[Fact]
 	public void LivesAreRefilledWithCoinsOnTheLivesPopupAndWithoutCoinsItOpensTheCoinShop()
 	{
 		BootToMenu();
