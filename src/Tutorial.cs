@@ -10,6 +10,7 @@ public class Tutorial : MonoBehaviour {
 	public GameObject fadePanel;
 	
 	protected Vector3 targetFocus;
+	protected bool lifted;
 	private List<Transform> focusBubbles;
 	
 	public List<Transform> FocusBubbles
@@ -36,6 +37,7 @@ public class Tutorial : MonoBehaviour {
 		// Lift only when the game bottom sits below the fade panel.
 		if(Main.Instance.MT_GameBottom.transform.position.y < fadePanel.transform.position.y)
 		{
+			lifted = true;
 			Main.Instance.ActiveBubble.transform.position += Vector3.up * 20.0f;
 			Main.Instance.PrimedBubble.transform.position += Vector3.up * 20.0f;
 			Main.Instance.NextBubble.transform.position += Vector3.up * 20.0f;
@@ -50,19 +52,22 @@ public class Tutorial : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Offsets must match those added in Awake.
+	/// Offsets must match those added in Awake, and are taken off only if Awake added them.
 	/// </summary>
 	public virtual void Dismiss()
 	{
-		Main.Instance.ActiveBubble.transform.position -= Vector3.up * 20.0f;
-		Main.Instance.PrimedBubble.transform.position -= Vector3.up * 20.0f;
-		Main.Instance.NextBubble.transform.position -= Vector3.up * 20.0f;
-		Main.Instance.MT_GameBottom.transform.position -= Vector3.up * 20.0f;
-		Main.Instance.MT_FrameRight.transform.position -= Vector3.up * 20.0f;
-		Main.Instance.MT_FrameLeft.transform.position -= Vector3.up * 20.0f;
-		
-		foreach(Transform trans in focusBubbles)
-			trans.position -= Vector3.up * 22.0f;
+		if(lifted)
+		{
+			Main.Instance.ActiveBubble.transform.position -= Vector3.up * 20.0f;
+			Main.Instance.PrimedBubble.transform.position -= Vector3.up * 20.0f;
+			Main.Instance.NextBubble.transform.position -= Vector3.up * 20.0f;
+			Main.Instance.MT_GameBottom.transform.position -= Vector3.up * 20.0f;
+			Main.Instance.MT_FrameRight.transform.position -= Vector3.up * 20.0f;
+			Main.Instance.MT_FrameLeft.transform.position -= Vector3.up * 20.0f;
+			
+			foreach(Transform trans in focusBubbles)
+				trans.position -= Vector3.up * 22.0f;
+		}
 		
 		Destroy(gameObject);
 	}

@@ -14,8 +14,9 @@ public class Tutorial_A_2 : Tutorial {
 		// Set back to true in DismissCR.
 		Main.Instance.isReadyGo = false;
 		
-		// Lifted to match the raised play area; Dismiss lowers it by the same 20.
-		Main.Instance.dotReflection.transform.localPosition += Vector3.up * 20.0f;
+		// Lifted with the play area when Awake raised it; Dismiss lowers it by the same 20.
+		if(lifted)
+			Main.Instance.dotReflection.transform.localPosition += Vector3.up * 20.0f;
 		
 		mainTrans.localPosition = targetFocus;
 		
@@ -24,7 +25,8 @@ public class Tutorial_A_2 : Tutorial {
 	
 	public override void Dismiss()
 	{
-		Main.Instance.dotReflection.transform.localPosition -= Vector3.up * 20.0f;
+		if(lifted)
+			Main.Instance.dotReflection.transform.localPosition -= Vector3.up * 20.0f;
 		
 		base.Dismiss();
 	}

@@ -602,4 +602,23 @@ public class GameplayTests : GameTest
 		Current<Screen_GameOver>();
 		Assert.Empty(Debug.errors);
 	}
+
+	[Fact]
+	public void ATutorialOverAGameBottomAboveItsFadeLeavesThePlayAreaWhereItWas()
+	{
+		Main main = Boot();
+		// A layout whose game bottom sits above the steps' fade panel: no step lifts the play area.
+		main.MT_GameBottom.transform.position = new Vector3(0, 10, 0);
+		Vector3 active = main.ActiveBubble.transform.position;
+		Assert.True(Host.RunUntil(() => main.state == AppState.Tutorial_A_1, 3f));
+		Tap("BTN_Tutorial_A_1");
+		Assert.True(Host.RunUntil(() => main.state == AppState.Tutorial_A_2, 3f));
+		TouchAt(new Vector3(0, 0, 20));
+		Assert.True(Host.RunUntil(() => main.state == AppState.Tutorial_A_4, 9f));
+		Tap("BTN_Tutorial_A_4");
+		Assert.True(Host.RunUntil(() => main.state == AppState.Game, 6f));
+
+		Assert.Equal(10, main.MT_GameBottom.transform.position.y);
+		Assert.Equal(active, main.ActiveBubble.transform.position);
+	}
 }
