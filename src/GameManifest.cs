@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using MiniJSON;
 
@@ -468,9 +469,9 @@ public class GameManifest : MonoBehaviour {
 		T defaultValue;
 		defaultValue = default(T);
 		if(dictionaryOfSwrveData.ContainsKey(dataKey)) {
-			// Convert.ChangeType parses with the current culture, so a float default such as "0.5"
-			// depends on the device's decimal separator.
-			defaultValue = (T)Convert.ChangeType(dictionaryOfSwrveData[dataKey], typeof(T));
+			// Parsed with the invariant culture, so a float default such as "0.5" reads the same
+			// whatever the device's decimal separator.
+			defaultValue = (T)Convert.ChangeType(dictionaryOfSwrveData[dataKey], typeof(T), CultureInfo.InvariantCulture);
 		} else {
 			Debug.LogError("ERROR: Key not found in default swrve data: " + dataKey);
 		}
