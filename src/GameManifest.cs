@@ -96,10 +96,9 @@ public class GameManifest : MonoBehaviour {
 	
 	public string GetBubblePattern() {
 		if(listOfBubblePatterns.Count > 0) {
-			// Random.Range with int arguments excludes the upper bound, so with this argument the
-			// last pattern is never picked; with one pattern the range is (0, 0) and returns index
-			// 0.
-			return listOfBubblePatterns[UnityEngine.Random.Range(0, listOfBubblePatterns.Count - 1)];
+			// Random.Range with int arguments excludes the upper bound, so every pattern can be
+			// picked; with one pattern the range is (0, 1) and returns index 0.
+			return listOfBubblePatterns[UnityEngine.Random.Range(0, listOfBubblePatterns.Count)];
 		} else {
 			return string.Empty;
 		}
