@@ -955,7 +955,7 @@ public class Main : MonoBehaviour {
     public void IncrementXP (int amount) {
         xpPercent += amount;
         if (xpPercent > 99) {
-            int xpLeft = xpPercent - 99;
+            int xpLeft = xpPercent - 100;
             xpPercent = 0;
             currentLevel++;
 
@@ -1960,7 +1960,7 @@ public class Main : MonoBehaviour {
             }
             IAPManager.Instance.Purchase( productID );
         } else if ( button.Equals( "Fade Panel" )) {
-        } else if ( button.Equals("BTN_Powerup_Info")) {
+        } else if ( button.StartsWith("BTN_Powerup_Info")) {
             GameObject go = PopupManager.Instance.Push( PopupLayout.Popup_PowerupHelp);
             if ( button.EndsWith( "2" ))
             {
@@ -3262,10 +3262,9 @@ public class Main : MonoBehaviour {
                 Instance.PlaySound(Instance.sweet, pitch, 0.6f);
                 if (UnityEngine.Random.Range(0, 101) <= GameManifest.Instance.percentToShowSaved)
                 {
-                    if ( !tutorialCompleted ) {
-                        return;
+                    if ( tutorialCompleted ) {
+                        ShowLabel( LabelType.Saved, new Vector3(activeBubbleHit.x, 0, activeBubbleHit.z - 4));
                     }
-                    ShowLabel( LabelType.Saved, new Vector3(activeBubbleHit.x, 0, activeBubbleHit.z - 4));
                 }
             } else if (combo > 1) {
                 float pitch = 1f + (combo * 0.07f);

@@ -471,7 +471,7 @@ public class GameplayTests : GameTest
 
 		main.IncrementXP(150);
 		Assert.Equal(2, main.currentLevel);
-		Assert.Equal(51, main.xpPercent);
+		Assert.Equal(50, main.xpPercent);
 		Assert.Equal(2, PlayerPrefs.GetInt("XP_LEVEL"));
 
 		main.currentLevel = 99;
@@ -493,7 +493,7 @@ public class GameplayTests : GameTest
 		Host.Run(0.5f, 1f / 500f);
 
 		Assert.Equal("2", bar.levelText.text);
-		Assert.Equal("51%", bar.LST_Percent[0].text);
+		Assert.Equal("50%", bar.LST_Percent[0].text);
 	}
 
 	[Fact]

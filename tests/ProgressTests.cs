@@ -549,7 +549,7 @@ public class ProgressTests : GameTest
 		Assert.Equal(2, Powerups.GetAmount(PowerupType.Rainbow));
 		Assert.Equal(1, Powerups.GetAmount(PowerupType.Bomb)); // unlocked by level 2 on load
 		Assert.Equal(2, main.currentLevel);
-		Assert.Equal(51, main.xpPercent);
+		Assert.Equal(50, main.xpPercent);
 		Assert.False(main.sound);
 		Assert.True(main.music);
 		Assert.Equal(4200, ScoreManager.Instance.TournamentScore);
