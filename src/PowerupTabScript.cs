@@ -275,13 +275,13 @@ public class PowerupTabScript : MonoBehaviour
 
             foreach (TextMesh m in L_Amounts)
             {
-                int a = PowerupManager.Instance.GetAmount(type);
+                int amount = PowerupManager.Instance.GetAmount(type);
 
                 // With zero or fewer the old number is left in place and the empty graphic covers
                 // it.
-                if (a > 0)
+                if (amount > 0)
                 {
-                    m.text = a.ToString();
+                    m.text = amount.ToString();
                     GO_Full.SetActive(true);
                     GO_Empty.SetActive(false);
                 }
