@@ -24,10 +24,6 @@ public class MainMenuButtonSlide : MonoBehaviour
 
 	private float spacing = 1.2f;
 
-	public MainMenuButtonSlide()
-	{
-	}
-
 	private void Start()
 	{
 		this.Do();

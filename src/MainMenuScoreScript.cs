@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class MainMenuScoreScript : MonoBehaviour
 {
-	public MainMenuScoreScript()
-	{
-	}
-
 	/// <summary>
 	/// Leaves the text untouched until at least one game has been played.
 	/// </summary>

@@ -20,7 +20,6 @@ public class NewPowerMenuButton : MonoBehaviour
     
     public int unlockState;
     public int costState;
-    public NewPowerMenuButton() { }
 
     private int amt = 0;
 
