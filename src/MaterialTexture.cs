@@ -38,7 +38,7 @@ public class MaterialTexture : MonoBehaviour
                 foreach (KeyValuePair<string, object> pair in frames)
                 {
                     // Making an assumption that this is per sub image/descriptor
-                    string name = Convert.ToString(pair.Key);
+                    string name = pair.Key;
                     Dictionary<string, object> values = (Dictionary<string, object>)pair.Value;
                     Dictionary<string, object> frameValues = (Dictionary<string, object>)values["frame"];
 
