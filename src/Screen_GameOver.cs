@@ -148,9 +148,9 @@ public class Screen_GameOver : FFScreen
 
         // Every intro animation is rewound here so the screen opens in its pre-animation pose and
         // nothing shows until StartAnimations plays it.
-        foreach (Animation BTN_kokakola in LST_StartAnims)
+        foreach (Animation gameover_start in LST_StartAnims)
         {
-            ResetAnim(BTN_kokakola);
+            ResetAnim(gameover_start);
         }
 
         foreach (Animation gameover_xp in LST_XPAnims)
@@ -158,9 +158,9 @@ public class Screen_GameOver : FFScreen
             ResetAnim(gameover_xp);
         }
 
-        foreach (Animation gameover_plateletCounter in LST_CoinsAnims)
+        foreach (Animation gameover_coins in LST_CoinsAnims)
         {
-            ResetAnim(gameover_plateletCounter);
+            ResetAnim(gameover_coins);
         }
 
         foreach (Animation gameOver_share in LST_BTN_ShareAnims)
