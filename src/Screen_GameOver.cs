@@ -102,7 +102,7 @@ public class Screen_GameOver : FFScreen
         string key = "coins";
         // Reported from Main's earned total, before any of it is paid into CurrencyManager by this
         // screen.
-        double value = (double)Main.Instance.coinsEarned;
+        double value = Main.Instance.coinsEarned;
         SwrveComponent.Instance.SDK.CurrencyGiven(key, value);
 
         // Manually update the user's current coin balance
