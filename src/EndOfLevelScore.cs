@@ -96,8 +96,8 @@ public class EndOfLevelScore : MonoBehaviour {
 		if (actual < target) {
 			// Counts up at 2000 per second; the int cast truncates, so a very small frame step can
 			// leave actual unchanged for that frame.
-			Vector3 moreEvil = Vector3.MoveTowards(new Vector3(actual,0,0), new Vector3(target,0,0), Time.deltaTime * 2000);
-			actual = (int)moreEvil.x;
+			Vector3 next = Vector3.MoveTowards(new Vector3(actual,0,0), new Vector3(target,0,0), Time.deltaTime * 2000);
+			actual = (int)next.x;
 			Main.Instance.PlaySound(tick, 0.6f);
 			
 			if (actual >= target) {
