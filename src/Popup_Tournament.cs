@@ -52,7 +52,7 @@ public class Popup_Tournament : FFPopup
 
                 if (uid == SocialNetworkingManager.Instance.UserID) // If the winner is the human player...
                 {
-                    int minFishChange = 0;
+                    int award = 0;
 
                     playerRank = rank;
 
@@ -60,23 +60,23 @@ public class Popup_Tournament : FFPopup
                     // gets nothing.
                     if (rank == 1)
                     {
-                        minFishChange = 1000;
+                        award = 1000;
                     }
                     else if (rank == 2)
                     {
-                        minFishChange = 400;
+                        award = 400;
                     }
                     else if (rank == 3)
                     {
-                        minFishChange = 100;
+                        award = 100;
                     }
 
-                    if (minFishChange > 0)
+                    if (award > 0)
                     {
-                        L_Award.text = "+" + minFishChange.ToString("N0");
+                        L_Award.text = "+" + award.ToString("N0");
                         // The reward is granted every time the popup is set up, with nothing here
                         // recording that it was already paid.
-                        CurrencyManager.Instance.Add(minFishChange, true);
+                        CurrencyManager.Instance.Add(award, true);
                         Main.Instance.PlaySound(Main.Instance.kerching, 0.6f);
                     }
                 }
