@@ -100,12 +100,12 @@ public class TooltipManager : MonoBehaviour {
 			}
 			string key = tooltip.ToString();
 			// Keys never saved read as 0, meaning not yet seen.
-			bool tips = System.Convert.ToBoolean(PlayerPrefs.GetInt(key));
+			bool seen = System.Convert.ToBoolean(PlayerPrefs.GetInt(key));
 			
 			if (dictionaryOfTips.ContainsKey(tooltip)) {
-				dictionaryOfTips[tooltip] = tips;
+				dictionaryOfTips[tooltip] = seen;
 			} else {
-				dictionaryOfTips.Add(tooltip, tips);
+				dictionaryOfTips.Add(tooltip, seen);
 			}
 		}
 	}
