@@ -40,7 +40,6 @@ public class NetworkComm : MonoBehaviour
             }
             else if (result is IList)
             {
-                var pList = (List<object>)Json.Deserialize(json);
                 if (requestSuccessful != null) { requestSuccessful(id, json); }
                 return;
             }
@@ -180,7 +179,6 @@ public class NetworkComm : MonoBehaviour
     {
         // The cached list is cleared before the fetch so the response fills an empty list.
         UserManager.Instance.ClearList(true);
-        string url = MakeUrl(@"/fat_fish_bubble_shot/api/user/recommended?filter=request", false, true, true);
         GET(id, MakeUrl(@"/fat_fish_bubble_shot/api/user/recommended?filter=request", false, true, true));
     }
 
