@@ -82,17 +82,17 @@ public class Network {
 		if (request.Equals("post")) {
 			
 			
-			Hashtable headers2 = new Hashtable();
+			Hashtable headerTable = new Hashtable();
 			if (headers != null) {
 				foreach (HTTPParam h in headers) {
 					// Hashtable.Add throws on a repeated key, so each header name may appear only
 					// once.
-					headers2.Add(h.header, h.value);
+					headerTable.Add(h.header, h.value);
 					
 				}
 			}
 			
-			WWW w = new WWW(url, postdata, headers2);
+			WWW w = new WWW(url, postdata, headerTable);
 		
 			
 				
