@@ -39,9 +39,9 @@ public class Network {
 	/// </summary>
 	public Network(string url, string request, string json, List<HTTPParam> headers, string field) {
 		
-		List<HTTPParam> postDataD = new List<HTTPParam>();
-		postDataD.Add(new HTTPParam(field, json));
-		Go(url, request, ConvertHTTPToByteArray(postDataD), headers);
+		List<HTTPParam> postData = new List<HTTPParam>();
+		postData.Add(new HTTPParam(field, json));
+		Go(url, request, ConvertHTTPToByteArray(postData), headers);
 		
 	}
 	
