@@ -89,15 +89,15 @@ public class UserManager : MonoBehaviour
             // The server answers either with a single bool that applies to every friend, or with a
             // list of IDs that may not be asked for a life.
             if (Json.Deserialize(json) is bool) {
-                bool b = System.Convert.ToBoolean(json);
-                foreach (KeyValuePair<string, UserData> data in dictOfUserData) { data.Value.canRequest = b; }
+                bool canRequest = System.Convert.ToBoolean(json);
+                foreach (KeyValuePair<string, UserData> data in dictOfUserData) { data.Value.canRequest = canRequest; }
             } else {
                 List<object> mainList = Json.Deserialize(json) as List<object>;
                 foreach (object obj in mainList) {
-                    string myObj = System.Convert.ToString(obj);
-                    if (dictOfUserData.ContainsKey(myObj)) {
-                        Debug.Log("CANNOT REQUEST FROM: " + myObj);
-                        dictOfUserData[myObj].canRequest = false;
+                    string userID = System.Convert.ToString(obj);
+                    if (dictOfUserData.ContainsKey(userID)) {
+                        Debug.Log("CANNOT REQUEST FROM: " + userID);
+                        dictOfUserData[userID].canRequest = false;
                     }
                 }
             }
