@@ -145,9 +145,9 @@ public class UserManager : MonoBehaviour
 
             FFPopup popup = PopupManager.Instance.GetCurrentPopup() as FFPopup;
             if (popup != null) {
-                Popup_LifeFeed popup2 = popup.GetComponent<Popup_LifeFeed>();
-                if (popup2 != null) {
-                    foreach (LifeAlert alert in popup2.list.Cells) { alert.RefreshName(); }
+                Popup_LifeFeed lifeFeed = popup.GetComponent<Popup_LifeFeed>();
+                if (lifeFeed != null) {
+                    foreach (LifeAlert alert in lifeFeed.list.Cells) { alert.RefreshName(); }
                 }
             }
             // Lives already received or requested may still show a placeholder name, so they are
