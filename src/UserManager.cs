@@ -143,7 +143,7 @@ public class UserManager : MonoBehaviour
                 }
             }
 
-            FFPopup popup = PopupManager.Instance.GetCurrentPopup() as FFPopup;
+            FFPopup popup = PopupManager.Instance.GetCurrentPopup();
             if (popup != null) {
                 Popup_LifeFeed lifeFeed = popup.GetComponent<Popup_LifeFeed>();
                 if (lifeFeed != null) {
@@ -363,7 +363,7 @@ public class UserManager : MonoBehaviour
         {
             if (instance == null) {
                 GameObject go = new GameObject("UserManager");
-                instance = go.AddComponent<UserManager>() as UserManager;
+                instance = go.AddComponent<UserManager>();
             }
             return instance;
         }
