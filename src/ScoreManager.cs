@@ -143,7 +143,7 @@ public class ScoreManager : MonoBehaviour
 	public int GetModifiedLevelScore()
 	{
 		// Raises the score by one percent per level, truncated; e.g. 1000 at level 25 gives 1250.
-		return (int)((float)this.levelScore * (1f + (float)Main.Instance.currentLevel / 100f));
+		return (int)(this.levelScore * (1f + Main.Instance.currentLevel / 100f));
 	}
 
 	/// <summary>
@@ -336,7 +336,7 @@ public class ScoreManager : MonoBehaviour
 
 	private void Update()
 	{
-		this.timer -= (double)Time.deltaTime;
+		this.timer -= Time.deltaTime;
 		// Once the countdown runs out, asks for the next tournament; isRequesting stops repeated
 		// requests until a reply arrives.
 		if (this.timer <= 0 && !this.isRequesting)
