@@ -108,8 +108,8 @@ public class ScoreManager : MonoBehaviour
 
 	private void Attach()
 	{
-		NetworkComm.requestSuccessful += new Action<string, string>(this.networkRequestSuccessful);
-		NetworkComm.requestFailed += new Action<string, string>(this.networkRequestFailed);
+		NetworkComm.requestSuccessful += this.networkRequestSuccessful;
+		NetworkComm.requestFailed += this.networkRequestFailed;
 	}
 
 	private void Awake()
@@ -131,8 +131,8 @@ public class ScoreManager : MonoBehaviour
 	{
 		// Removing a fresh delegate of the same method unsubscribes the earlier one, since
 		// delegates compare by target and method.
-		NetworkComm.requestSuccessful -= new Action<string, string>(this.networkRequestSuccessful);
-		NetworkComm.requestFailed -= new Action<string, string>(this.networkRequestFailed);
+		NetworkComm.requestSuccessful -= this.networkRequestSuccessful;
+		NetworkComm.requestFailed -= this.networkRequestFailed;
 	}
 
 	private void OnDestroy()
