@@ -143,8 +143,7 @@ public class FriendList : FFList
 				{
 					Dictionary<string, object> fakeData = new Dictionary<string, object>();
 					fakeData.Add("userID", "1234" + i);
-					string name2 = "MY FRIEND OH MY!!";
-					fakeData.Add("name", name2);
+					fakeData.Add("name", "MY FRIEND OH MY!!");
 					fakeData.Add("email", "friend@friend.example");
 					fakeData.Add("added", "1234567890");
 					fakeData.Add("played", true);
