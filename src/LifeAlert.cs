@@ -47,14 +47,14 @@ public class LifeAlert : MonoBehaviour
     /// </summary>
     private void SetFirstName()
     {
-        int firstName = 0;
+        int firstNameLength = 0;
         foreach (char letter in data.UserName)
         {
             if (!char.IsLetter(letter))
                 break;
-            firstName++;
+            firstNameLength++;
         }
-        string name = data.UserName.Remove(firstName);
+        string name = data.UserName.Remove(firstNameLength);
         // Any other type leaves the label as it was.
         switch (data.type)
         {
