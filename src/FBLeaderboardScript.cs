@@ -151,7 +151,7 @@ public class FBLeaderboardScript : MonoBehaviour {
             StartCoroutine(GetPicture(data.ID));
         } else {
             GO_NormalPic.renderer.material = customPic;
-            GO_NormalPic.renderer.material.mainTexture = data.picture as Texture;
+            GO_NormalPic.renderer.material.mainTexture = data.picture;
             GO_NormalPic.renderer.material.mainTextureOffset = new Vector2(0,0);
             GO_NormalPic.renderer.material.mainTextureScale = new Vector2(1,1);
         }
@@ -172,7 +172,7 @@ public class FBLeaderboardScript : MonoBehaviour {
             if (picwwww.error != null) { yield break; }
 
             GO_NormalPic.renderer.material = customPic;
-            GO_NormalPic.renderer.material.mainTexture = picwwww.texture as Texture;
+            GO_NormalPic.renderer.material.mainTexture = picwwww.texture;
             GO_NormalPic.renderer.material.mainTextureOffset = new Vector2(0,0);
             GO_NormalPic.renderer.material.mainTextureScale = new Vector2(1,1);
 
