@@ -26,13 +26,13 @@ public class FullScreenAdButtonScript : MonoBehaviour
         }
     }
 
-    public void SetFade(bool f)
+    public void SetFade(bool fade)
     {
         Color buttonColor = button.renderer.material.color;
         Color text1Color = text1.renderer.material.color;
         Color text2Color = text2.renderer.material.color;
 
-        if (f)
+        if (fade)
         {
             buttonColor.a = 0.5f;
             text1Color.a = 0.5f;
