@@ -72,8 +72,7 @@ public class IAPButtonScript : MonoBehaviour
 		
 		if (gsi != null)
 		{
-			string p = gsi.price;
-			L_Price.text = p;
+			L_Price.text = gsi.price;
 		}
     }
 }
