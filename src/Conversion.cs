@@ -6,11 +6,11 @@ public static class Conversion
     {
         TooltipType type = TooltipType.NONE;
 
-        foreach (TooltipType ttt in Enum.GetValues(typeof(TooltipType)))
+        foreach (TooltipType tooltipType in Enum.GetValues(typeof(TooltipType)))
         {
-            if (name.Contains(ttt.ToString().ToLower()))
+            if (name.Contains(tooltipType.ToString().ToLower()))
             {
-                type = ttt;
+                type = tooltipType;
             }
         }
 
