@@ -17,7 +17,7 @@ public class DebugUtils : MonoBehaviour
 			if (instance == null)
 			{
                 GameObject go = new GameObject("DebugUtils");
-				instance = go.AddComponent<DebugUtils>() as DebugUtils;
+				instance = go.AddComponent<DebugUtils>();
                 go.transform.parent = Main.Instance.managerParent.transform;
 			}
 
