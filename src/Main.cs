@@ -1068,7 +1068,7 @@ public class Main : MonoBehaviour {
             case AppState.Tutorial_A_2:
             case AppState.Tutorial_A_3:
             case AppState.Tutorial_A_4:
-                tutorialPanel = ((GameObject)PrefabFactory.Instantiate ((GameObject)Resources.Load("UI/Tutorials/" + state))).GetComponent<Tutorial>();
+                tutorialPanel = PrefabFactory.Instantiate ((GameObject)Resources.Load("UI/Tutorials/" + state)).GetComponent<Tutorial>();
                 tutorialPanel.transform.position = new Vector3(0, 0, 0);
                 break;
             case AppState.OverlayPowerup:
