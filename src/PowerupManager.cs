@@ -146,14 +146,14 @@ public class PowerupManager : MonoBehaviour
 		Array array = Enum.GetValues(typeof(PowerupType));
 		for (int j = 0; j < array.Length; j++)
 		{
-			PowerupType work = (PowerupType)array.GetValue(j);
-			if (work == PowerupType.NONE)
+			PowerupType powerupType = (PowerupType)array.GetValue(j);
+			if (powerupType == PowerupType.NONE)
 			{
 				// Stops at NONE, so enum values after NONE are never loaded.
 				return;
 			}
 			int activePowerups = 0;
-			switch (work)
+			switch (powerupType)
 			{
 				case PowerupType.Bomb:
 				{
@@ -185,17 +185,17 @@ public class PowerupManager : MonoBehaviour
 					activePowerups = 0;
 				}
 			}
-			else if (this.tempUnlocked && Main.Instance.currentLevel < GameManifest.Instance.GetPowerupData(work).unlockLevel && !this.dictionaryOfPowerupsUnlocked[work])
+			else if (this.tempUnlocked && Main.Instance.currentLevel < GameManifest.Instance.GetPowerupData(powerupType).unlockLevel && !this.dictionaryOfPowerupsUnlocked[powerupType])
 			{
 				activePowerups = -1;
 			}
-			if (this.dictionaryOfPowerupAmounts.ContainsKey(work))
+			if (this.dictionaryOfPowerupAmounts.ContainsKey(powerupType))
 			{
-				this.dictionaryOfPowerupAmounts[work] = activePowerups;
+				this.dictionaryOfPowerupAmounts[powerupType] = activePowerups;
 			}
 			else
 			{
-				this.dictionaryOfPowerupAmounts.Add(work, activePowerups);
+				this.dictionaryOfPowerupAmounts.Add(powerupType, activePowerups);
 			}
 		}
 	}
@@ -205,16 +205,16 @@ public class PowerupManager : MonoBehaviour
 	/// </summary>
 	public bool IsUnlocked(PowerupType type)
 	{
-		bool flag;
+		bool unlocked;
 		if (this.GetAmount(type) == -1 && !GameManifest.Instance.GeneralData.tempUnlockAllPowerups)
 		{
-			flag = false;
+			unlocked = false;
 		}
 		else
 		{
-			flag = true;
+			unlocked = true;
 		}
-		return flag;
+		return unlocked;
 	}
 
 	private void MyAwake()
