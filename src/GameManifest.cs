@@ -201,12 +201,12 @@ public class GameManifest : MonoBehaviour {
 		probabilities.Sort(SortProbability);
 		
 		float weight = 0f;
-		Dictionary<float, string> dict2 = new Dictionary<float, string>();
+		Dictionary<float, string> runningTotals = new Dictionary<float, string>();
 		foreach(ProbabilityStruct struc in probabilities) {
 			weight += struc.probability;
 			// Dictionary.Add throws on a duplicate key, so a group with probability 0 produces a
 			// repeated running total and makes this line throw.
-			dict2.Add(weight, struc.UID);
+			runningTotals.Add(weight, struc.UID);
 		}
 		
 		// The draw lies in [0.01, 1]. A group is chosen when the draw is below its running total,
@@ -214,7 +214,7 @@ public class GameManifest : MonoBehaviour {
 		// a draw of 0.5 picks the second group. If the weights sum to less than the draw, no group
 		// matches and UID keeps its previous value.
 		float rnd = UnityEngine.Random.Range(0.01f, 1f);
-		foreach(KeyValuePair<float, string> keyValue in dict2) {
+		foreach(KeyValuePair<float, string> keyValue in runningTotals) {
 			if (rnd < keyValue.Key) {
 				UID = keyValue.Value;
 				PlayerPrefs.SetString("UID", UID);
@@ -247,15 +247,15 @@ public class GameManifest : MonoBehaviour {
 			FileStorage.Save("manifest", true, FileType.Text, Json.Serialize(dict));
 		} else {
 			Dictionary<string, object> savedDict = (Dictionary<string, object>)Json.Deserialize(data);
-			Dictionary<string, object> dict3 = (Dictionary<string, object>)savedDict["groups"];
-			Dictionary<string, object> dictGroups = (Dictionary<string, object>)dict3[UID];
-			int version1 = Convert.ToInt32(dictGroups["version"]);
+			Dictionary<string, object> groups = (Dictionary<string, object>)savedDict["groups"];
+			Dictionary<string, object> group = (Dictionary<string, object>)groups[UID];
+			int savedVersion = Convert.ToInt32(group["version"]);
 			
-			dict3 = (Dictionary<string, object>)dict["groups"];
-			dictGroups = (Dictionary<string, object>)dict3[UID];
-			int version2 = Convert.ToInt32(dictGroups["version"]);
+			groups = (Dictionary<string, object>)dict["groups"];
+			group = (Dictionary<string, object>)groups[UID];
+			int newVersion = Convert.ToInt32(group["version"]);
 			
-			if(version1 < version2) {
+			if(savedVersion < newVersion) {
 				FileStorage.Save("manifest", true, FileType.Text, Json.Serialize(dict));
 			} else {
 				// Replacing the caller's reference through ref means the caller continues with the
