@@ -3192,7 +3192,7 @@ public class Main : MonoBehaviour {
             activeBubble.GoActive(nextBubbleType, true);
             BubbleType next = (BubbleType)UnityEngine.Random.Range(1, 6);
             if (warning && UnityEngine.Random.Range(0, 100) > 65) {
-                int[] int7 = new int[7];
+                int[] typeCounts = new int[7];
                 for (int y = 16; y < 17; y++) {
                     for (int x = 0; x < 9; x++) {
                         BubbleScript bubble = BubbleManager.Instance.GetBubble(x, y);
@@ -3201,15 +3201,15 @@ public class Main : MonoBehaviour {
                             if (bt < 0 || bt > 6) {
                                 bt = 0;
                             }
-                            int7[bt]++;
+                            typeCounts[bt]++;
                         }
                     }
                 }
                 int highest = -1;
                 int highestNum = -1;
-                for (int i = 1; i < int7.Length; i++) {
-                    if (int7[i] > highestNum) {
-                        highestNum = int7[i];
+                for (int i = 1; i < typeCounts.Length; i++) {
+                    if (typeCounts[i] > highestNum) {
+                        highestNum = typeCounts[i];
                         highest = i;
                     }
                 }
@@ -3230,17 +3230,17 @@ public class Main : MonoBehaviour {
 
     public void AfterHit() {
         ballsShot++;
-        int rnd = 0;
+        int clearedInTopRow = 0;
         for (int x = 0; x < 9; x++) {
             BubbleScript bubble = BubbleManager.Instance.GetBubble(x, 6);
             if (bubble != null) {
                 if (bubble.WillBeDestroyed()) {
-                    rnd++;
+                    clearedInTopRow++;
                 }
             }
         }
 
-        if (rnd == 9) {
+        if (clearedInTopRow == 9) {
             ShowLabel(LabelType.MegaPop, new Vector3(0, 0, -7.5f));
             Instance.IncrementScore(5000 + (amountOfClearScreens * 5000));
             amountOfClearScreens++;
