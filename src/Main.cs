@@ -725,8 +725,8 @@ public class Main : MonoBehaviour {
                         waitingToDrop = true;
                     }
                 }
-                bool wait = GameManifest.Instance.GeneralData.dropTimeContinuousDecrease;
-                dropDelay = GameManifest.Instance.GeneralData.initialDropTime - (wait ? (float)this.totalGemsClearedInLevel : (float)this.totalGemsClearedInLevel) / GameManifest.Instance.GeneralData.bubblesToDecreaseDrop;
+                bool continuousDecrease = GameManifest.Instance.GeneralData.dropTimeContinuousDecrease;
+                dropDelay = GameManifest.Instance.GeneralData.initialDropTime - (continuousDecrease ? (float)this.totalGemsClearedInLevel : (float)this.totalGemsClearedInLevel) / GameManifest.Instance.GeneralData.bubblesToDecreaseDrop;
                 if (dropDelay < dropCap) {
                     dropDelay = dropCap;
                 }
