@@ -1788,21 +1788,21 @@ public class Main : MonoBehaviour {
                     break;
                 case BannerType.Power_Offer:
                     PowerupType pt = (PowerupType)p.Objects[0];
-                    int temp = 0;
+                    int buttonNumber = 0;
                     switch ( pt )
                     {
                         case PowerupType.Bomb:
-                            temp = 2;
+                            buttonNumber = 2;
                             break;
                         case PowerupType.Freeze:
-                            temp = 3;
+                            buttonNumber = 3;
                             break;
                         case PowerupType.Shield:
-                            temp = 4;
+                            buttonNumber = 4;
                             break;
 
                     }
-                    DoButton("BTN_Powerup_Buy_" + temp );
+                    DoButton("BTN_Powerup_Buy_" + buttonNumber );
                     break;
             }
         } else if ( button.Equals( "BTN_Banner_FB"))
