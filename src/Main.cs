@@ -2259,10 +2259,9 @@ public class Main : MonoBehaviour {
         Retry, Menu
     }
 
-    public void SetFadePanel(bool a, FadeHeight height = FadeHeight.Low)
+    public void SetFadePanel(bool show, FadeHeight height = FadeHeight.Low)
     {
-        bool aOnScreen = false;
-        if (PopupManager.Instance.IsVisible && !a)
+        if (PopupManager.Instance.IsVisible && !show)
         {
             fadePanel.transform.position = fadePanelOrigin;
             return;
@@ -2280,9 +2279,9 @@ public class Main : MonoBehaviour {
                 fadePanel.transform.position = fadePanelOrigin;
                 break;
         }
-        fadePanel.collider.enabled = a;
-        fadePanel.renderer.enabled = a;
-        fadeEnabled = a;
+        fadePanel.collider.enabled = show;
+        fadePanel.renderer.enabled = show;
+        fadeEnabled = show;
     }
 
     public void HideLoader()
