@@ -31,20 +31,20 @@ public class LevelEditor : MonoBehaviour
 	
     void OnGUI()
     {
-        string test = display;
+        string previousDisplay = display;
         display = GUI.TextField(new Rect(0, Screen.height - (Screen.height / 10), Screen.width, Screen.height / 10), display);
         // Typed text is parsed only when it changed. A text that is not JSON with a "level" entry,
         // a digit of 6 or more, a row past nine digits or six rows, or any character other than a
         // digit or space, rejects the edit and restores the previous text.
-        if (string.Compare(test, display) != 0)
+        if (string.Compare(previousDisplay, display) != 0)
         {
             Dictionary<string, object> dict = Json.Deserialize(display) as Dictionary<string, object>;
-            string temp = dict != null && dict.ContainsKey("level") ? Convert.ToString(dict["level"]) : null;
-            bool success = temp != null;
+            string level = dict != null && dict.ContainsKey("level") ? Convert.ToString(dict["level"]) : null;
+            bool success = level != null;
             int[,] tempData = new int[data.GetLength(0), data.GetLength(1)];
             int index = 0;
             int line = 0;
-            foreach (char c in temp ?? string.Empty)
+            foreach (char c in level ?? string.Empty)
             {
                 if (Char.IsNumber(c))
                 {
@@ -74,7 +74,7 @@ public class LevelEditor : MonoBehaviour
             if (success)
                 data = tempData;
             else
-                display = test;
+                display = previousDisplay;
         }
 
         for (int x = 0; x < 9; ++x)
