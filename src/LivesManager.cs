@@ -206,9 +206,9 @@ public class LivesManager : MonoBehaviour
 	private void Resume()
 	{
         double pauseTime = 0;
-        string temp = PlayerPrefs.GetString("PAUSE_TIME");
-        if (!string.IsNullOrEmpty(temp)) {
-            pauseTime = double.Parse(temp);
+        string saved = PlayerPrefs.GetString("PAUSE_TIME");
+        if (!string.IsNullOrEmpty(saved)) {
+            pauseTime = double.Parse(saved);
         } else {
             pauseTime = Main.Instance.TimeSinceEpoch();
         }
@@ -223,9 +223,9 @@ public class LivesManager : MonoBehaviour
 			dif %= Conversion.MinutesToSeconds(GameManifest.Instance.GeneralData.livesRefresh);
 		}
 
-        temp = PlayerPrefs.GetString("TIMER");
-        if (!string.IsNullOrEmpty(temp)) {
-            timer = double.Parse(temp) - dif;
+        saved = PlayerPrefs.GetString("TIMER");
+        if (!string.IsNullOrEmpty(saved)) {
+            timer = double.Parse(saved) - dif;
         } else {
             timer = Conversion.MinutesToSeconds(GameManifest.Instance.GeneralData.livesRefresh);
         }
