@@ -815,11 +815,11 @@ public class BubbleScript : MonoBehaviour {
 	/// Tap this bubble
 	/// </summary>
 	public void TapDestroy(bool root, PowerupType pt) {
-		int v = 0;
+		int neighbourCount = 0;
 		foreach (NeighbourType n in neighbours) {
 			// A bomb counts every occupied neighbour, while a normal tap counts only matched ones.
 			if ((pt != PowerupType.Bomb && n == NeighbourType.Matched) || (pt == PowerupType.Bomb && n != NeighbourType.Empty)) {
-				v++;
+				neighbourCount++;
 			}
 		}
 		if (GetBubbleType() != BubbleType.None) {
@@ -828,7 +828,7 @@ public class BubbleScript : MonoBehaviour {
 			// A root tap needs at least three bubbles in the group: two matched neighbours, or one
 			// matched neighbour that has its own match.
 			if (root) {
-				if (v == 1) {
+				if (neighbourCount == 1) {
 					for (int i = 0; i < neighbours.Length; i++) {
 						NeighbourType t = neighbours[i];
 						if ((ypos < 2 && (i == 0 || i == 4)) || ypos > 1) {
@@ -842,7 +842,7 @@ public class BubbleScript : MonoBehaviour {
 							}
 						}
 					}
-				} else if (v >= 2) {
+				} else if (neighbourCount >= 2) {
 					ok = true;
 				}
 			} else {
