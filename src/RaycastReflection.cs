@@ -148,11 +148,11 @@ public class RaycastReflection : MonoBehaviour
         }
     }
 
-    public void SetDotActive(bool r)
+    public void SetDotActive(bool active)
     {
-        if (GetDotActive() != r)
+        if (GetDotActive() != active)
         {
-            GO_DotParent.SetActive(r);
+            GO_DotParent.SetActive(active);
         }
     }
 
@@ -245,10 +245,10 @@ public class RaycastReflection : MonoBehaviour
 
                                 bool fitsInArea = false;
                                 hitBubble = false;
-                                int nV = 0;
+                                int directCount = 0;
                                 while (!fitsInArea && dotIndex < amountOfDots)
                                 {
-                                    Vector3 newDotLocation = ray.GetPoint(distanceBetweenDots * (nV + 1));
+                                    Vector3 newDotLocation = ray.GetPoint(distanceBetweenDots * (directCount + 1));
                                     // Dots are flattened onto the dot parent's height so they lie
                                     // on one plane.
                                     newDotLocation.y = GO_DotParent.transform.position.y;
@@ -299,7 +299,7 @@ public class RaycastReflection : MonoBehaviour
 
                                             remainingDots--;
                                             dotIndex++;
-                                            nV++;
+                                            directCount++;
 
                                             continue;
                                         }
