@@ -86,7 +86,7 @@ public class BubbleManager : MonoBehaviour
 		for (int i = 0; i < this.BUBBLES.GetUpperBound(0) + 1; i++)
 		{
 			// Rows below 6, the visible count, are skipped; only rows 6 through 22 are scanned.
-			for (int j = 6; j < this.BUBBLES.GetUpperBound(1) + 1; j++)
+			for (int j = GRID_VISIBLE; j < this.BUBBLES.GetUpperBound(1) + 1; j++)
 			{
 				BubbleScript item = this.BUBBLES[i, j];
 				if (item != null && item.GetBubbleType() == BubbleType.None)
@@ -102,15 +102,15 @@ public class BubbleManager : MonoBehaviour
 	{
 		// Sizes match GRID_WIDTH and GRID_HEIGHT; colliders start disabled and scale 5 matches
 		// BUBBLE_SIZE.
-		this.BUBBLES = new BubbleScript[9, 23];
-		for (int i = 0; i < 9; i++)
+		this.BUBBLES = new BubbleScript[GRID_WIDTH, GRID_HEIGHT];
+		for (int i = 0; i < GRID_WIDTH; i++)
 		{
-			for (int j = 0; j < 23; j++)
+			for (int j = 0; j < GRID_HEIGHT; j++)
 			{
 				this.BUBBLES[i, j] = PrefabFactory.Instantiate(Main.Instance.bubblePrefab).GetComponent<BubbleScript>();
 				this.BUBBLES[i, j].name = "Game Bubble";
 				this.BUBBLES[i, j].collider.enabled = false;
-				this.BUBBLES[i, j].transform.localScale = new Vector3(5f, 1f, 5f);
+				this.BUBBLES[i, j].transform.localScale = new Vector3(BUBBLE_SIZE, 1f, BUBBLE_SIZE);
 				this.BUBBLES[i, j].transform.parent = Main.Instance.bubbleParent.transform;
 			}
 		}
