@@ -1705,9 +1705,9 @@ public class Main : MonoBehaviour {
         }
         if ( button.Equals( "BTN_Quit_Yes"))
         {
-            for ( int y = 0; y < 23; y++)
+            for ( int y = 0; y < BubbleManager.GRID_HEIGHT; y++)
             {
-                for ( int x = 0; x < 9; x++)
+                for ( int x = 0; x < BubbleManager.GRID_WIDTH; x++)
                 {
                     BubbleManager.Instance.GetBubble( x,y ).Kill( KillType.Disappear);
                 }
@@ -2827,7 +2827,7 @@ public class Main : MonoBehaviour {
             Instance.PlaySound(Instance.levelFailedNoise, 0.6f);
         }
         for (int y = 22; y >= 0; y--) {
-            for ( int x = 0; x < 9; x++)
+            for ( int x = 0; x < BubbleManager.GRID_WIDTH; x++)
             {
                 BubbleScript bubble = BubbleManager.Instance.GetBubble(x, y);
                 if ( bubble!= null )
@@ -2857,15 +2857,15 @@ public class Main : MonoBehaviour {
     }
 
     private void SetUpGame() {
-        YPOS = new float[23];
-        XPOS = new float[9, 2];
+        YPOS = new float[BubbleManager.GRID_HEIGHT];
+        XPOS = new float[BubbleManager.GRID_WIDTH, 2];
         float cameraSize = base.GetComponent<CameraSettings >( ).GetCamSize() - 1.0f;
         for (int i = 0; i < YPOS.Length; i++) {
             YPOS[i] = cameraSize + 27.599998f - i * 4.6f;
         }
-        for (int i = 0; i < 9; i++) {
-            XPOS[i, 0] = -21.2f + i * 5f;
-            XPOS[i, 1] = -18.7f + i * 5f;
+        for (int i = 0; i < BubbleManager.GRID_WIDTH; i++) {
+            XPOS[i, 0] = BubbleManager.GRID_HORIZ + i * BubbleManager.BUBBLE_SIZE;
+            XPOS[i, 1] = -18.7f + i * BubbleManager.BUBBLE_SIZE;
         }
 
         droppingBubbles = new DroppingBubbleScript[40]; // Arbitrary number
@@ -2882,7 +2882,7 @@ public class Main : MonoBehaviour {
         {
             normalCameraSize = camera.orthographicSize;
         }
-        float locNum = Instance.YPOS[5] - 2.5f - -0.4f;
+        float locNum = Instance.YPOS[5] - 2.5f - BubbleManager.BUBBLE_GAP_Y;
         float ratioNum = locNum - GO_CameraAlignment.transform.position.z;
 
         ratioNum += ScreenManager.Instance.DictOfSubScreens[SubScreen.SubScreen_GameTop].GetComponent<Size>().GetSize.y;
@@ -2993,7 +2993,7 @@ public class Main : MonoBehaviour {
         SpawnBubble();
         yield return new WaitForSeconds(0.5f);
 
-        int[,] initialData = new int[9,12];
+        int[,] initialData = new int[BubbleManager.GRID_WIDTH,BubbleManager.GRID_INITIAL];
 
         if (!tutorialCompleted)
         {
@@ -3016,19 +3016,19 @@ public class Main : MonoBehaviour {
             }
         }
 
-        for ( int x = 0; x < 9; x++ )
+        for ( int x = 0; x < BubbleManager.GRID_WIDTH; x++ )
         {
-            for ( int y = 0; y < 23; y++ )
+            for ( int y = 0; y < BubbleManager.GRID_HEIGHT; y++ )
             {
                 BubbleScript bubble = BubbleManager.Instance.GetBubble(x, y);
-                if ( y < 12 )
+                if ( y < BubbleManager.GRID_INITIAL )
                 {
                     BubbleType bt = BubbleType.None;
-                    if ( y < 6 || tutorialCompleted)
+                    if ( y < BubbleManager.GRID_VISIBLE || tutorialCompleted)
                     {
                         bt = (BubbleType)UnityEngine.Random.Range(1, 6);
                     } else {
-                        bt = (BubbleType)initialData[x, y - 6];
+                        bt = (BubbleType)initialData[x, y - BubbleManager.GRID_VISIBLE];
                     }
                     bubble.Prime(x, y, bt );
                 } else {
@@ -3123,9 +3123,9 @@ public class Main : MonoBehaviour {
         dropTime = dropDelay;
         newLines++;
 
-        BubbleScript[] bubbles = new BubbleScript[9];
+        BubbleScript[] bubbles = new BubbleScript[BubbleManager.GRID_WIDTH];
         for (int y = 22; y > -1; y--) {
-            for (int x = 0; x < 9; x++) {
+            for (int x = 0; x < BubbleManager.GRID_WIDTH; x++) {
                 if (y == 22) {
                     bubbles[x] = BubbleManager.Instance.GetBubble(x, 22);
                     bubbles[x].Go(x, 0, (BubbleType)UnityEngine.Random.Range(1, 6), PowerupType.NONE);
@@ -3193,7 +3193,7 @@ public class Main : MonoBehaviour {
             if (warning && UnityEngine.Random.Range(0, 100) > 65) {
                 int[] typeCounts = new int[7];
                 for (int y = 16; y < 17; y++) {
-                    for (int x = 0; x < 9; x++) {
+                    for (int x = 0; x < BubbleManager.GRID_WIDTH; x++) {
                         BubbleScript bubble = BubbleManager.Instance.GetBubble(x, y);
                         if (bubble != null) {
                             int bt = (int)bubble.GetBubbleType();
@@ -3230,8 +3230,8 @@ public class Main : MonoBehaviour {
     public void AfterHit() {
         ballsShot++;
         int clearedInTopRow = 0;
-        for (int x = 0; x < 9; x++) {
-            BubbleScript bubble = BubbleManager.Instance.GetBubble(x, 6);
+        for (int x = 0; x < BubbleManager.GRID_WIDTH; x++) {
+            BubbleScript bubble = BubbleManager.Instance.GetBubble(x, BubbleManager.GRID_VISIBLE);
             if (bubble != null) {
                 if (bubble.WillBeDestroyed()) {
                     clearedInTopRow++;
@@ -3239,7 +3239,7 @@ public class Main : MonoBehaviour {
             }
         }
 
-        if (clearedInTopRow == 9) {
+        if (clearedInTopRow == BubbleManager.GRID_WIDTH) {
             ShowLabel(LabelType.MegaPop, new Vector3(0, 0, -7.5f));
             Instance.IncrementScore(5000 + (amountOfClearScreens * 5000));
             amountOfClearScreens++;
@@ -3369,26 +3369,26 @@ public class Main : MonoBehaviour {
         if (!isRefreshing) {
             isRefreshing = true;
         }
-        for (int y = 0; y < 23; y++) {
-            for (int x = 0; x < 9; x++) {
+        for (int y = 0; y < BubbleManager.GRID_HEIGHT; y++) {
+            for (int x = 0; x < BubbleManager.GRID_WIDTH; x++) {
                 BubbleManager.Instance.GetBubble(x, y).Refresh();
             }
         }
-        for (int x = 0; x < 9; x++) {
+        for (int x = 0; x < BubbleManager.GRID_WIDTH; x++) {
             BubbleScript bubble = BubbleManager.Instance.GetBubble(x, 0);
             if (bubble != null) {
                 bubble.SetIsAttached();
             }
         }
-        for (int y = 6; y < 23; y++) {
-            for (int x = 0; x < 9; x++) {
+        for (int y = BubbleManager.GRID_VISIBLE; y < BubbleManager.GRID_HEIGHT; y++) {
+            for (int x = 0; x < BubbleManager.GRID_WIDTH; x++) {
                 BubbleManager.Instance.GetBubble(x, y).CheckForKill();
             }
         }
 
 
-        for (int y = 0; y < 23; y++) {
-            for (int x = 0; x < 9; x++) {
+        for (int y = 0; y < BubbleManager.GRID_HEIGHT; y++) {
+            for (int x = 0; x < BubbleManager.GRID_WIDTH; x++) {
                 BubbleManager.Instance.GetBubble(x, y).Refresh();
             }
         }
@@ -3396,9 +3396,9 @@ public class Main : MonoBehaviour {
         // CALCULATE WARNING
         int count = 0;
         bool runBarrierAfter = false;
-        for (int x = 0; x < 9; x++) {
-            BubbleScript bubble = BubbleManager.Instance.GetBubble(x, 17);
-            BubbleScript bubble2 = BubbleManager.Instance.GetBubble(x, 15);
+        for (int x = 0; x < BubbleManager.GRID_WIDTH; x++) {
+            BubbleScript bubble = BubbleManager.Instance.GetBubble(x, BubbleManager.GRID_DEATH);
+            BubbleScript bubble2 = BubbleManager.Instance.GetBubble(x, BubbleManager.GRID_WARNING);
             if (bubble != null) {
                 if (!bubble.WillBeDestroyed()) {
                     if (barrier.activeInHierarchy) {
@@ -3446,7 +3446,7 @@ public class Main : MonoBehaviour {
         }
 
         bool newLine = false;
-        if ((count == 9 && warning) || ( isReadyGo || ( state != AppState.Pause && state != AppState.Game))) {
+        if ((count == BubbleManager.GRID_WIDTH && warning) || ( isReadyGo || ( state != AppState.Pause && state != AppState.Game))) {
             newLine = true;
             warning = false;
             if (GetFPS() == Framerate.OK) {
@@ -3473,7 +3473,7 @@ public class Main : MonoBehaviour {
         while ( ballFiring || !ballReady) {
             yield return 0;
         }
-        for (int x = 0; x < 9; x++) {
+        for (int x = 0; x < BubbleManager.GRID_WIDTH; x++) {
             BubbleScript bubble = BubbleManager.Instance.GetBubble(x, 14);
             if ( bubble != null )
             {
@@ -3551,8 +3551,8 @@ public class Main : MonoBehaviour {
                 }
             }
         }
-        for (int y = 0; y < 23; y++) {
-            for (int x = 0; x < 9; x++) {
+        for (int y = 0; y < BubbleManager.GRID_HEIGHT; y++) {
+            for (int x = 0; x < BubbleManager.GRID_WIDTH; x++) {
                 BubbleScript bubble = BubbleManager.Instance.GetBubble(x, y);
                 if (bubble != null && bubble.GetBubbleType() != BubbleType.None) {
                     bubble.SetFreeze(freeze);
