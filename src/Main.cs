@@ -3398,7 +3398,7 @@ public class Main : MonoBehaviour {
         bool runBarrierAfter = false;
         for (int x = 0; x < BubbleManager.GRID_WIDTH; x++) {
             BubbleScript bubble = BubbleManager.Instance.GetBubble(x, BubbleManager.GRID_DEATH);
-            BubbleScript bubble2 = BubbleManager.Instance.GetBubble(x, BubbleManager.GRID_WARNING);
+            BubbleScript warningBubble = BubbleManager.Instance.GetBubble(x, BubbleManager.GRID_WARNING);
             if (bubble != null) {
                 if (!bubble.WillBeDestroyed()) {
                     if (barrier.activeInHierarchy) {
@@ -3414,7 +3414,7 @@ public class Main : MonoBehaviour {
                         }
                     }
                 }
-                if (!bubble2.WillBeDestroyed()) {
+                if (!warningBubble.WillBeDestroyed()) {
                     if (gameover) {
                         return false;
                     }
