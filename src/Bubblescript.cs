@@ -260,7 +260,7 @@ public class BubbleScript : MonoBehaviour {
 					if (nb.bubbleState == BubbleState.Bubble) {
 						// Rows below 6 are not valid placement cells, so they are never offered as
 						// spaces.
-						if (nb.ypos >= 6) {
+						if (nb.ypos >= BubbleManager.GRID_VISIBLE) {
 							spaces.Add( nb.gameObject );
 						}
 					}
@@ -328,7 +328,7 @@ public class BubbleScript : MonoBehaviour {
 					if (!b.WillBeDestroyed()){
 						if (b.GetBubbleType() == GetBubbleType()) {
 							// SPECIAL CASES FOR TOP ROW, HORIZONTAL DONT COUNT
-							if (ypos == 6) {
+							if (ypos == BubbleManager.GRID_VISIBLE) {
 								// On row 6, the first visible row, same-colour neighbours at index
 								// 0 or 4 count as Different, so they do not join a match.
 								if (i == 0 || i == 4) {
@@ -456,7 +456,7 @@ public class BubbleScript : MonoBehaviour {
 	public void Kill(KillType kt) {
 		// Only visible rows (ypos >= 6) can be killed, and marking first makes repeated calls in
 		// one chain harmless.
-		if (!WillBeDestroyed() && ypos >= 6) {
+		if (!WillBeDestroyed() && ypos >= BubbleManager.GRID_VISIBLE) {
 			SetType(BubbleType.Marked);
 			if (bubbleState == BubbleState.Bubble) {
 				string scoreCount = string.Empty;
@@ -553,10 +553,10 @@ public class BubbleScript : MonoBehaviour {
 						}
 						// Rows 0 to 5 stay hidden. The renderer_enabled cache avoids touching
 						// renderer.enabled every frame.
-						if (ypos >= 6 && renderer_enabled == false && type != BubbleType.None) {
+						if (ypos >= BubbleManager.GRID_VISIBLE && renderer_enabled == false && type != BubbleType.None) {
 							renderer.enabled = true;
 							renderer_enabled = true;
-						} else if (ypos < 6 && renderer_enabled == true) {
+						} else if (ypos < BubbleManager.GRID_VISIBLE && renderer_enabled == true) {
 							renderer.enabled = false;
 							renderer_enabled = false;
 						}
@@ -629,7 +629,7 @@ public class BubbleScript : MonoBehaviour {
 	public void SetType(BubbleType t, bool ice = false) {
 		type = t;
 		// Every type change resets the target scale; the very small y keeps the bubble flat.
-		targetSize = new Vector3(5, 0.01f, 5);
+		targetSize = new Vector3(BubbleManager.BUBBLE_SIZE, 0.01f, BubbleManager.BUBBLE_SIZE);
 		switch (type) {
 		case BubbleType.Inactive:
 		case BubbleType.None:
@@ -850,7 +850,7 @@ public class BubbleScript : MonoBehaviour {
 			}
 			NudgeNeighbours();
 			if (ok || pt == PowerupType.Bomb) {
-				if (ypos >= 6) {
+				if (ypos >= BubbleManager.GRID_VISIBLE) {
 					// KILL THIS BUBBLE
 					Kill(KillType.Pop);
 					CallNeighbours(pt);
