@@ -275,10 +275,10 @@ public static class Program
 	{
 		int count = 0;
 		string rows = string.Empty;
-		for (int y = 6; y < 23; y++)
+		for (int y = BubbleManager.GRID_VISIBLE; y < BubbleManager.GRID_HEIGHT; y++)
 		{
 			rows += "\n  ";
-			for (int x = 0; x < 9; x++)
+			for (int x = 0; x < BubbleManager.GRID_WIDTH; x++)
 			{
 				int type = (int)BubbleManager.Instance.GetBubble(x, y).GetBubbleType();
 				rows += type;
