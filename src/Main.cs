@@ -3289,15 +3289,15 @@ public class Main : MonoBehaviour {
     public void ShowLabel(LabelType lab, Vector3 position) {
         if (lerpBackground) { return; }
 
-        int num = -1;
+        int freeLabel = -1;
         for (int i = 0; i < labels.Length; i++) {
             if (!labels[i].animation.IsPlaying(labels[i].animation.clip.name)) {
-                num = i;
+                freeLabel = i;
                 break;
             }
         }
-        if (num != -1) {
-            labels[num].Go(lab, new Vector3(0, 4, midGamePoint), lab == LabelType.MegaPop);
+        if (freeLabel != -1) {
+            labels[freeLabel].Go(lab, new Vector3(0, 4, midGamePoint), lab == LabelType.MegaPop);
         }
     }
 
