@@ -288,10 +288,10 @@ public class ScoreManager : MonoBehaviour
 	{
 		this.tournamentScore = score;
 		PlayerPrefs.SetInt("SCOREMANAGER_TOURNAMENT", this.tournamentScore);
-		Screen_MainMenu component = ScreenManager.Instance.GetCurrentScreen().GetComponent<Screen_MainMenu>();
-		if (component != null)
+		Screen_MainMenu mainMenu = ScreenManager.Instance.GetCurrentScreen().GetComponent<Screen_MainMenu>();
+		if (mainMenu != null)
 		{
-			component.TM_OfflineScore.text = score.ToString("N0");
+			mainMenu.TM_OfflineScore.text = score.ToString("N0");
 		}
 		string userID = SocialNetworkingManager.Instance.UserID;
 		if (userID != null && UserManager.Instance.DictionaryOfUserData.ContainsKey(userID))
@@ -307,10 +307,10 @@ public class ScoreManager : MonoBehaviour
 		this.timer = (this.endDateTime - DateTime.Now).TotalSeconds;
 		if (this.timer > 0)
 		{
-			Screen_MainMenu component = ScreenManager.Instance.GetCurrentScreen().GetComponent<Screen_MainMenu>();
-			if (component != null)
+			Screen_MainMenu mainMenu = ScreenManager.Instance.GetCurrentScreen().GetComponent<Screen_MainMenu>();
+			if (mainMenu != null)
 			{
-				component.countdownScript.Set(this.timer);
+				mainMenu.countdownScript.Set(this.timer);
 			}
 		}
 	}
